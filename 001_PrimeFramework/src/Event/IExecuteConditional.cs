@@ -1,0 +1,10 @@
+namespace PrimeFramework.Event
+{
+    /// <summary>
+    /// Runs an action when called directly.
+    /// </summary>
+    public interface IExecuteConditional
+    {
+        void Execute();
+    }
+}

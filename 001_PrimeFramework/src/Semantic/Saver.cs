@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using PrimeFramework.Event;
+
+namespace PrimeFramework.Semantic
+{
+	public interface ISaver
+	{
+		List<ISerializer> Serializables { get; }
+		UniRx.IObservable<Action<ISerializer>> AddSerializableAsObsavable();
+	}
+	
+	public class Saver : ISaver
+	{
+		public Eventer<Action<ISerializer>> Eventer = new Eventer<Action<ISerializer>>();
+		
+		/// <summary>
+		/// Builds a new list on every get by sending a collector to each subscriber; with no
+		/// subscribers the list is empty.
+		/// </summary>
+		public List<ISerializer> Serializables
+		{
+			get
+			{
+				var serializables = new List<ISerializer>();
+				Eventer.Observer().OnNext(serializable =>
+				{
+					serializables.Add(serializable);
+				});
+				return serializables;
+			}
+		}
+
+		/// <summary>
+		/// Subscribers receive a callback and add their serializer to the list being collected.
+		/// </summary>
+		public UniRx.IObservable<Action<ISerializer>> AddSerializableAsObsavable()
+		{
+			return Eventer.OnEventAsObservable;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using PrimeFramework.DI;
+
+namespace Games.Scripts.TapGame.Manager
+{
+    public class TapGameManager : DestroyedManager
+    {
+        
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace GoogleMobileAds.Api {
+    public class AdFailedToLoadEventArgs : EventArgs {
+        public string Message { get; set; }
+    }
+
+    public class CustomNativeEventArgs : EventArgs {
+        public CustomNativeTemplateAd nativeAd { get; set; }
+    }
+
+    /// <summary>
+    /// This has the same name as the test class Reward, but lives in GoogleMobileAds.Api.
+    /// </summary>
+    public class Reward : EventArgs {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+}

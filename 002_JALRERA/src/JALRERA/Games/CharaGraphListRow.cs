@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UniRx;
+using JALRERA.Manager;
+using JALRERA.Utility;
+using JALRERA.UI;
+using Firebase.Database;
+
+namespace JALRERA.Games
+{
+	/// <summary>
+	/// One bar row of the event graph; _maxTotal is kept with each bar's data.
+	/// </summary>
+	public class CharaGraphListRow : ContentChildren<CharaGraphListRow>
+	{
+
+		[SerializeField] Image _charaGraphBar;
+		[SerializeField] Image _imgIcon;
+		[SerializeField] public Text _txtNumber;
+		[SerializeField] RawImage _imgRank;
+
+
+		public ReactiveProperty<CharaGraphData.GraphData> CharaGraphDataProperty = new ReactiveProperty<CharaGraphData.GraphData>();
+		public LongReactiveProperty _maxTotal = new LongReactiveProperty();
+
+		void Start()
+		{
+		}
+	}
+}

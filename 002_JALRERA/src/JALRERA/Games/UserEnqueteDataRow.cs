@@ -1,0 +1,22 @@
+using System;
+using LitJson;
+using JALRERA.Manager;
+using PrimeFramework.Utilities;
+using UniRx;
+using PrimeFramework.Game;
+using PrimeFramework.Network;
+using JALRERA.Api;
+
+namespace JALRERA.Games
+{
+    [Serializable]
+    public class UserEnqueteDataRow
+    {
+        public int EnqueteID;
+        public int Count;
+        /// <summary>
+        /// Flag from the server's survey data, kept as sent.
+        /// </summary>
+        public bool DispFlg;
+    }
+}

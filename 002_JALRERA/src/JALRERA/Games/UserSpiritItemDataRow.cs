@@ -1,0 +1,21 @@
+using System;
+using LitJson;
+using JALRERA.Manager;
+using JALRERA.Utility;
+using PrimeFramework.Semantic;
+using PrimeFramework.Game;
+
+namespace JALRERA.Games
+{
+    [Serializable]
+    public class UserSpiritItemDataRow
+    {
+        public int DiaID;
+
+        public bool IsEmpty()
+        {
+            // A DiaID of zero marks an empty row.
+            return DiaID == 0;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace JALRERA.UI
+{
+	using UnityEngine;
+
+	public class ScrollRectExEvent : UnityEngine.Events.UnityEvent<GameObject> { }
+}

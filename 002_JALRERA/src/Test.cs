@@ -1,0 +1,47 @@
+using UnityEngine;
+using UIBoundingBoxCalculatorNS;
+using UnityEngine.UI;
+using PrimeSoft.Scripts;
+using Models;
+using Firebase.Platform;
+using Firebase.Auth;
+using Firebase.Analytics;
+using Firebase;
+using Firebase.Database;
+using UnityEngine.U2D;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using JALRERA.Games.Unit;
+using JALRERA.Games.QuestScene;
+using JALRERA.Games.Skill;
+using JALRERA.Manager;
+using JALRERA.Models;
+using JALRERA.Utility;
+using UniRx;
+using Random = System.Random;
+
+public class Test : MonoBehaviour
+{
+    private void Start()
+    {
+        // reference is never used.
+        var reference = FirebaseDatabase.DefaultInstance.RootReference;
+
+        var dataReference = FirebaseDatabase.DefaultInstance.GetReference("MasterData");
+
+        // ContinueWith may run off the main thread. A canceled task falls through both branches
+        // and logs nothing.
+        dataReference.GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                Debug.Log("faulted");
+            }
+            else if (task.IsCompleted)
+            {
+                var snapshot = task.Result;
+                Debug.Log("get:" + snapshot.GetRawJsonValue());
+            }
+        });
+    }
+}
