@@ -17,7 +17,7 @@ namespace PrimeFramework.DI
         /// Deferred: nothing is fetched or created until subscription, and each subscription
         /// fetches again. The subscriber argument is only used to pick this overload.
         /// </summary>
-        public static IObservable<TModuler> Bind<TManager, TModuler>(ISubcriber subcriber)
+        public static IObservable<TModuler> Bind<TManager, TModuler>(this ISubcriber subcriber)
             where TManager : BaseManager
             where TModuler : Component, IModular
         {
@@ -128,7 +128,7 @@ namespace PrimeFramework.DI
         /// <summary>
         /// Runs the action immediately; the manager and module are created when missing.
         /// </summary>
-        public static void ReportAnEvent<TManager, TIndependentModule>(IReporter reporter,
+        public static void ReportAnEvent<TManager, TIndependentModule>(this IReporter reporter,
                                                                        Action<TIndependentModule> action)
             where TManager : BaseManager
             where TIndependentModule : Component, IIndependentModule

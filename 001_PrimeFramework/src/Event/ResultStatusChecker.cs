@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PrimeFramework.Logging;
 using PrimeFramework.Utilities;
 using UniRx;
 using UnityEngine;

@@ -4,10 +4,19 @@ using PrimeFramework.Event;
 
 namespace PrimeFramework.Semantic
 {
+	/// <summary>
+	///     保存対象のクラスにシリアライザーを登録する。
+	///     保存対象のクラスは必ずこれを継承する必要がある。
+	///     アクションに渡されたシリアライザーを使ってセーブ、ロードを記述する。
+	/// </summary>
 	public interface ISaver
 	{
 		List<ISerializer> Serializables { get; }
-		UniRx.IObservable<Action<ISerializer>> AddSerializableAsObsavable();
+
+		/// <summary>
+		///     シリアライザーを登録する。このインターフェイスを継承したクラス側でこのメソッドを使う。
+		/// </summary>
+		IObservable<System.Action<ISerializer>> AddSerializableAsObsavable();
 	}
 	
 	public class Saver : ISaver
@@ -34,7 +43,7 @@ namespace PrimeFramework.Semantic
 		/// <summary>
 		/// Subscribers receive a callback and add their serializer to the list being collected.
 		/// </summary>
-		public UniRx.IObservable<Action<ISerializer>> AddSerializableAsObsavable()
+		public IObservable<Action<ISerializer>> AddSerializableAsObsavable()
 		{
 			return Eventer.OnEventAsObservable;
 		}

@@ -1,5 +1,7 @@
 using UniRx;
 using System;
+using System.IO;
+using UnityEngine;
 using PrimeFramework.Semantic;
 
 namespace PrimeFramework.Common.Example
@@ -31,6 +33,37 @@ namespace PrimeFramework.Common.Example
             // Registered in the constructor so every instance carries its validation before any
             // save.
             SaveValidations.Add(_validation);
+        }
+
+        private static string SavePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "TestModel.bytes"); }
+        }
+
+        /// <summary>
+        /// Writes the reactive fields in declaration order, then the saver's table, to the save file;
+        /// Loading reads them back in the same order.
+        /// </summary>
+        protected override void Saving(Action<BinaryWriter> action)
+        {
+            using (var writer = new BinaryWriter(File.Create(SavePath)))
+            {
+                writer.Write(Hp.Value);
+                writer.Write(Bool1.Value);
+                writer.Write(Bool2.Value);
+                action(writer);
+            }
+        }
+
+        protected override void Loading(Action<BinaryReader> action)
+        {
+            using (var reader = new BinaryReader(File.OpenRead(SavePath)))
+            {
+                Hp.Value = reader.ReadInt32();
+                Bool1.Value = reader.ReadBoolean();
+                Bool2.Value = reader.ReadBoolean();
+                action(reader);
+            }
         }
     }
 }
