@@ -15,7 +15,7 @@ namespace UnityEngine
     public class Collision2D { }
     public class Joint2D : Behaviour { }
 
-    public class Animator : Behaviour { }
+    public partial class Animator : Behaviour { }
 
     public struct AnimatorStateInfo
     {

@@ -101,6 +101,15 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
+
+        /// <summary>Nothing is opened here: the link is printed.</summary>
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
+
         public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>The player's data folder: UNITY_PLAYER_DATA, else PlayerData beside the program.</summary>

@@ -21,6 +21,9 @@ namespace UnityEngine
         internal int StartedFrame;
         internal bool Done;
 
+        /// <summary>Whether the coroutine has ended (the test runner waits on it).</summary>
+        public bool IsDone => Done;
+
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;

@@ -59,4 +59,13 @@ namespace UnityEngine.EventSystems
 
         public virtual bool IsActive() => isActiveAndEnabled;
     }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current => Object.FindObjectOfType<EventSystem>();
+    }
+
+    public class Physics2DRaycaster : Behaviour
+    {
+    }
 }

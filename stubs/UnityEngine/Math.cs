@@ -130,6 +130,14 @@ namespace UnityEngine
         public static Color green => new Color(0, 1, 0);
         public static Color blue => new Color(0, 0, 1);
         public static Color clear => new Color(0, 0, 0, 0);
+
+        public static implicit operator Color32(Color c)
+            => new Color32 { r = (byte)(Mathf.Clamp01(c.r) * 255), g = (byte)(Mathf.Clamp01(c.g) * 255), b = (byte)(Mathf.Clamp01(c.b) * 255), a = (byte)(Mathf.Clamp01(c.a) * 255) };
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
     }
 
     [Serializable]
@@ -147,6 +155,8 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public Vector2 size => new Vector2(width, height);
     }
 
     public static class Mathf

@@ -134,6 +134,7 @@ namespace UnityEngine
     {
         public int sortingOrder { get; set; }
         public bool enabled { get; set; } = true;
+        public Material material { get; set; } = new Material();
     }
 
     public class Camera : Behaviour

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.UI: components keep their state (text, interactable, isOn, listeners);
 // nothing is drawn.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -17,8 +19,21 @@ namespace UnityEngine.UI
     {
     }
 
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
     public class Text : MaskableGraphic
     {
+        public TextAnchor alignment { get; set; }
+
         [SerializeField] private string m_Text = string.Empty;
 
         public virtual string text
@@ -37,6 +52,8 @@ namespace UnityEngine.UI
             get { return m_Interactable; }
             set { m_Interactable = value; }
         }
+
+        public Animator animator => GetComponent<Animator>();
 
         /// <summary>Whether a press reaches it: active, enabled and interactable.</summary>
         public virtual bool IsInteractable() => m_Interactable && isActiveAndEnabled;
@@ -62,7 +79,21 @@ namespace UnityEngine.UI
 
         [SerializeField] private bool m_IsOn;
 
+        private ToggleGroup _group;
+
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        /// <summary>In a group, turning one toggle on turns the others off.</summary>
+        public ToggleGroup group
+        {
+            get { return _group; }
+            set
+            {
+                _group?.Toggles.Remove(this);
+                _group = value;
+                _group?.Toggles.Add(this);
+            }
+        }
 
         public bool isOn
         {
@@ -70,6 +101,8 @@ namespace UnityEngine.UI
             set
             {
                 if (m_IsOn == value) return;
+                if (value && _group != null)
+                    foreach (var other in _group.Toggles.Where(t => t != this).ToList()) other.isOn = false;
                 m_IsOn = value;
                 onValueChanged.Invoke(value);
             }
@@ -77,8 +110,22 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsInteractable()) isOn = !isOn;
+            if (!IsInteractable()) return;
+            // a toggle of a group that does not allow all off stays on when clicked again
+            if (isOn && _group != null && !_group.allowSwitchOff) return;
+            isOn = !isOn;
         }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> Toggles = new List<Toggle>();
+
+        public bool allowSwitchOff { get; set; }
+
+        public IEnumerable<Toggle> ActiveToggles() => Toggles.Where(t => t.isOn && t.isActiveAndEnabled);
+
+        public bool AnyTogglesOn() => Toggles.Any(t => t.isOn);
     }
 
     /// <summary>A selectable holding a float value that tells its listeners when it changes.</summary>
@@ -120,6 +167,20 @@ namespace UnityEngine.UI
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public Vector2 normalizedPosition { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public RectTransform content { get; set; }
+        public Vector2 velocity { get; set; }
+
+        public float verticalNormalizedPosition
+        {
+            get { return normalizedPosition.y; }
+            set
+            {
+                normalizedPosition = new Vector2(normalizedPosition.x, value);
+                onValueChanged.Invoke(normalizedPosition);
+            }
+        }
     }
 
     public class InputField : Selectable
@@ -147,5 +208,15 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public float preferredWidth { get; set; } = -1;
+        public float preferredHeight { get; set; } = -1;
+    }
+
+    public class GraphicRaycaster : Behaviour
+    {
     }
 }

@@ -42,6 +42,8 @@ namespace UnityEngine.Hosting
         /// <summary>Runs one frame: scene loads, Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void Step()
         {
+            // while the network answers, game time keeps to real time, so timeouts mean what they say
+            if (WWW.InFlight > 0) System.Threading.Thread.Sleep((int)(FrameStep * 1000));
             Time.Advance(FrameStep);
             SceneManager.ProcessPendingLoads();
             Input.BeginFrame();
