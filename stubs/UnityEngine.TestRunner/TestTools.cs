@@ -28,13 +28,28 @@ namespace UnityEngine.TestTools
 
             public override TestResult Execute(TestExecutionContext context)
             {
-                var routine = (IEnumerator)((TestMethod)Test).Method.Invoke(context.TestObject, ((TestMethod)Test).Arguments);
-                var runner = new GameObject("Code-based tests runner").AddComponent<CoroutineRunner>();
-                var coroutine = runner.StartCoroutine(routine);
-                var finished = PlayerLoop.RunUntil(() => coroutine.IsDone, Timeout);
-                Object.DestroyImmediate(runner.gameObject);
-                if (finished) context.CurrentResult.SetResult(ResultState.Success);
-                else context.CurrentResult.SetResult(ResultState.Failure, $"the test did not end within {Timeout} s of game time");
+                // an exception in the coroutine (a failed assertion among them) fails the test
+                string exception = null;
+                LogCallback record = (condition, stackTrace, type) =>
+                {
+                    if (type == LogType.Exception && exception == null) exception = condition + "\n" + stackTrace;
+                };
+                Application.logMessageReceived += record;
+                try
+                {
+                    var routine = (IEnumerator)((TestMethod)Test).Method.Invoke(context.TestObject, ((TestMethod)Test).Arguments);
+                    var runner = new GameObject("Code-based tests runner").AddComponent<CoroutineRunner>();
+                    var coroutine = runner.StartCoroutine(routine);
+                    var finished = PlayerLoop.RunUntil(() => coroutine.IsDone || exception != null, Timeout);
+                    Object.DestroyImmediate(runner.gameObject);
+                    if (exception != null) context.CurrentResult.SetResult(ResultState.Failure, exception);
+                    else if (finished) context.CurrentResult.SetResult(ResultState.Success);
+                    else context.CurrentResult.SetResult(ResultState.Failure, $"the test did not end within {Timeout} s of game time");
+                }
+                finally
+                {
+                    Application.logMessageReceived -= record;
+                }
                 return context.CurrentResult;
             }
         }

@@ -47,6 +47,14 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
 
+        [SerializeField] private Graphic m_TargetGraphic;
+
+        public Graphic targetGraphic
+        {
+            get { return m_TargetGraphic; }
+            set { m_TargetGraphic = value; }
+        }
+
         public bool interactable
         {
             get { return m_Interactable; }

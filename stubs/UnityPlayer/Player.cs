@@ -81,6 +81,11 @@ namespace UnityPlayer
             {
                 var property = component.GetType().GetProperty("text");
                 if (property == null || !property.CanWrite || property.PropertyType != typeof(string) || component.GetType().GetProperty("onEndEdit") == null) continue;
+                // a player can't type into a field that is read-only or not interactable
+                var readOnly = component.GetType().GetProperty("readOnly");
+                if (component is UnityEngine.UI.Selectable selectable && !selectable.IsInteractable()
+                    || readOnly != null && (bool)readOnly.GetValue(component))
+                    return "not editable: " + target;
                 property.SetValue(component, text);
                 var endEdit = component.GetType().GetProperty("onEndEdit").GetValue(component);
                 endEdit.GetType().GetMethod("Invoke", new[] { typeof(string) })?.Invoke(endEdit, new object[] { text });

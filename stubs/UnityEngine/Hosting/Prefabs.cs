@@ -141,8 +141,10 @@ namespace UnityEngine.Hosting
             }
         }
 
+        /// <summary>The component the editor would have put there; an abstract graphic is an Image.</summary>
         private static Type Concrete(Type type)
         {
+            if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
             if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
             return null;
         }
