@@ -1,6 +1,9 @@
+// Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): the event arguments and
+// the native template ad type.
 using System;
 
-namespace GoogleMobileAds.Api {
+namespace GoogleMobileAds.Api
+{
     public class AdFailedToLoadEventArgs : EventArgs {
         public string Message { get; set; }
     }
@@ -15,5 +18,10 @@ namespace GoogleMobileAds.Api {
     public class Reward : EventArgs {
         public string Type { get; set; }
         public double Amount { get; set; }
+    }
+
+    /// <summary>A native ad built from a template; the game only names the type.</summary>
+    public class CustomNativeTemplateAd
+    {
     }
 }
