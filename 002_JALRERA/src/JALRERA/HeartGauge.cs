@@ -7,17 +7,12 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 using UniRx;
-using UniRx.Async;
 using UniRx.Triggers;
 
 using JALRERA;
-using JALRERA.DB;
-using JALRERA.Args;
 using JALRERA.Utility;
 using JALRERA.UI;
-using JALRERA.Debugs;
 using JALRERA.Utility.Components;
-using JALRERA.UI.Popup;
 
 using TMPro;
 

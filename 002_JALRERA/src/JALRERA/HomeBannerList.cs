@@ -4,18 +4,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx.Triggers;
 using UniRx;
-using UniRx.Async;
 using JALRERA.Utility;
 using JALRERA.UI;
-using JALRERA.UI.Views;
-using JALRERA.UI.Popup;
-using JALRERA.UI.Components;
-using JALRERA.Args;
-using JALRERA.DB;
 using JALRERA.Manager;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Extensions;
 using TMPro;
 
 namespace JALRERA {
@@ -96,9 +89,9 @@ namespace JALRERA {
 				});
 			}
 
-			public static IObservable<HomeBannerList> ShowEventContentsAsObservable(Transform parent) {
+			public static IObservable<HomeBannerList> ShowEventContentsAsObservable(Transform parent, int eventId) {
 				return Observable.Create<HomeBannerList>(observer => {
-					return ApiManager.AuthAsObservable.SelectMany(api => api.Resource.SaleEventBannersAsObservable())
+					return ApiManager.AuthAsObservable.SelectMany(api => api.Resource.SaleEventBannersAsObservable(eventId))
 						.SelectMany(bannersData => {
 							return CreateAsObservable().Do(contents => {
 								if(0 < bannersData.banners.Count) {
@@ -218,7 +211,7 @@ namespace JALRERA {
 
 						// After half a second the scroll stops and snaps to the page's exact
 						// offset; a newer page change cancels the pending snap first.
-						disporsable = Observable.TimerWithSeconds(.5f)
+						disporsable = Observable.Timer(TimeSpan.FromSeconds(.5f))
 							.DoOnCompleted(() => {
 								_scrollRect.velocity = Vector2.zero;
 								_rectContentsParent.anchoredPosition = Vector2.right * contentsWidth * index.Current;

@@ -14,7 +14,7 @@ namespace JALRERA.Games
     /// One entry in the area list showing name, type, status and cost, and opening AreaDetail when
     /// pressed.
     /// </summary>
-    public class AreaListRow : UI.ContentChildren<AreaListRow>
+    public class AreaListRow : JALRERA.UI.ContentChildren<AreaListRow>
     {
         [SerializeField] private Button _btnContents = null;
 

@@ -6,7 +6,6 @@ using UniRx;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using SQ.Filter;
 using Firebase.Database;
 
 namespace JALRERA.Games

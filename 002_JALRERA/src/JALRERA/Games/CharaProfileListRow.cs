@@ -1,3 +1,4 @@
+using System;
 using UnityEngine.UI;
 using JALRERA.Utility;
 using UniRx;

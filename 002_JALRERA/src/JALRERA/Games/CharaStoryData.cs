@@ -1,8 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using SQLite4Unity3d;
-using SQ.SQLite;
-using SQ.SQLite.MasterTable;
 
 namespace JALRERA.Games
 {

@@ -1,6 +1,6 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Video;
 using TMPro;
 using UniRx;
 using JALRERA.UI;
@@ -22,7 +22,7 @@ namespace JALRERA.Games
 
 		public ReactiveProperty<CharaStoryData> CharaStoryData = new ReactiveProperty<CharaStoryData>();
 
-		public static UniRx.IObservable<CharaStoryRow> CreateAsObservable(CharaStoryData charaStoryData)
+		public static IObservable<CharaStoryRow> CreateAsObservable(CharaStoryData charaStoryData)
 		{
 			return ContentChildren<CharaStoryRow>.CreateAsObservable()
 				.Do(row => row.CharaStoryData.SetValueAndForceNotify(charaStoryData));

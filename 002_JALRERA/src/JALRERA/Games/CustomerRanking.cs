@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using _SQ.Scripts.Api.ApiParam;
+using static _SQ.Scripts.Api.ApiParam;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;

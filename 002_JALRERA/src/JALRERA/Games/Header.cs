@@ -13,7 +13,7 @@ namespace JALRERA.Games
     /// <summary>
     /// Top bar. It polls save data every frame and redraws a field only when its value changes.
     /// </summary>
-    public class Header : UI.ContentChildren<Header>
+    public class Header : JALRERA.UI.ContentChildren<Header>
     {
         [SerializeField] private TextMeshProUGUI _txtMoneyValue;
         [SerializeField] private TextMeshProUGUI _txtDiaValue;

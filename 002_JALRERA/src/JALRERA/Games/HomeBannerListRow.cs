@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using JALRERA.Manager;
 using JALRERA.UI;

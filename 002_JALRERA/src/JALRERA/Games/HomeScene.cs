@@ -220,7 +220,7 @@ namespace JALRERA.Games
                         // only after the one before completes.
                         LoginBonusPanel.ShowAsObservable()
                             .Concat(DailyBonusPanel.ShowAsObservable())
-                            .Concat(SystemManager.ShowProvideAppReviewAsObservable())
+                            .Concat(SystemManager.ShowProvideAppReviewAsObservable(1))
                             .Concat(HomeBannerList.ShowContentsAsObservable(_mainCanvas.transform, Characters.CurrentData())
                                 .AsUnitObservable())
                             .Concat(ApiManager.AuthAsObservable

@@ -2,7 +2,6 @@ using System;
 using JALRERA.Manager;
 using JALRERA.Scripts.Network;
 using JALRERA.UI;
-using PrimeFramework.Semantic.Scene;
 using JALRERA.Utility;
 using UniRx;
 using UnityEngine;
@@ -227,7 +226,7 @@ namespace JALRERA.Games
                 return Dialog.OpenAsObservable(Dialog.Style.None)
                     .Do(dialog =>
                     {
-                        dialog.DialogStyle = UI.DialogStyle.YesNo;
+                        dialog.DialogStyle = JALRERA.UI.DialogStyle.YesNo;
                         dialog.TitleText = "TutorialSkip".ReturnTextKey();
                         dialog.YesButtonOnClickAsObservable()
                             .Subscribe(_ => Database.Instance.SaveData.ModifyLocalSave(live =>

@@ -4,18 +4,12 @@ using JALRERA;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using JALRERA.Utility.Json;
 using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using _SQ.Scripts.Api.XenogramDispatch;
-using _SQ.Scripts.Api.Specialreward;
-using _SQ.Scripts.Singleton.Json;
-using _SQ.Scripts.Singleton.Master;
-using _SQ.GameScript.Scripts.Json;
-using _SQ.Scripts.Api.Item;
+using static _SQ.Scripts.Api.Item;
 
 
 namespace JALRERA.Games
@@ -221,7 +215,7 @@ namespace JALRERA.Games
                                     // The animation gets a fixed 3 seconds before completion and
                                     // dismiss. OnUseItemObservable completes only after that.
                                     _timeSmooth.gameObject.SetActive(true);
-                                    Observable.TimerWithSeconds(3).DoOnCompleted(() =>
+                                    Observable.Timer(TimeSpan.FromSeconds(3)).DoOnCompleted(() =>
                                     {
                                         OnUseItemObservable.OnCompleted();
                                         Dismiss();

@@ -2,14 +2,11 @@ using System;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using JALRERA.Utility.Json;
 using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using _SQ.Scripts.Singleton.Json;
-using _SQ.Scripts.Singleton.Master;
 
 namespace JALRERA.Games
 {

@@ -1,3 +1,4 @@
+using System;
 using JALRERA.Manager;
 using UniRx;
 using UnityEngine;
@@ -39,7 +40,7 @@ namespace JALRERA.Games
       return Database.Instance.SaveData.BaseData.Money >= _itemsRow.Money;
     }
 
-    public UniRx.IObservable<Unit> PurchaseWithDia(int supplyCount = 1)
+    public IObservable<Unit> PurchaseWithDia(int supplyCount = 1)
     {
       return Observable.Create<Unit>(observer =>
       {
@@ -70,7 +71,7 @@ namespace JALRERA.Games
       });
     }
 
-    public UniRx.IObservable<Unit> PurchaseWithMoney(int supplyCount)
+    public IObservable<Unit> PurchaseWithMoney(int supplyCount)
     {
       return Observable.Create<Unit>(observer =>
       {

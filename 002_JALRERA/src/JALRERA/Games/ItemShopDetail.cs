@@ -6,10 +6,10 @@ using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using _SQ.Scripts.Api.Item;
+using static _SQ.Scripts.Api.Item;
 using _SQ.Scripts.Api.Utility;
 using PrimeFramework.Semantic;
-using _SQ.Scripts.Api.Reward;
+using static _SQ.Scripts.Api.Reward;
 
 namespace JALRERA.Games
 {

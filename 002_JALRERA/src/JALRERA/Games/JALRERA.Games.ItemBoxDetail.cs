@@ -44,7 +44,7 @@ namespace JALRERA.Games {
 						_imgIcon.LoadingSprite("items", items.ID);
 						_txtHowToUse.SetTextKeyFormat("HowToUseItemText", items.BoxDescription);
 						// 小悪魔が出すアイテムの場合はスプライトを変更
-						if(items.Status.GetItemId == JALRERA.Definition.ItemID.SmallDevilChance) {
+						if(items.Status.GetItemId == ItemID.SmallDevilChance) {
 							_imgIcon.LoadingSprite("characters", JALRERA.Games.Characters.CurrentRow().SmallDevilName());
 						} else {
 							_imgIcon.LoadingSprite("items", items.ID);

@@ -3,7 +3,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using JALRERA.Definition;
 using JALRERA.Utility;
 
 namespace JALRERA.Games {

@@ -127,7 +127,7 @@ namespace JALRERA.Games {
                             _txtMessage.text = messageTxt;
                             _btnArrow.enabled = false;
                             // After a skip the result is emitted after 0.5 s, otherwise after 1 s.
-                            Observable.TimerWithSeconds(isSkip ? 0.5f : 1f).Subscribe(time =>
+                            Observable.Timer(TimeSpan.FromSeconds(isSkip ? 0.5f : 1f)).Subscribe(time =>
                             {
                                 _btnArrow.gameObject.SetActive(false);
                                 observer.OnNext(Unit.Default);

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using LitJson;
 using PrimeFramework.Utilities;
 using PrimeFramework.Semantic;
-using PrimeFramework.Utilities.Extensions;
 using JALRERA.Manager;
 using JALRERA.Utility;
 using UnityEngine;

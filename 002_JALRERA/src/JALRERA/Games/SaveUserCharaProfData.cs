@@ -6,7 +6,6 @@ using JALRERA.Manager;
 using _SQ.Scripts.Api;
 using System;
 using UniRx;
-using JALRERA.Time;
 
 
 namespace JALRERA.Games

@@ -3,12 +3,10 @@ using _SQ.Scripts.Api;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using _SQ.Scripts.Api.Item;
 
 namespace JALRERA.Games
 {

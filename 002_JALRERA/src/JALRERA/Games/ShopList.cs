@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALRERA.Extentions;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using JALRERA.Utility.Extensions;
 using TMPro;
 using UniRx;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using JALRERA.Manager;
 using JALRERA.UI;
 using JALRERA.Utility;
-using JALRERA.Utility.Extensions;
 using TMPro;
 using UniRx;
 using UnityEngine;

@@ -23,46 +23,46 @@ namespace JALRERA.Games
 		}
 
 		/// <summary>
-		/// Weighted draw: the column is picked by rate, and grade N uses IDs 1 to 3 while any other
+		/// Weighted draw: the column is picked by rate, and grade Beginner uses IDs 1 to 3 while any other
 		/// grade uses IDs 4 to 6. With weights 2, 3, 5 the total is 10 and a roll of 4.5 lands on
 		/// the second row.
 		/// </summary>
 		public static SlotPatternsRow LotteryGet(Slot.Grade grade, Slot.Rate rate)
 		{
-			float total = 0f;
+			double total = 0;
 			foreach (SlotPatternsRow row in Rows())
 			{
 				switch (rate)
 				{
 				case Slot.Rate._100:
-					total += (grade == Slot.Grade.N ? row.SlotRateID_1 : row.SlotRateID_4);
+					total += (grade == Slot.Grade.Beginner ? row.SlotRateID_1 : row.SlotRateID_4);
 					break;
 				case Slot.Rate._1000:
-					total += (grade == Slot.Grade.N ? row.SlotRateID_2 : row.SlotRateID_5);
+					total += (grade == Slot.Grade.Beginner ? row.SlotRateID_2 : row.SlotRateID_5);
 					break;
 				case Slot.Rate._10000:
-					total += (grade == Slot.Grade.N ? row.SlotRateID_3 : row.SlotRateID_6);
+					total += (grade == Slot.Grade.Beginner ? row.SlotRateID_3 : row.SlotRateID_6);
 					break;
 				}
 			}
 
 			// The float Range includes both ends, so a roll equal to total never goes below zero
 			// and falls through to the null return.
-			float rand = UnityEngine.Random.Range(0.0f, total);
+			double rand = UnityEngine.Random.Range(0.0f, (float)total);
 
 			foreach(SlotPatternsRow row in Rows())
 			{
 				switch (rate)
 				{
 				case Slot.Rate._100:
-					rand -= (grade == Slot.Grade.N ? row.SlotRateID_1 : row.SlotRateID_4);
+					rand -= (grade == Slot.Grade.Beginner ? row.SlotRateID_1 : row.SlotRateID_4);
 					break;
 				case Slot.Rate._1000:
-					rand -= (grade == Slot.Grade.N ? row.SlotRateID_2 : row.SlotRateID_5);
+					rand -= (grade == Slot.Grade.Beginner ? row.SlotRateID_2 : row.SlotRateID_5);
 					break;
 				case Slot.Rate._10000:
 
-					rand -= (grade == Slot.Grade.N ? row.SlotRateID_3 : row.SlotRateID_6);
+					rand -= (grade == Slot.Grade.Beginner ? row.SlotRateID_3 : row.SlotRateID_6);
 					break;
 				}
 

@@ -1,9 +1,6 @@
-using PrimeFramework.Viewing.BaseElement;
 using JALRERA.Manager;
 using JALRERA.Slot;
 using JALRERA.UI;
-using JALRERA.UI.DataFields;
-using PrimeFramework.Semantic.Scene;
 using UnityEngine;
 
 namespace JALRERA.Games

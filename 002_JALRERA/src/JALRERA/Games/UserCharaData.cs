@@ -37,7 +37,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Authentication finishes first; the user API then fills this list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.CharacterUserDataAsObservable(this));
         }
     }

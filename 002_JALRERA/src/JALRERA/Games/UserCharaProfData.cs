@@ -40,7 +40,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // This reload goes through the same character data call as the character list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                 .SelectMany(api => api.User.CharacterUserDataAsObservable(this));
         }
     }

@@ -42,7 +42,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Authentication completes before the survey data is requested.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.EnqueteUserDataAsObservable(this));
         }
     }

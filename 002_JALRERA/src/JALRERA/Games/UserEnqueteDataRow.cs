@@ -3,9 +3,6 @@ using LitJson;
 using JALRERA.Manager;
 using PrimeFramework.Utilities;
 using UniRx;
-using PrimeFramework.Game;
-using PrimeFramework.Network;
-using JALRERA.Api;
 
 namespace JALRERA.Games
 {

@@ -62,7 +62,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Requested after authentication; the API call writes into this object.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.GameUserDataAsObservable(this));
         }
     }

@@ -37,7 +37,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Authentication precedes the item data request that fills this list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.ItemUserDataAsObservable(this));
         }
     }

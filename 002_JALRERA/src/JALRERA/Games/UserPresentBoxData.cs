@@ -37,7 +37,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // The gift box is refetched after authentication and written into this list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.PresentUserDataAsObservable(this));
         }
     }

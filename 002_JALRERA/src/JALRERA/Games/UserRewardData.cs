@@ -37,7 +37,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Authentication completes before reward data is reloaded into this list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.RewardUserDataAsObservable(this));
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JALRERA.Time;
 using JALRERA.Utility;
 
 namespace JALRERA.Games

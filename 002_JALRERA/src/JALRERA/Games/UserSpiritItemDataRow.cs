@@ -3,7 +3,6 @@ using LitJson;
 using JALRERA.Manager;
 using JALRERA.Utility;
 using PrimeFramework.Semantic;
-using PrimeFramework.Game;
 
 namespace JALRERA.Games
 {

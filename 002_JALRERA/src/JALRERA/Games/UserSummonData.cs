@@ -37,7 +37,7 @@ namespace JALRERA.Games
         public IObservable<Unit> ReloadAsObservable()
         {
             // Authentication completes before summon data is reloaded into this list.
-            return ApiManager.AuthAsObservable()
+            return ApiManager.AuthAsObservable
                         .SelectMany(api => api.User.SummonUserDataAsObservable(this));
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using JALRERA.Manager;
-using JALRERA.Time;
 
 namespace JALRERA.Games
 {

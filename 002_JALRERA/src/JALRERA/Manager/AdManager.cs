@@ -309,7 +309,7 @@ namespace JALRERA.Manager
                 case "HIDDENREWARDED":
                     // Reloads one second after a rewarded ad is hidden, so the next one can be
                     // ready.
-                    Observable.TimerWithSeconds(1.0f).DoOnCompleted(() => AppLovin.LoadRewardedInterstitial()).Subscribe();
+                    Observable.Timer(TimeSpan.FromSeconds(1.0f)).DoOnCompleted(() => AppLovin.LoadRewardedInterstitial()).Subscribe();
                     break;
                 case "LOADEDBANNER":
                     break;

@@ -1,3 +1,4 @@
+using System;
 using _SQ.Scripts.Api;
 using PrimeFramework.DI;
 using PrimeFramework.Utilities;

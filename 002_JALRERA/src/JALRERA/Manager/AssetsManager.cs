@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using AssetBundles;
-using JetBrains.Annotations;
 using UniRx;
 using UniRx.Diagnostics;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using OdinSerializer;
 using PrimeFramework.Utilities;
 using PrimeFramework.Utilities.Attribute;
 using UnityEngine;

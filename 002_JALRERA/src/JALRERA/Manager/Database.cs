@@ -1,3 +1,4 @@
+using System;
 using PrimeFramework.Semantic;
 using JALRERA.Games;
 using JALRERA.Scripts.Network;

@@ -1,8 +1,8 @@
+using System;
 using UnityEngine;
 
 namespace JALRERA.Manager
 {
-	using SA.Common.Pattern;
 
 	using JALRERA.UI;
 	using JALRERA.Games;
@@ -210,7 +210,7 @@ namespace JALRERA.Manager
             {
                 // Waiting 0.1 s and then running at end of frame makes ReadPixels read a fully
                 // rendered frame.
-                return Observable.TimerWithSeconds(0.1f)
+                return Observable.Timer(TimeSpan.FromSeconds(0.1f))
                 .ObserveOnMainThread(MainThreadDispatchType.EndOfFrame).DoOnCompleted(()=>{
 					// The bottom 167 pixels are cut from the capture, so on a 1920-pixel-high
 					// screen the texture is 1753 pixels high.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PrimeFramework.Semantic;
-using PrimeUtility;
 using JALRERA.Games;
 using JALRERA.Manager;
 using JALRERA.Utility;
@@ -319,7 +318,7 @@ namespace JALRERA.Slot
         /// 払い出しを保存する
         /// </summary>
         /// <returns></returns>
-        public UniRx.IObservable<Unit> SavePayOffAsObservable()
+        public IObservable<Unit> SavePayOffAsObservable()
         {
             UnityEngine.Debug.Log($"回転数:{Rotate}");
             UnityEngine.Debug.Log($"残回転数:{Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount}");

@@ -134,7 +134,7 @@ namespace JALRERA.Slot
 					// 連打防止
 					_btnEasyPlay.interactable = false;
 					Observable
-						.TimerWithSeconds(0.25f)
+						.Timer(TimeSpan.FromSeconds(0.25f))
 						.DoOnCompleted(() => {
 							_btnEasyPlay.interactable = true;
 						})

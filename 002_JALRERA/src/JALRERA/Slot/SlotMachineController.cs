@@ -24,7 +24,7 @@ namespace JALRERA.Slot
 							// The 2 s delay precedes picking the enemy, after which Initialized is
 							// forced.
 							Observable
-								.TimerWithSeconds(2.0f)
+								.Timer(System.TimeSpan.FromSeconds(2.0f))
 								.DoOnCompleted(() => {
 									Settings.LotteryEnemy();
 									MachineStateProperty.SetValueAndForceNotify(MachineState.Initialized);
@@ -62,7 +62,7 @@ namespace JALRERA.Slot
 							// The 0.5 s pause keeps AllStoped in place long enough for its
 							// handlers before Wait.
 							Observable
-								.TimerWithSeconds(0.5f)
+								.Timer(System.TimeSpan.FromSeconds(0.5f))
 								.DoOnCompleted(() => {
 									MachineStateProperty.SetValueAndForceNotify(MachineState.Wait);
 								})

@@ -1,5 +1,4 @@
 using PrimeFramework.Semantic;
-using PrimeUtility;
 using JALRERA.Games;
 using JALRERA.Manager;
 using JALRERA.Utility;
@@ -122,7 +121,7 @@ namespace JALRERA.Slot
             if (Database<Manager.Database>.Instance.SaveData.BaseData.Money < RateToMoney(SlotScene.SelectedRate))
                 return PlayErrorState.EnoughMoney;
             
-            return PlayErrorState.Nothing;
+            return PlayErrorState.Success;
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace JALRERA.UI
             }
         }
 
-        public void SetBadgeCount(int value)
+        public void SetBadgeCount(int value = 0)
         {
             // Zero and negative counts hide the badge.
             if (value > 0)

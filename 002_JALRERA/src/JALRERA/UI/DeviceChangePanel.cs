@@ -63,7 +63,7 @@ namespace JALRERA.UI
 			_btnPassCode.OnClickAsObservable().Subscribe(_ =>
 			{
 				SoundManager.PlaySE("OK");
-				BackupSystemPanel.ShowContentsAsObservable(IsLoginMethod ? BackupSystemPanel.Style.LOGIN : BackupSystemPanel.Style.INPUT)
+				BackupSystemPanel.ShowContentsAsObservable(IsLoginMethod ? BackupSystemPanel.Style.Restoration : BackupSystemPanel.Style.BackupPassSetting)
 					.Subscribe(panel => panel.OnCloseComplete += () => Dismiss()
 				);
 			});

@@ -7,8 +7,6 @@ using Utage;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Prime31;
-using PrimeFramework.Util;
 using PrimeFramework.Semantic;
 
 using JALRERA.Utility;

@@ -25,17 +25,17 @@ namespace JALRERA.Utility
 			txt.text = string.Format(LanguageManager.Instance.LocalizeText(key), first, second);
 		}
 
-	    public static string ReturnTextKey(string key)
+	    public static string ReturnTextKey(this string key)
 	    {
 	        return LanguageManager.Instance.LocalizeText(key);
 	    }
 
-	    public static string ReturnTextKeyFormat(string key, string  value)
+	    public static string ReturnTextKeyFormat(this string key, string  value)
 	    {
 	        return  string.Format(LanguageManager.Instance.LocalizeText(key),value);
 	    }
 	  
-	    public static string ReturnTextKeyFormatSecond(string key, string first, string second)
+	    public static string ReturnTextKeyFormatSecond(this string key, string first, string second)
 	    {
 	        return  string.Format(LanguageManager.Instance.LocalizeText(key),first,second);
 	    }

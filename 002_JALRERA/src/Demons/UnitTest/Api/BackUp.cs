@@ -1,6 +1,5 @@
 using System.Collections;
 using _SQ.Scripts.Api;
-using _SQ.Scripts.Extension;
 using NUnit.Framework;
 using JALRERA.Manager;
 using UniRx;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using _SQ.Scripts.Api;
-using _SQ.Scripts.Domain;
-using _SQ.Scripts.Extension;
 using NUnit.Framework;
 using UniRx;
 using UnityEngine;

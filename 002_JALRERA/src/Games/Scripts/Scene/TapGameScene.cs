@@ -1,7 +1,6 @@
 using Games.Scripts.TapGame.Manager;
 using Games.Scripts.TapGame.Module;
 using JALRERA.Manager;
-using PrimeFramework.Semantic.Scene;
 using PrimeFramework.DI;
 using UniRx;
 using UnityEngine;

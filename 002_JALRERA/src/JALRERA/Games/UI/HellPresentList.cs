@@ -90,9 +90,9 @@ namespace JALRERA.Games.UI
                     // produce no row.
                     if (row.Count > 0)
                     {
-                        switch ((CategoryIdType)row.CategoryID)
+                        switch ((ItemCategoryType)row.CategoryID)
                         {
-                            case CategoryIdType.Present:
+                            case ItemCategoryType.Presents:
                                 var presentRow = Presents.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(presentRow)
                                     .Do(detail =>
@@ -100,7 +100,7 @@ namespace JALRERA.Games.UI
                                         detail.SelectedPresentProperty = SelectedPresentProperty;
                                     });
 
-                            case CategoryIdType.Avatar:
+                            case ItemCategoryType.Avatars:
                                 var avatarRow = Avatars.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(avatarRow)
                                     .Do(detail =>

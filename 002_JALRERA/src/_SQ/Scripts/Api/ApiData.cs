@@ -32,7 +32,7 @@ namespace _SQ.Scripts.Api
 
         internal static Dictionary<string, object> Empty => new Dictionary<string, object>();
 
-        internal static Dictionary<string, object> SetUid(JALRERA.Manager.IAuthenticationToken token)
+        internal static Dictionary<string, object> SetUid(this JALRERA.Manager.IAuthenticationToken token)
         {
             var dic = new Dictionary<string, object>();
             dic.Add(UidName, token.GetUid());

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using _SQ.Scripts.Api.Utility;
 using PrimeFramework.Utilities.Extends;

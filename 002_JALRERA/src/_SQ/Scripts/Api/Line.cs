@@ -1,3 +1,4 @@
+using System;
 using _SQ.Scripts.Api.Utility;
 using _SQ.Scripts.Manager;
 using JALRERA.Manager;

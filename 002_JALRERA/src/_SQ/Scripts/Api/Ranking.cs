@@ -1,3 +1,4 @@
+using System;
 using JALRERA.Games;
 using JALRERA.Manager;
 using _SQ.Scripts.Api.Utility;

@@ -1,3 +1,4 @@
+using System;
 using PrimeFramework.Utilities.Extends;
 using JALRERA.Games;
 using JALRERA.Manager;

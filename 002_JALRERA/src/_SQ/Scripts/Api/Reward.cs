@@ -1,3 +1,4 @@
+using System;
 using PrimeFramework.Semantic;
 using PrimeFramework.Utilities.Extends;
 using JALRERA.Manager;

@@ -1,3 +1,4 @@
+using System;
 using PrimeFramework.Semantic;
 using JALRERA.Manager;
 using UniRx;

@@ -7,7 +7,6 @@ using PrimeFramework.Common.Manager;
 using PrimeFramework.DI;
 using PrimeFramework.Event;
 using PrimeFramework.Utilities.Texture;
-using PrimeFramework.Utilities.TapEventSystem;
 using JALRERA;
 using JALRERA.Games;
 using JALRERA.Manager;
@@ -84,12 +83,12 @@ namespace Games.Scripts.TapGame.Actor
         {
             // The bound modules are read below during Initialize, so these bindings must deliver
             // their module before the event subscriptions run.
-            DI.Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module => _actorFactoryModule = module)
+            Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module => _actorFactoryModule = module)
                 .Subscribe();
-            DI.Container.Bind<TapGameManager, PointModule>(this).Do(module => _pointModule = module).Subscribe();
-            DI.Container.Bind<EditManager, SelectedReportModule>(this).Do(module => _selectedReportModule = module)
+            Container.Bind<TapGameManager, PointModule>(this).Do(module => _pointModule = module).Subscribe();
+            Container.Bind<EditManager, SelectedReportModule>(this).Do(module => _selectedReportModule = module)
                 .Subscribe();
-            DI.Container.Bind<TapGameManager, SdSpawnerModule>(this).Do(module => _sdSpawnerModule = module)
+            Container.Bind<TapGameManager, SdSpawnerModule>(this).Do(module => _sdSpawnerModule = module)
                 .Subscribe();
 
             //Event
@@ -132,7 +131,7 @@ namespace Games.Scripts.TapGame.Actor
                 }
                 else
                 {
-                    DI.Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
+                    Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
                     {
                         Walk(WalkStyleEnum.Normal);
                     }).Subscribe();
@@ -141,7 +140,7 @@ namespace Games.Scripts.TapGame.Actor
 
             // Pauses or resumes this actor's tweens when movement is globally blocked, such as
             // while a dialog is open.
-            DI.Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
+            Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
             {
                 module.CanMoving.AsObservable().Subscribe(b =>
                 {
@@ -196,16 +195,16 @@ namespace Games.Scripts.TapGame.Actor
         /// The result stays as two zero vectors if the MoveAreaModule binding does not run its
         /// callback synchronously.
         /// </summary>
-        private UniRx.Tuple<Vector3, Vector3> RandomPosition(WalkStyleEnum @enum)
+        private Tuple<Vector3, Vector3> RandomPosition(WalkStyleEnum @enum)
         {
-            var result = new UniRx.Tuple<Vector3, Vector3>(new Vector3(), new Vector3());
-            DI.Container.Bind<TapGameManager, MoveAreaModule>(this).Do(module =>
+            var result = new Tuple<Vector3, Vector3>(new Vector3(), new Vector3());
+            Container.Bind<TapGameManager, MoveAreaModule>(this).Do(module =>
             {
                 switch (@enum)
                 {
                     case WalkStyleEnum.Already:
                         _charaacterAnimator.SetTrigger("Walk");
-                        result = new UniRx.Tuple<Vector3, Vector3>(
+                        result = new Tuple<Vector3, Vector3>(
                             module.AreaRandomPosition(MoveAreaModule.Direction.Center),
                             module.AreaRandomPosition(MoveAreaModule.Direction.Center));
                         break;
@@ -215,14 +214,14 @@ namespace Games.Scripts.TapGame.Actor
                         var rightPosition = module.AreaRandomPosition(MoveAreaModule.Direction.Right);
                         var centerPosition = module.AreaRandomPosition(MoveAreaModule.Direction.Center);
                         var randomValue = UnityEngine.Random.Range(0, 2) == 0;
-                        result = randomValue ? new UniRx.Tuple<Vector3, Vector3>(leftPosition, centerPosition)
-                            : new UniRx.Tuple<Vector3, Vector3>(rightPosition, centerPosition);
+                        result = randomValue ? new Tuple<Vector3, Vector3>(leftPosition, centerPosition)
+                            : new Tuple<Vector3, Vector3>(rightPosition, centerPosition);
                         break;
                     case WalkStyleEnum.Normal:
                         _charaacterAnimator.SetTrigger("Walk");
                         var position = transform.position;
                         var targetPosition = module.AreaRandomPosition(MoveAreaModule.Direction.Center);
-                        result = new UniRx.Tuple<Vector3, Vector3>(position, targetPosition);
+                        result = new Tuple<Vector3, Vector3>(position, targetPosition);
                         break;
                     case WalkStyleEnum.OutSide:
                         // Leaving uses the run animation and heads from the current spot to a
@@ -232,8 +231,8 @@ namespace Games.Scripts.TapGame.Actor
                         leftPosition = module.AreaRandomPosition(MoveAreaModule.Direction.Left);
                         rightPosition = module.AreaRandomPosition(MoveAreaModule.Direction.Right);
                         randomValue = UnityEngine.Random.Range(0, 2) == 0;
-                        result = randomValue ? new UniRx.Tuple<Vector3, Vector3>(nowPosition, leftPosition)
-                            : new UniRx.Tuple<Vector3, Vector3>(nowPosition, rightPosition);
+                        result = randomValue ? new Tuple<Vector3, Vector3>(nowPosition, leftPosition)
+                            : new Tuple<Vector3, Vector3>(nowPosition, rightPosition);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(@enum), @enum, null);

@@ -5,7 +5,6 @@ using Games.Scripts.TapGame.Module;
 using PrimeFramework.DI;
 using PrimeFramework.Event;
 using PrimeFramework.Utilities.Texture;
-using PrimeFramework.Utilities.TapEventSystem;
 using JALRERA;
 using JALRERA.Games;
 using JALRERA.Manager;
@@ -69,7 +68,7 @@ namespace Games.Scripts.TapGame.Actor
             IsOpen = true;
             ChangeCloseTreasureBox();
             SoundManager.PlaySE("Slot_MagicCircleLamp", 0f);
-            DI.Container.Bind<TapGameManager, PointModule>(this).Do(module =>
+            Container.Bind<TapGameManager, PointModule>(this).Do(module =>
             {
                 module.AddTreasurePointEventer.Observer().OnNext(0);
             }).Subscribe();
@@ -82,7 +81,7 @@ namespace Games.Scripts.TapGame.Actor
         /// </summary>
         private void DialogChoise()
         {
-            DI.Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
+            Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
             {
                 module.CanMoving.Value = false;
                 if (IsRed)
@@ -158,7 +157,7 @@ namespace Games.Scripts.TapGame.Actor
         private Vector3 RandomPosition()
         {
             var result = new Vector3();
-            DI.Container.Bind<TapGameManager, MoveAreaModule>(this).Do(module =>
+            Container.Bind<TapGameManager, MoveAreaModule>(this).Do(module =>
             {
                 result = module.AreaRandomPosition(MoveAreaModule.Direction.Center);
             }).Subscribe();

@@ -1,3 +1,4 @@
+using System;
 using PrimeFramework.Event;
 using UniRx;
 using UnityEngine;

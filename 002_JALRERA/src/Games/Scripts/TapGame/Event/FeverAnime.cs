@@ -48,7 +48,7 @@ namespace Games.Scripts.TapGame.Event
                         // アクティブだとケルベロスが暗くならずに移動するので、
                         // 遅延させてfalseにする
                         Observable
-                            .TimerWithSeconds(0.5f)
+                            .Timer(System.TimeSpan.FromSeconds(0.5f))
                             .DoOnCompleted(() =>
                             {
                                 _objectChara.SetActive(false);

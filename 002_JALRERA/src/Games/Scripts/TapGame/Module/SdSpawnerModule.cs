@@ -3,7 +3,6 @@ using Games.Scripts.TapGame.Manager;
 using PrimeFramework.DI;
 using PrimeFramework.Event;
 using PrimeFramework.Utilities;
-using PrimeFramework.Utilities.TapEventSystem;
 using JALRERA.Games;
 using JALRERA.Manager;
 using JALRERA.UI;

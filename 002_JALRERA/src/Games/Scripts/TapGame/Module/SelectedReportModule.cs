@@ -1,5 +1,6 @@
+using System;
 using PrimeFramework.Event;
-using PrimeFramework.Utilities.TapEventSystem;
+using static PrimeFramework.Utilities.TapEventSystem;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -6,7 +6,6 @@ using UniRx;
 using UniRx.Triggers;
 using JALRERA.UI;
 using JALRERA.Utility;
-using JALRERA.Games.HellManager;
 
 namespace JALRERA.Games.UI.Utages
 {

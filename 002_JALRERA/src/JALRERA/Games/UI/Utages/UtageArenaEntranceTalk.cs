@@ -93,7 +93,7 @@ namespace JALRERA.Games.UI.Utages
         /// Gradeのトグル、Rateのボタンステータスを変更する場合に利用する
         /// </summary>
         /// <param name="isShown">true = 画面内に移動, false = 画面左外に移動</param>
-        private UniRx.IObservable<UniRx.Unit> AnimationGradeAndRateAsObservable(bool isShown)
+        private IObservable<UniRx.Unit> AnimationGradeAndRateAsObservable(bool isShown)
         {
             // Only one animation is tracked at a time; starting a new one disposes the previous
             // subject, so earlier observers get no completion.

@@ -9,8 +9,8 @@ using JALRERA.UI;
 using JALRERA.Utility;
 using PrimeFramework.Semantic;
 
-using _SQ.Scripts.Api.Gacha;
-using _SQ.Scripts.Api.Reward;
+using static _SQ.Scripts.Api.Gacha;
+using static _SQ.Scripts.Api.Reward;
 
 namespace JALRERA.Games.UI.Utages
 {
@@ -442,7 +442,7 @@ namespace JALRERA.Games.UI.Utages
                     _btnGachaMedal.enabled = true;
                     // PickupUI may hand back a different Button from the one passed in, so the
                     // click is observed on the returned one.
-                    UnityEngine.UI.Button gacha = UIManager.PickupUI(_btnGachaMedal, checkCanvasGroup: false, showOverlay: true, hideNonPickupTopCanvases: false);
+                    UnityEngine.UI.Button gacha = UIManager.PickupUI(_btnGachaMedal, onBlack: true);
 
                     // The first click on the picked-up button restores normal UI and stores the
                     // command so the animation's close handler can release it. The draw itself
@@ -470,7 +470,7 @@ namespace JALRERA.Games.UI.Utages
 
                     // ボタン押したら進行直前でメニューレイキャストを切る
                     Button pickupButton = GameObject.Find("btnArea").GetComponent<Button>();
-                    UnityEngine.UI.Button area = UIManager.PickupUI(pickupButton, checkCanvasGroup: false, showOverlay: true, hideNonPickupTopCanvases: true);
+                    UnityEngine.UI.Button area = UIManager.PickupUI(pickupButton, onBlack: true);
 
                     TutorialDisposable.Add(area.OnClickAsObservable().Subscribe(_ =>
                     {

@@ -8,10 +8,10 @@ namespace JALRERA.Games.UI.Utages {
 	using Database_1 = global::PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>;
 	using AdvCommandSendMessageByName = global::Utage.AdvCommandSendMessageByName;
 	using AdvScenarioPlayer = global::Utage.AdvScenarioPlayer;
-	using ItemDetail = global::ItemDetail;
-	using ItemID = global::ItemID;
-	using Items = global::Items;
-	using Characters = global::Characters;
+	using ItemDetail = global::JALRERA.Games.ItemDetail;
+	using ItemID = global::JALRERA.Games.ItemID;
+	using Items = global::JALRERA.Games.Items;
+	using Characters = global::JALRERA.Games.Characters;
 	using AdvColumnName = global::Utage.AdvColumnName;
 	using UIManager = global::JALRERA.Manager.UIManager;
 	using Menu = global::JALRERA.Manager.UIManager.Menu;
@@ -119,7 +119,7 @@ namespace JALRERA.Games.UI.Utages {
 				global::UniRx.ObservableExtensions.Subscribe<Unit>(AnimationEntryButtonAsObservable(true));
 			}
 		}
-		private global::UniRx.IObservable<Unit> AnimationEntryButtonAsObservable(bool isShown) {
+		private global::System.IObservable<Unit> AnimationEntryButtonAsObservable(bool isShown) {
 			if(_animationEntryButtonSubject != null) {
 				_animationEntryButtonSubject.Dispose();
 				_animationEntryButtonSubject = null;

@@ -1,10 +1,7 @@
 using Live2D.Cubism.Core;
-using PrimeFramework.Extension;
 using PrimeFramework.Semantic;
-using PrimeFramework.Verbose;
 using JALRERA.Games.UI.Utages.HellTalk;
 using JALRERA.Manager;
-using JALRERA.Manager.Data;
 using JALRERA.Utility;
 using System;
 using System.Diagnostics;
@@ -17,7 +14,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Utage;
-using _SQ.Scripts.Api.Scenario;
 using Random=System.Random;
 using Debug=UnityEngine.Debug;
 
@@ -538,11 +534,9 @@ namespace JALRERA.Games.UI.Utages
                             this._updateScenario.Scenario = Characters.CurrentData().ScenarioLevel;
 
                             // 計測
-                            var adjustParam1 = ParamShareEvent.LevelUP(
+                            AnalyticsManager.CharacterLevelUp(
                                 Characters.CurrentRow().Name,
                                 Characters.CurrentData().ScenarioLevel);
-
-                            AnalyticsManager.LogEvent(adjustParam1);
                             break;
 
                         case GameState.Finish:

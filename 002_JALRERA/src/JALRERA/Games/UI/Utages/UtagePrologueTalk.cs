@@ -50,7 +50,7 @@ namespace JALRERA.Games.UI.Utages
 
                     // Waits a quarter second after the header and footer are shown before forcing
                     // the Home menu.
-                    Observable.TimerWithSeconds(0.25f)
+                    Observable.Timer(TimeSpan.FromSeconds(0.25f))
                         .DoOnCompleted(() =>
                         {
                             UIManager.MenuIndexProperty.SetValueAndForceNotify(UIManager.Menu.Home);

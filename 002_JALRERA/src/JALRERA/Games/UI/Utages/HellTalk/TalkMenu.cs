@@ -112,8 +112,8 @@ namespace JALRERA.Games.UI.Utages.HellTalk
                                             Dialog.Open
                                             (
                                                 style: DialogStyle.OK,
-                                                info: "プレゼントできませんでした...",
-                                                yes: null
+                                                title: "プレゼントできませんでした...",
+                                                dialog: null
                                             );
                                         }
                                     } );
@@ -134,8 +134,8 @@ namespace JALRERA.Games.UI.Utages.HellTalk
                                             Dialog.Open
                                             (
                                                 style: DialogStyle.OK,
-                                                info: "プレゼントできませんでした...",
-                                                yes: null
+                                                title: "プレゼントできませんでした...",
+                                                dialog: null
                                             );
                                         }
                                     } );
