@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using PrimeFramework.Semantic;
 using UniRx;
-using UniRx.Toolkit;
 using JALRERA.UI;
 using JALRERA.Manager;
 
