@@ -54,14 +54,10 @@ namespace PrimeFramework.DI
 
         public TManager AutomaticFetchOfManager<TManager>() where TManager : BaseManager
         {
-            // The ?? operator skips Unity's overloaded null check, so a destroyed but still
-            // referenced component would not fall through to the next step.
-            TManager manager
-                    = AutomaticFetchRootObject(typeof(TManager))
-                     .GetComponent<TManager>() ??
-                      AutomaticFetchRootObject(typeof(TManager))
-                     .GetComponentInChildren<TManager>() ??
-                      AddManager<TManager>();
+            // Explicit == null tests, since ?? would skip Unity's overloaded null check.
+            TManager manager = AutomaticFetchRootObject(typeof(TManager)).GetComponent<TManager>();
+            if (manager == null) manager = AutomaticFetchRootObject(typeof(TManager)).GetComponentInChildren<TManager>();
+            if (manager == null) manager = AddManager<TManager>();
 
             return manager;
         }
@@ -70,9 +66,9 @@ namespace PrimeFramework.DI
         {
             // Looks on the manager first, then its children, and only then adds a new child object
             // carrying the module.
-            TModuler moduler = manager.GetComponent<TModuler>() ??
-                               manager.GetComponentInChildren<TModuler>() ??
-                               AddModule<TModuler>(manager.gameObject);
+            TModuler moduler = manager.GetComponent<TModuler>();
+            if (moduler == null) moduler = manager.GetComponentInChildren<TModuler>();
+            if (moduler == null) moduler = AddModule<TModuler>(manager.gameObject);
 
             return moduler;
         }
@@ -82,19 +78,16 @@ namespace PrimeFramework.DI
         /// </summary>
         public TManager FetchOfManager<TManager>() where TManager : BaseManager
         {
-            TManager manager
-                    = AutomaticFetchRootObject(typeof(TManager))
-                     .GetComponent<TManager>() ??
-                      AutomaticFetchRootObject(typeof(TManager))
-                     .GetComponentInChildren<TManager>();
+            TManager manager = AutomaticFetchRootObject(typeof(TManager)).GetComponent<TManager>();
+            if (manager == null) manager = AutomaticFetchRootObject(typeof(TManager)).GetComponentInChildren<TManager>();
 
             return manager;
         }
 
         public TModuler FetchOfModule<TModuler>(BaseManager manager) where TModuler : Component, IModular
         {
-            TModuler moduler = manager.GetComponent<TModuler>() ??
-                               manager.GetComponentInChildren<TModuler>();
+            TModuler moduler = manager.GetComponent<TModuler>();
+            if (moduler == null) moduler = manager.GetComponentInChildren<TModuler>();
 
             return moduler;
         }

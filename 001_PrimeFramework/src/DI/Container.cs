@@ -88,8 +88,8 @@ namespace PrimeFramework.DI
         }
 
         /// <summary>
-        /// Looks only on the manager's own object, not its children, so a module created by the
-        /// binder as a child is reported missing.
+        /// Looks on the manager's object and its children, where the binder creates modules;
+        /// fails with MissingDeleteException when there is nothing to delete.
         /// </summary>
         public static IObservable<Unit> DeleteModule<TManager, TModuler>()
             where TManager : BaseManager
@@ -100,7 +100,7 @@ namespace PrimeFramework.DI
                                                TManager manager = Binder.FetchOfManager<TManager>();
                                                if (manager != null)
                                                {
-                                                   TModuler moduler = manager.GetComponent<TModuler>();
+                                                   TModuler moduler = manager.GetComponentInChildren<TModuler>();
                                                    if (moduler != null)
                                                    {
                                                        // Destroys the module's whole object, which may be

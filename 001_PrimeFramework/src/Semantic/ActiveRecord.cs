@@ -45,14 +45,12 @@ namespace PrimeFramework.Semantic
 				
 				try
 				{
-					// The exception is passed to the observer and then rethrown, so a subscriber
-					// sees it both ways.
 					Saving(Serializing);
 				}
 				catch (Exception e)
 				{
 					observer.OnError(e);
-					throw;
+					return Disposable.Create(() => { });
 				}
 				
 				observer.OnNext(Unit.Default);
@@ -82,7 +80,7 @@ namespace PrimeFramework.Semantic
 				catch (Exception e)
 				{
 					observer.OnError(e);
-					throw;
+					return Disposable.Create(() => { });
 				}
 				
 				observer.OnNext(Unit.Default);

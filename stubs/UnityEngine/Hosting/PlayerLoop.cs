@@ -367,6 +367,8 @@ namespace UnityEngine.Hosting
                             mb.EnabledState = false;
                             CallMessage(mb, "OnDisable", null);
                         }
+                    // the engine no longer finds the objects whose OnDestroy runs
+                    GameObjects.RemoveAll(tree.Contains);
                     foreach (var g in tree)
                         foreach (var mb in g.Components.OfType<MonoBehaviour>().Where(m => m.Awoken).ToList())
                             CallMessage(mb, "OnDestroy", null);
@@ -375,7 +377,6 @@ namespace UnityEngine.Hosting
                     {
                         foreach (var c in g.Components) Forget(c);
                         g.IsDestroyed = true;
-                        GameObjects.Remove(g);
                     }
                     break;
                 case Transform _:

@@ -32,11 +32,14 @@ namespace PrimeFramework.Statement.Conditional
 		}
 
 		/// <summary>
-		/// Keeps only the last subscription; calling it again replaces the handle without disposing
-		/// the old one.
+		/// Keeps only the last subscription; calling it again disposes the old one first.
 		/// </summary>
 		public virtual void WhenCustom(List<IObservable<bool>> list, Func<IList<bool>, bool> func)
 		{
+			if (_disposable != null)
+			{
+				_disposable.Dispose();
+			}
 			var observable = list.CombineLatest().Select(func);
 			_disposable = observable.Subscribe(b =>
 			{
