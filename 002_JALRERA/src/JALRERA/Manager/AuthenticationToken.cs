@@ -2,6 +2,8 @@ using OdinSerializer;
 using PrimeFramework.Utilities;
 using PrimeFramework.Utilities.Attribute;
 using UnityEngine;
+using System;
+using UniRx;
 using UtageExtensions;
 
 namespace JALRERA.Manager
@@ -52,6 +54,28 @@ namespace JALRERA.Manager
         public bool IsNewUser => !HasLocalToken();
 
         private static bool HasLocalToken() => PlayerPrefs.HasKey(UidPlayerPrefsPath);
+
+        /// <summary>
+        /// Emits the player's token once. A uid kept in PlayerPrefs is restored and checked with
+        /// the server (apis/userCheck); without one, a new user is registered (saveApis/issueUid)
+        /// and the token carries the uid it returns. PlayerPrefs are read on subscribe.
+        /// </summary>
+        public static IObservable<AuthenticationToken> CreateAndResotreFromPrefsAsObservable()
+        {
+            return Observable.Defer(() =>
+            {
+                var authentication = new _SQ.Scripts.Api.Authentication();
+
+                if (!HasLocalToken())
+                {
+                    return authentication.NewUserResistAsObservable();
+                }
+
+                var token = new AuthenticationToken();
+                token.LoadUid();
+                return authentication.UserResistedAsObservable(token).Select(_ => token);
+            }).Take(1);
+        }
 
         public const string UidPlayerPrefsPath = "LoginUuid";
         

@@ -105,6 +105,14 @@ namespace JALRERA.Utility
 			return list.OrderBy((T index) => Guid.NewGuid()).ToList().Last();
 		}
 
+		/// <summary>
+		/// Notifies the current value again, so subscribers redraw with it.
+		/// </summary>
+		public static void CurrentForceNotify<T>(this UniRx.ReactiveProperty<T> property)
+		{
+			property.SetValueAndForceNotify(property.Value);
+		}
+
 		public static void DebugLog(this Exception e, string title = "")
 		{
 			// Without a title, GetCurrentMethod names DebugLog itself, not the caller.
