@@ -63,5 +63,15 @@ namespace JALRERA.Games
       // Registers the check with the base ActiveRecord load validation.
       LoadValidations.Add(_validation);
     }
+
+    protected override void Saving(Action<System.IO.BinaryWriter> action)
+    {
+      throw new System.NotSupportedException();
+    }
+
+    protected override void Loading(Action<System.IO.BinaryReader> action)
+    {
+      throw new System.NotSupportedException();
+    }
   }
 }
