@@ -244,6 +244,14 @@ namespace UnityEngine
         /// <summary>The host's mouse button, held until released.</summary>
         public static void SetMouseButton(int button, bool held) => MouseHeld[button] = held;
 
+        internal static void Clear()
+        {
+            Queued.Clear();
+            Down.Clear();
+            Up.Clear();
+            Array.Clear(MouseHeld, 0, MouseHeld.Length);
+        }
+
         internal static void BeginFrame()
         {
             Up.Clear();

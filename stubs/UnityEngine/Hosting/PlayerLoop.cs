@@ -88,6 +88,7 @@ namespace UnityEngine.Hosting
             PendingDestroys.Clear();
             SceneManager.ResetScenes();
             Resources.ClearCache();
+            Input.Clear();
             QuitRequested = false;
         }
 
