@@ -7,6 +7,7 @@ using UniRx;
 using UniRx.Triggers;
 using JALRERA.UI;
 using JALRERA.Manager;
+using JALRERA.Utility;
 
 namespace JALRERA.Games.UI.Utages.HellTalk
 {
@@ -16,6 +17,19 @@ namespace JALRERA.Games.UI.Utages.HellTalk
     /// </summary>
     public class TalkMenu : MonoBehaviour
     {
+        /// <summary>
+        /// Menu entries, in button order. Names match UtageHellTalk.GameState members, which the
+        /// talk parses from the selected menu.
+        /// </summary>
+        public enum Menu
+        {
+            Questions,
+            Talkings,
+            Spirits,
+            Presents,
+            PurchasePremium,
+        }
+
         /// <summary>
         /// Analytics labels by menu. A Menu value from a button index that is missing here throws
         /// at the lookup below.
