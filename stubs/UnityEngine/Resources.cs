@@ -119,6 +119,12 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        /// <summary>Copies screen pixels into the texture: nothing is drawn here, so it stays blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
+
+        /// <summary>Uploads the pixels to the graphics card: there is none, nothing to do.</summary>
+        public void Apply() { }
     }
 
     public class Sprite : Object

@@ -40,7 +40,7 @@ namespace JALRERA.Games
             _txtDia.SetTextKey("Dia");
 
             // 見た目の対応
-            if (SceneName.ActiveNow == "Home")
+            if (UIManager.CurrentSceneName == "Home")
             {
                 // The home button is only set to interactable here. The other buttons keep
                 // whatever state the scene gave them until a click runs ChangeButton.
@@ -54,7 +54,7 @@ namespace JALRERA.Games
 
                 // Home fades out only when a submenu is open or another scene is active. Pressing
                 // Home while already at a clean home screen only plays the sound.
-                if (UIManager.MenuUiRectTransform.childCount > 0 || SceneName.ActiveNow != "Home")
+                if (UIManager.MenuUiRectTransform.childCount > 0 || UIManager.CurrentSceneName != "Home")
                 {
                     UIManager.FadeInOutAnimationAsObservable().Subscribe(isFadeout =>
                     {
@@ -69,9 +69,9 @@ namespace JALRERA.Games
                             }
 
                             // Goシーンを閉じてください
-                            if (SceneName.ActiveNow != "Home")
+                            if (UIManager.CurrentSceneName != "Home")
                             {
-                                UIManager.UnloadSceneAnimateAsObservable(SceneName.ActiveNow).Subscribe();
+                                UIManager.UnloadSceneAnimateAsObservable(UIManager.CurrentSceneName).Subscribe();
                             }
                         }
                     });

@@ -314,7 +314,7 @@ namespace JALRERA.Games
         // MenuButtonが押された瞬間
         public void OnClickMenu(string sceneName)
         {
-            SoundManager.PlaySE(SE.OK);
+            SoundManager.PlaySE(SoundCode.SE_System_OK);
 
             switch (sceneName)
             {

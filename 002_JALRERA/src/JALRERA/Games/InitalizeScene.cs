@@ -228,13 +228,13 @@ namespace JALRERA.Games
                     {
                         dialog.DialogStyle = JALRERA.UI.DialogStyle.YesNo;
                         dialog.TitleText = "TutorialSkip".ReturnTextKey();
+                        // On Yes the tutorial is skipped: its step is set to Complete.
                         dialog.YesButtonOnClickAsObservable()
-                            .Subscribe(_ => Database.Instance.SaveData.ModifyLocalSave(live =>
+                            .Subscribe(_ =>
                             {
-                                // On Yes the local save is modified and the sequence completes
-                                // only in the save callback, whether or not it succeeded.
-                                live.CashGacha.Count = 8;
-                            }, (success, message) => observer.OnCompleted()));
+                                TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
+                                observer.OnCompleted();
+                            });
                         
                         dialog.NoButtonOnClickAsObservable()
                             .Subscribe(_ => observer.OnCompleted());

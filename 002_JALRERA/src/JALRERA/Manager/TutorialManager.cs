@@ -18,6 +18,10 @@ namespace JALRERA.Manager
             /// progress to another step.
             /// </summary>
             Introduction            = 0,
+            /// <summary>
+            /// A fresh install starts here; the prologue talk plays at it.
+            /// </summary>
+            Prologue                = Introduction,
             HomeGacha               = 1,   Gacha      = 2,
 			Area                    = 3,   
 						HomeSummons             = 4,   Summons    = 5,
@@ -26,6 +30,13 @@ namespace JALRERA.Manager
 						HomeShop                = 11,  Shop       = 12,
 			HomeBattle              = 13,  BattleEntrance = 14, Battle = 15,
             HomeFinish              = 16,
+            /// <summary>
+            /// Server money and character tickets show once CurrentIndex is past these steps: from
+            /// the tap game (where money is first earned) and from the hell gate (where a ticket is
+            /// first needed).
+            /// </summary>
+            Money                   = HomeTapGame,
+            CharaTicket             = HomeHell,
             /// <summary>
             /// Complete is int.MaxValue so that it ranks after every step regardless of how many
             /// are added.

@@ -64,6 +64,29 @@ namespace JALRERA.Manager
         /// Home.
         /// </summary>
         public static readonly ReactiveProperty<Menu> MenuIndexProperty = new ReactiveProperty<Menu>(Menu.Home);
+
+        /// <summary>
+        /// Names the home menu buttons pass to HomeScene.OnClickMenu; Home and TapGame are also
+        /// scene names.
+        /// </summary>
+        public static class Scene
+        {
+            public const string Home = "Home";
+            public const string TapGame = "TapGame";
+            public const string Prologue = "Prologue";
+            public const string Item = "Item";
+            public const string Credit = "Credit";
+            public const string Character = "Character";
+            public const string Sammons = "Sammons";
+            public const string Area = "Area";
+            public const string Shop = "Shop";
+            public const string MenuList = "MenuList";
+            public const string ShowInterstitialAd = "ShowInterstitialAd";
+            public const string Hell = "Hell";
+            public const string Casino = "Casino";
+            public const string Gacha = "Gacha";
+            public const string Introduction = "Introduction";
+        }
         
         #endregion
 
@@ -605,7 +628,7 @@ namespace JALRERA.Manager
                         // explicitly, if it is still loaded.
                         if (SceneManager.sceneCount > 0)
                         {
-                            Scene currentScene = SceneManager.GetSceneByName(CurrentSceneName);
+                            UnityEngine.SceneManagement.Scene currentScene = SceneManager.GetSceneByName(CurrentSceneName);
 
                             if (currentScene.isLoaded)
                             {

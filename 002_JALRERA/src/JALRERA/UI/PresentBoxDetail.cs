@@ -19,9 +19,6 @@ namespace JALRERA.UI
 
         RectTransform _scrollRectTransform;
 
-		public ReactiveProperty<List<Games.PresentItemData>> Presents = new ReactiveProperty<List<Games.PresentItemData>>();
-		public ReactiveProperty<Games.PresentItemData> Present = new ReactiveProperty<Games.PresentItemData>();
-
 		public ReactiveProperty<List<Games.UserPresentBoxRow>> UserPresents = new ReactiveProperty<List<Games.UserPresentBoxRow>>();
 		public ReactiveProperty<Games.UserPresentBoxRow> UserPresent = new ReactiveProperty<Games.UserPresentBoxRow>();
 

@@ -7,6 +7,7 @@ using UniRx;
 using UniRx.Triggers;
 using JALRERA.UI;
 using JALRERA.Manager;
+using JALRERA.Utility;
 
 namespace JALRERA.Games.UI.Utages.HellTalk
 {

@@ -1,0 +1,12 @@
+namespace JALRERA.UI
+{
+	/// <summary>
+	/// Where ShareItems posts.
+	/// </summary>
+	public enum ShareType
+	{
+		Twitter,
+		Facebook,
+		LINE
+	}
+}
