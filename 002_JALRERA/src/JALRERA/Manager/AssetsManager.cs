@@ -118,6 +118,7 @@ namespace JALRERA.Manager
 			{
 				Debug.Log("UseAssetBundle is FALSE");
 				observer.OnNext(null);
+				observer.OnCompleted();
 
 				return Disposable.Empty;
 			});
@@ -134,11 +135,12 @@ namespace JALRERA.Manager
 					{
 						Debug.Log("Resources is FALSE");
 						observer.OnNext(null);
+						observer.OnCompleted();
 						return;
 					}
 
 					LoadingAssetBundleAsObservable<T>(bundleName, assetPath).Subscribe(observer);
-				});
+				}, observer.OnCompleted);
 
 				return Disposable.Empty;
 			});

@@ -45,6 +45,7 @@ namespace JALRERA.Manager
 
         public void UpdateUid(string uid)
         {
+            _uuid = uid;
             PlayerPrefs.SetString(UidPlayerPrefsPath, uid);
             PlayerPrefs.Save();
             _status = NowStatus();

@@ -56,7 +56,7 @@ namespace JALRERA.Manager
 		private static IObservable<ProcessMessage> LoadMasterDataAsObservable()
 		{
 			// Only the first data item reaches the observer, since OnCompleted follows it; errors
-			// from the auth or fetch chain are not forwarded to the observer.
+			// from the auth or fetch chain are forwarded, so the caller's retry can run.
 			return Observable.Create<ProcessMessage>(
 				observer =>
 					ApiManager.AuthAsObservable
@@ -67,14 +67,14 @@ namespace JALRERA.Manager
 							Instance.MasterData = data;
 							observer.OnNext(new ProcessMessage("マスターデータの取得完了", 1f, 0));
 							observer.OnCompleted();
-						})
+						}, observer.OnError)
 			);
 		}
 
 		public static IObservable<ProcessMessage> InitializeSaveDataAsObservable()
 		{
-			// This stream emits a message per saved-data result but never calls OnCompleted, so
-			// subscribers waiting for completion keep waiting.
+			// This stream emits a message once the saved data is read, then completes; errors are
+			// forwarded.
 			return Observable.Create<ProcessMessage>(
 				observer =>
 					ApiManager.AuthAsObservable
@@ -82,7 +82,8 @@ namespace JALRERA.Manager
 						.Subscribe(data =>
 						{
 							observer.OnNext(new ProcessMessage("セーブデータの取得完了", 1f, 0));
-						})
+							observer.OnCompleted();
+						}, observer.OnError)
 			);
 		}
 

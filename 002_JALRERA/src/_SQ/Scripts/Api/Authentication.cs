@@ -12,8 +12,8 @@ namespace _SQ.Scripts.Api
     public class Authentication
     {
         private const string UserCheck = "apis/userCheck";
-        private const string NewUserRegist = "/saveApis/issueUid";
-        private const string NewUserRegistForDebug = "/saveApis/issueUid";
+        private const string NewUserRegist = "saveApis/issueUid";
+        private const string NewUserRegistForDebug = "saveApis/issueUid";
 
         public Authentication()
         {

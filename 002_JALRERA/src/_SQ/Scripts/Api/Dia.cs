@@ -14,7 +14,7 @@ namespace _SQ.Scripts.Api
 {
 	public class Dia 
 	{
-		const string DiaHistoryGet="/apis/getDiaHistory";
+		const string DiaHistoryGet="apis/getDiaHistory";
 
 		private IAuthenticationToken _authenticationToken;
 

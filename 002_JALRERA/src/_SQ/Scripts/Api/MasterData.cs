@@ -34,7 +34,10 @@ namespace _SQ.Scripts.Api
                     {
                         var result = JsonUtility.FromJson<JALRERA.Games.MasterData>(s);
                         if (result == null)
+                        {
                             observer.OnError(new ValidationErrorException());
+                            return;
+                        }
 
                         observer.OnNext(result);
                         observer.OnCompleted();

@@ -15,7 +15,7 @@ namespace _SQ.Scripts.Api
     public class Ranking
     {
 
-        private const string GetRankingData = "/apis/getRanking";
+        private const string GetRankingData = "apis/getRanking";
         private IAuthenticationToken _authenticationToken;
 
         public Ranking(IAuthenticationToken authenticationToken)

@@ -10,7 +10,7 @@ namespace _SQ.Scripts.Api
 {
     public class Sale
     {
-        private const string EventGraphData = "SalesEvents/getSalesEventApi?";
+        private const string EventGraphData = "SalesEvents/getSalesEventApi";
 
         private IAuthenticationToken _authenticationToken;
 

@@ -24,7 +24,7 @@ namespace _SQ.Scripts.Api.Http
 
             foreach (var pair in param)
             {
-                parameters = parameters + string.Format("{0}={1}", pair.Key, pair.Value);
+                parameters = parameters + string.Format("{0}={1}", pair.Key, Uri.EscapeDataString(pair.Value.ToString()));
                 if (!param.Keys.LastOrDefault().Equals(pair.Key)) parameters = parameters + "&";
             }
 
