@@ -26,6 +26,8 @@ namespace UnityEngine
         {
             var prefix = type == LogType.Log ? string.Empty : "[" + type + "] ";
             Console.Out.WriteLine(prefix + text);
+            // an exception shows where it came from, as the engine's console does
+            if (type == LogType.Exception) Console.Out.WriteLine(string.Join("\n", stackTrace.Split('\n').Take(4)));
             Console.Out.Flush();
             Application.RaiseLog(text, stackTrace, type);
         }

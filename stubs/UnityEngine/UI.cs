@@ -47,11 +47,12 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
 
-        [SerializeField] private Graphic m_TargetGraphic;
+        private Graphic m_TargetGraphic;
 
+        /// <summary>The graphic on the selectable's own object, as a prefab's button carries its image.</summary>
         public Graphic targetGraphic
         {
-            get { return m_TargetGraphic; }
+            get { return m_TargetGraphic ?? (m_TargetGraphic = GetComponent<Graphic>() ?? gameObject.AddComponent<Image>()); }
             set { m_TargetGraphic = value; }
         }
 

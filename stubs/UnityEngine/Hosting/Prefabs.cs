@@ -151,7 +151,7 @@ namespace UnityEngine.Hosting
 
         private static GameObject CreateChild(Component owner, string fieldName)
         {
-            var child = new GameObject(fieldName.TrimStart('_'), owner.gameObject.IsAsset);
+            var child = new GameObject(fieldName.StartsWith("m_") ? fieldName.Substring(2) : fieldName.TrimStart('_'), owner.gameObject.IsAsset);
             child.transform.SetParent(owner.transform, false);
             return child;
         }
