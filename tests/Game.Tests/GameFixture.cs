@@ -1,0 +1,47 @@
+using System.Linq;
+using JALRERA.Manager;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.Hosting;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+    /// <summary>Tests of the game's jobs: each starts the game from its first scene against the server stand-in.</summary>
+    public abstract class GameFixture : PlayerFixture
+    {
+        /// <summary>Whether an active object of that name or path is on the screen.</summary>
+        protected static bool Shows(string nameOrPath) => PlayerLoop.FindGameObject(nameOrPath) != null;
+
+        /// <summary>Runs frames until the object shows; fails the test when it doesn't within the game seconds.</summary>
+        protected static void WaitFor(string nameOrPath, float maxSeconds = 30f)
+            => Assert.That(PlayerLoop.RunUntil(() => Shows(nameOrPath), maxSeconds), Is.True, nameOrPath + " never showed");
+
+        /// <summary>A player's typed command; fails the test when the host refuses it.</summary>
+        protected static void Do(string command)
+        {
+            var answer = Player.Execute(command);
+            Assert.That(answer, Is.Empty, command);
+        }
+
+        /// <summary>The text shown by the named object.</summary>
+        protected static string TextOf(string nameOrPath)
+        {
+            var go = PlayerLoop.FindGameObject(nameOrPath);
+            Assert.That(go != null, nameOrPath + " is not shown");
+            var component = go.GetComponents<Component>().First(c => c.GetType().GetProperty("text", typeof(string)) != null);
+            return (string)component.GetType().GetProperty("text", typeof(string)).GetValue(component);
+        }
+
+        /// <summary>The start a player makes: title, terms agreed, Start, until Home has loaded.</summary>
+        protected static void StartToHome()
+        {
+            Start("Initialize");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            Do("click btnStart");
+            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+        }
+    }
+}
