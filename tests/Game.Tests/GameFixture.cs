@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using JALRERA.Manager;
 using NUnit.Framework;
 using UnityEngine;
@@ -17,6 +19,19 @@ namespace Game.Tests
         protected static void WaitFor(string nameOrPath, float maxSeconds = 30f)
             => Assert.That(PlayerLoop.RunUntil(() => Shows(nameOrPath), maxSeconds), Is.True, nameOrPath + " never showed");
 
+        /// <summary>The uid the game signed in with.</summary>
+        protected static string Uid => PlayerPrefs.GetString("LoginUuid");
+
+        /// <summary>Posts to the server stand-in as the game does (a form with the uid), e.g. a mini game's takings.</summary>
+        protected static string Post(string path, params string[] fields)
+        {
+            var form = new Dictionary<string, string> { { "uid", Uid } };
+            for (var i = 0; i + 1 < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+            using (var client = new HttpClient())
+                return client.PostAsync(System.Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/" + path, new FormUrlEncodedContent(form))
+                             .Result.Content.ReadAsStringAsync().Result;
+        }
+
         /// <summary>A player's typed command; fails the test when the host refuses it.</summary>
         protected static void Do(string command)
         {
@@ -33,12 +48,15 @@ namespace Game.Tests
             return (string)component.GetType().GetProperty("text", typeof(string)).GetValue(component);
         }
 
-        /// <summary>The start a player makes: title, terms agreed, Start, until Home has loaded.</summary>
-        protected static void StartToHome()
+        /// <summary>The start a player makes: title, terms agreed on the first run, Start, until Home has loaded.</summary>
+        protected static void StartToHome(bool firstRun = true)
         {
             Start("Initialize");
-            WaitFor("btnYes");
-            Do("click btnYes");
+            if (firstRun)
+            {
+                WaitFor("btnYes");
+                Do("click btnYes");
+            }
             Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
