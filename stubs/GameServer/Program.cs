@@ -163,6 +163,8 @@ namespace GameServer
             _routes["saveApis/issueUid"] = r =>
             {
                 var user = _store.Create(r.Str("os") ?? "Other");
+                // Debug builds register with debug=2 and start a new save with this wallet (SaveData.Init).
+                if (r.Int("debug") == 2) { user.Money = 999999999; user.FreeDia = 999; }
                 _store.Save();
                 return Answer(null, new JsonObject { ["UID"] = user.Uid });
             };

@@ -50,8 +50,8 @@ namespace _SQ.Scripts.Api
             param.Add("os", osName);
 
             // The inner subscription is not tied to the returned disposable, so disposing it
-            // neither cancels the request nor stops OnNext. OnCompleted is never called, and a
-            // network error never reaches the observer.
+            // neither cancels the request nor stops OnNext. A network error never reaches the
+            // observer.
             return Observable.Create<AuthenticationToken>
                 (observer =>
                 {
@@ -63,6 +63,7 @@ namespace _SQ.Scripts.Api
                             var uid = ApiUtility.Uid(s);
                             var authToken = new AuthenticationToken(uid);
                             observer.OnNext(authToken);
+                            observer.OnCompleted();
                         });
 
                     return Disposable.Create(() => { });
@@ -88,6 +89,7 @@ namespace _SQ.Scripts.Api
                             var uid = ApiUtility.Uid(s);
                             var authToken = new AuthenticationToken(uid);
                             observer.OnNext(authToken);
+                            observer.OnCompleted();
                         });
 
                     return Disposable.Create(() => { });
@@ -122,6 +124,7 @@ namespace _SQ.Scripts.Api
                         (s =>
                         {
                             observer.OnNext(token);
+                            observer.OnCompleted();
                         });
 
                     return Disposable.Create(() => { });

@@ -71,7 +71,8 @@ namespace _SQ.Scripts.Api
             return Observable.Create<IAuthenticationToken>
                 (observer =>
                 {
-                    Method.PostMethodConnectionAsObservable(Method.GetApiURL(path), form).Subscribe
+                    // A refused restoration (wrong code or password) reaches the caller as OnError.
+                    Method.PostMethodConnectionAsObservable(Method.GetApiURL(path), form).CheckApiResultSuccessObservable().Subscribe
                         (s =>
                         {
                             var uid = ApiUtility.Uid(s);
@@ -87,7 +88,7 @@ namespace _SQ.Scripts.Api
                                     observer.OnNext(_authenticationToken);
                                     observer.OnCompleted();
                                 });
-                        });
+                        }, observer.OnError);
 
                     return Disposable.Create(() => { });
                 });
