@@ -153,7 +153,12 @@ namespace UnityEngine.SceneManagement
             Loaded.Add(loaded);
             _active = loaded;
             // every root object exists before the first Awake runs
-            var roots = Prefabs.SceneRoots(sceneName).Select(root => Prefabs.Build(root.Name, root.Components, false, false)).ToList();
+            var roots = Prefabs.SceneRoots(sceneName).Select(root =>
+            {
+                var go = Prefabs.Build(root.Name, root.Components, false, false);
+                if (root.Shared) Prefabs.Share(go);
+                return go;
+            }).ToList();
             foreach (var root in roots) root.SetActive(true);
             if (mode == LoadSceneMode.Additive && previous.isLoaded) _active = previous;
         }

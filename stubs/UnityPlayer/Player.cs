@@ -14,7 +14,7 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        public const string Help = "commands: click <name|path>, type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit";
+        public const string Help = "commands: click <name|path>, type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit, message <object> <method> [args] (a scenario's SendMessageByName through the scene's story engine), param <name> <value> (a scenario's parameter)";
 
         /// <summary>Loads the scene table and the game's scripts, then the first scene.</summary>
         public static void Start(string scene)
@@ -51,6 +51,13 @@ namespace UnityPlayer
                     return string.Empty;
                 case "show":
                     return Show();
+                case "message":
+                    return Message(argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                case "param":
+                    if (parts.Length < 3) return "usage: param <name> <value>";
+                    if (SceneEngine() == null) return "no story engine";
+                    SceneEngine().Param.SetParameter(parts[1], parts[2]);
+                    return string.Empty;
                 case "quit":
                     Application.Quit();
                     return string.Empty;
@@ -66,11 +73,43 @@ namespace UnityPlayer
             var handlers = go.GetComponents<IEventSystemHandler>();
             if (handlers.Length == 0) return "nothing to click on " + target;
             var data = new PointerEventData { pointerPress = go, position = (Vector2)go.transform.position, clickCount = 1 };
-            foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) h.OnPointerDown(data);
-            foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) h.OnPointerUp(data);
-            foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) h.OnPointerClick(data);
+            // as the event system does, a handler's exception is logged and the others still run
+            foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) Handle(() => h.OnPointerDown(data));
+            foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) Handle(() => h.OnPointerUp(data));
+            foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) Handle(() => h.OnPointerClick(data));
             PlayerLoop.Step();
             return string.Empty;
+        }
+
+        /// <summary>The active scene's story engine, else any.</summary>
+        private static Utage.AdvEngine SceneEngine()
+        {
+            var engines = UnityEngine.Object.FindObjectsOfType<Utage.AdvEngine>();
+            return engines.FirstOrDefault(e => e.gameObject.scene == SceneManager.GetActiveScene()) ?? engines.FirstOrDefault();
+        }
+
+        /// <summary>Sends a scenario's SendMessageByName (object, method, then Arg3 on) through the active scene's story engine.</summary>
+        private static string Message(string[] cells)
+        {
+            if (cells.Length < 2) return "usage: message <object> <method> [args]";
+            var engine = SceneEngine();
+            if (engine == null) return "no story engine";
+            if (PlayerLoop.FindGameObject(cells[0]) == null) return "no active object: " + cells[0];
+            engine.ExecuteCommand("SendMessageByName", cells);
+            PlayerLoop.Step();
+            return string.Empty;
+        }
+
+        private static void Handle(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         private static string Type(string target, string text)

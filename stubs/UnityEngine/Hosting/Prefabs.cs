@@ -19,11 +19,15 @@ namespace UnityEngine.Hosting
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
         private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
+        private static readonly List<Component> SharedComponents = new List<Component>();
 
         public sealed class RootObject
         {
             public string Name { get; set; }
             public List<string> Components { get; set; } = new List<string>();
+
+            /// <summary>The scene's other objects reference this root's components instead of blank ones.</summary>
+            public bool Shared { get; set; }
         }
 
         private sealed class Table
@@ -44,6 +48,13 @@ namespace UnityEngine.Hosting
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
 
         internal static IEnumerable<RootObject> SceneRoots(string name) => Scenes[name];
+
+        /// <summary>Empty references of this object's component types are wired to it from now on.</summary>
+        internal static void Share(GameObject root)
+        {
+            SharedComponents.RemoveAll(c => c == null);
+            SharedComponents.AddRange(root.GetComponents<Component>().Where(c => !(c is Transform)));
+        }
 
         /// <summary>A type by full name, else by short name, from the loaded assemblies.</summary>
         public static Type FindType(string name)
@@ -127,6 +138,7 @@ namespace UnityEngine.Hosting
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
+                else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject)) field.SetValue(component, CreateChild(component, field.Name));
                 else if (typeof(Component).IsAssignableFrom(type))
@@ -137,6 +149,9 @@ namespace UnityEngine.Hosting
                     field.SetValue(component, typeof(Transform).IsAssignableFrom(concrete)
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
+                    // the editor's button carries its label as a child
+                    if (concrete == typeof(UI.Button) && FindType("TMPro.TextMeshProUGUI") is Type label)
+                        PlayerLoop.AddComponent(CreateChild(child.GetComponent<UI.Button>(), "Text"), label, depth + 1);
                 }
             }
         }
