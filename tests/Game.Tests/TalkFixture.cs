@@ -20,6 +20,7 @@ namespace Game.Tests
             WaitFor("inputField");
             Do("type inputField " + playerName);
             Do("click btnYes");
+            Wait(1);
             Do("param DevilName " + devil);
             Do("message prologueTalk OnPrologueEnd");
             Assert.That(PlayerLoop.RunUntil(() => UIManager.Footer.gameObject.activeSelf, 10f), Is.True, "prologue ended");
