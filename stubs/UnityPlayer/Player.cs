@@ -14,7 +14,7 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        public const string Help = "commands: click <name|path>, type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit";
+        public const string Help = "commands: click <name|path>[#n, the n-th of that name], type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit";
 
         /// <summary>Loads the scene table and the game's scripts, then the first scene.</summary>
         public static void Start(string scene)

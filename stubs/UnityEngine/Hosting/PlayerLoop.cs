@@ -425,8 +425,14 @@ namespace UnityEngine.Hosting
         public static GameObject FindGameObject(string nameOrPath)
         {
             var trimmed = nameOrPath.TrimStart('/');
+            // "name#n" is the n-th such object (from 1), for rows of a list that share a name
+            var hash = trimmed.LastIndexOf('#');
+            var nth = 1;
+            if (hash > 0 && int.TryParse(trimmed.Substring(hash + 1), out nth) && nth > 0) trimmed = trimmed.Substring(0, hash);
+            else nth = 1;
             return LiveGameObjects().Where(g => g.activeInHierarchy)
-                                    .FirstOrDefault(g => g.name == trimmed || PathOf(g).EndsWith("/" + trimmed) || PathOf(g) == trimmed);
+                                    .Where(g => g.name == trimmed || PathOf(g).EndsWith("/" + trimmed) || PathOf(g) == trimmed)
+                                    .Skip(nth - 1).FirstOrDefault();
         }
     }
 }

@@ -113,9 +113,28 @@ namespace UnityEngine.Hosting
                     if (IsSerialized(f)) yield return f;
         }
 
+        /// <summary>How many placeholders stand for a list of art (sprites, textures, clips) the editor would have filled.</summary>
+        public const int ArtCount = 8;
+
+        private static bool IsArt(Type type) => typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract;
+
+        /// <summary>Fills a list of art with blank placeholders named after the field, so art picked by index is there.</summary>
+        private static IList Art(string name, Type element, IList list)
+        {
+            if (!IsArt(element)) return list;
+            for (var i = 0; i < ArtCount; i++)
+            {
+                var placeholder = (Object)Activator.CreateInstance(element, true);
+                placeholder.name = name + i;
+                if (list.IsFixedSize) list[i] = placeholder; else list.Add(placeholder);
+            }
+            return list;
+        }
+
         /// <summary>
         /// Fills the empty inspector references of a component made by the engine: a blank child
-        /// named after the field, carrying the referenced component; lists and arrays empty.
+        /// named after the field, carrying the referenced component; lists and arrays empty, but
+        /// lists of art hold a few placeholders.
         /// </summary>
         internal static void Wire(Component component, int depth)
         {
@@ -125,8 +144,8 @@ namespace UnityEngine.Hosting
                 var value = field.GetValue(component);
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
-                else if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
+                else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject)) field.SetValue(component, CreateChild(component, field.Name));
                 else if (typeof(Component).IsAssignableFrom(type))
@@ -137,8 +156,17 @@ namespace UnityEngine.Hosting
                     field.SetValue(component, typeof(Transform).IsAssignableFrom(concrete)
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
+                    if (concrete == typeof(UI.Button)) Label(child);
                 }
             }
+        }
+
+        /// <summary>The label a button made in the editor carries: a child "Text (TMP)" with a TextMeshPro text.</summary>
+        private static void Label(GameObject button)
+        {
+            var label = new GameObject("Text (TMP)", button.IsAsset);
+            label.transform.SetParent(button.transform, false);
+            PlayerLoop.AddComponent(label, FindType("TMPro.TextMeshProUGUI") ?? typeof(UI.Text), WireDepth);
         }
 
         /// <summary>The component the editor would have put there; an abstract graphic is an Image.</summary>

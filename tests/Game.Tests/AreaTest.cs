@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using JALRERA.Games;
+using JALRERA.Manager;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.Hosting;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+    public class AreaTest : GameFixture
+    {
+        /// <summary>
+        /// A player past the tutorial (the footer shows) who has earned money and free dia: the
+        /// grant is posted as a mini-game settlement is, to the server stand-in, before Start.
+        /// </summary>
+        internal static void StartToHomeWith(long money, int freeDia)
+        {
+            PlayerPrefs.SetInt("TutorialKey", (int)TutorialManager.Index.Complete);
+            PlayerPrefs.Save();
+            Start("Initialize");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            using (var client = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["uid"] = TextOf("txtUserID").Substring("ID: ".Length),
+                    ["game_type"] = "1",
+                    ["GetItems"] = "[]",
+                    ["money"] = money.ToString(),
+                    ["free_dia"] = freeDia.ToString()
+                });
+                var url = Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/saveApis/bulkGrantItems";
+                Assert.That(client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
+            }
+            Do("click btnStart");
+            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+            WaitFor("footer/btnArea");
+        }
+
+        /// <summary>Which of the dialogs on the screen (from 1) has that title; 0 when none.</summary>
+        private static int DialogTitled(string title)
+        {
+            for (var n = 1; Shows("Dialog(Clone)/txtTitle#" + n); n++)
+                if (TextOf("Dialog(Clone)/txtTitle#" + n) == title) return n;
+            return 0;
+        }
+
+        private static void CloseDialog()
+        {
+            Do("click Dialog(Clone)/btnYes");
+            Wait(1);
+        }
+
+        [Test]
+        public void AnAreaIsReleasedWithMoneyAndTooLittleMoneyOrDiaIsTold()
+        {
+            StartToHomeWith(3000, 2);
+            Do("click footer/btnArea");
+            WaitFor("AreaListRow(Clone)#3");
+            Assert.That(TextOf("AreaListRow(Clone)/txtName#2"), Is.EqualTo("Harbour"));
+            Assert.That(TextOf("AreaListRow(Clone)/txtMoneyValue#2"), Is.EqualTo("1,000"));
+
+            // Harbour costs 1,000 of the 3,000: released, the server keeps it and the money shown drops
+            Do("click AreaListRow(Clone)/btnContents#2");
+            WaitFor("AreaDetail(Clone)/btnYes");
+            Assert.That(TextOf("AreaDetail(Clone)/txtName"), Is.EqualTo("Harbour"));
+            Do("click AreaDetail(Clone)/btnYes");
+            WaitFor("Dialog(Clone)");
+            Assert.That(PlayerLoop.RunUntil(() => Areas.GetSaveData(2) != null, 10f), Is.True, "released on the server");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtMoneyValue") == "2,000", 5f), Is.True, "money shown after the release");
+            Assert.That(TextOf("AreaListRow(Clone)/txtDiaValue#2"), Is.EqualTo("5"), "now offers the expansion");
+            CloseDialog();
+
+            // Old Town costs 5,000: the money-empty dialog, nothing bought
+            Do("click AreaListRow(Clone)/btnContents#3");
+            WaitFor("AreaDetail(Clone)/btnYes");
+            Do("click AreaDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => DialogTitled("MissingSpirito") > 0, 5f), Is.True, "money-empty dialog");
+            Assert.That(Areas.GetSaveData(3), Is.Null);
+            Do("click AreaDetail(Clone)/btnClose");
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("AreaDetail(Clone)"), 5f), Is.True, "detail closed");
+
+            // Harbour's expansion costs 5 dia of the 2: the credit-empty dialog, then the dia shop
+            Do("click AreaListRow(Clone)/btnContents#2");
+            WaitFor("AreaDetail(Clone)/btnYes");
+            Assert.That(TextOf("AreaDetail(Clone)/txtTitle"), Is.EqualTo("AreaExtension"));
+            Do("click AreaDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => DialogTitled("MissingSoulStone") > 0, 5f), Is.True, "credit-empty dialog");
+            Do("click Dialog(Clone)/btnYes#" + DialogTitled("MissingSoulStone"));
+            WaitFor("CreditListRow(Clone)/txtDescription");
+            Assert.That(TextOf("CreditListRow(Clone)/txtDescription"), Is.EqualTo("10 dia"));
+            Assert.That(Areas.GetSaveData(2).ReleaseCount, Is.EqualTo(1), "not expanded");
+        }
+    }
+}
