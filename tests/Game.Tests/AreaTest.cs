@@ -13,8 +13,8 @@ namespace Game.Tests
     public class AreaTest : GameFixture
     {
         /// <summary>
-        /// A player past the tutorial (the footer shows) who has earned money and free dia: the
-        /// grant is posted as a mini-game settlement is, to the server stand-in, before Start.
+        /// A player past the tutorial (the footer shows, a character contracted) who has earned money
+        /// and free dia: both are posted to the server stand-in as the game sends them, before Start.
         /// </summary>
         internal static void StartToHomeWith(long money, int freeDia)
         {
@@ -36,6 +36,9 @@ namespace Game.Tests
                 });
                 var url = Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/saveApis/bulkGrantItems";
                 Assert.That(client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
+                // the character the tutorial's contract saves
+                var contract = new FormUrlEncodedContent(new Dictionary<string, string> { ["uid"] = TextOf("txtUserID").Substring("ID: ".Length), ["character_id"] = "1" });
+                Assert.That(client.PostAsync(url.Replace("bulkGrantItems", "saveUserData"), contract).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
             }
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
@@ -43,7 +46,7 @@ namespace Game.Tests
         }
 
         /// <summary>Which of the dialogs on the screen (from 1) has that title; 0 when none.</summary>
-        private static int DialogTitled(string title)
+        internal static int DialogTitled(string title)
         {
             for (var n = 1; Shows("Dialog(Clone)/txtTitle#" + n); n++)
                 if (TextOf("Dialog(Clone)/txtTitle#" + n) == title) return n;

@@ -152,11 +152,9 @@ namespace JALRERA.Games
                                 var save = Rewards.FindSaveData(RewardID.Item);
 
                                 var timeSpan = save.RemainingTimeSpan();
-                                // SettingTime / 60 is integer division if SettingTime is an
-                                // integer, so it is truncated before FromHours. For example,
-                                // SettingTime 90 gives 1 hour. The remaining time is that span
+                                // SettingTime is in minutes. The remaining time is that span
                                 // minus RemainingTimeSpan, or zero when the reward is available.
-                                return _rewardContents.CanRewardHandler() ? TimeSpan.Zero : TimeSpan.FromHours(save.SettingTime / 60) - timeSpan;
+                                return _rewardContents.CanRewardHandler() ? TimeSpan.Zero : TimeSpan.FromMinutes(save.SettingTime) - timeSpan;
                             };
                         }
                         break;

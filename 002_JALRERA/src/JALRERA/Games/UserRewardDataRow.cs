@@ -51,8 +51,8 @@ namespace JALRERA.Games
 
         public bool CanSpecialReward()
         {
-            // SettingTime is divided by 60 in integers, so 90 gives 1 hour.
-            return (SettingTime / 60) <= RemainingTimeSpan().TotalHours;
+            // SettingTime is in minutes: 90 gives an hour and a half.
+            return (SettingTime / 60.0) <= RemainingTimeSpan().TotalHours;
         }
 
         public bool CheckGachaReward()
