@@ -14,7 +14,7 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        public const string Help = "commands: click <name|path>, type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit, message <object> <method> [args] (a scenario's SendMessageByName through the scene's story engine), param <name> <value> (a scenario's parameter)";
+        public const string Help = "commands: click <name|path>[#n, the n-th of that name], type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit, message <object> <method> [args] (a scenario's SendMessageByName through the scene's story engine), param <name> <value> (a scenario's parameter)";
 
         /// <summary>Loads the scene table and the game's scripts, then the first scene.</summary>
         public static void Start(string scene)
