@@ -325,8 +325,8 @@ namespace JALRERA.Manager
 							        .SelectMany(conform =>
 							        {
 							            // WhenAll combines both confirm buttons; the caller
-							            // completes only when No is pressed on the confirmation,
-							            // and the Yes path only saves the result and opens the
+							            // completes when No is pressed on the confirmation, or
+							            // once the Yes path has saved the result and opened the
 							            // store.
 							            return Observable.WhenAll(
 							                conform.YesButtonOnClickAsObservable().Do(_ => 
@@ -339,6 +339,7 @@ namespace JALRERA.Manager
 												.DoOnCompleted(() => {
 													Dialog.OpenAsObservable(Dialog.Style.AppReviewComplete)
 													.Subscribe();
+													observer.OnCompleted();
 												})
                                                 .Subscribe();
 							                }),
