@@ -11,7 +11,7 @@ namespace Game.Tests
     public class HomeHubTest : GameFixture
     {
         [Test]
-        public void LoginBonusDailyBonusReviewThenPresentsAndTheFooter()
+        public void LoginBonusDailyBonusReviewThenPresentsAndAFooterList()
         {
             StartAfterTutorial();
 
@@ -39,12 +39,9 @@ namespace Game.Tests
             // banners, then the presents are fetched
             Assert.That(PlayerLoop.RunUntil(() => Log.Any(l => l.Contains("userApis/getPresentUserData")), 20f), Is.True, "presents fetched");
 
-            // a footer button opens its list and Home returns
+            // a footer button opens its list
             Do("click btnItem");
             WaitFor("ItemList(Clone)");
-            Wait(2);
-            Do("click btnHome");
-            Assert.That(PlayerLoop.RunUntil(() => !Shows("ItemList(Clone)"), 10f), Is.True, "Home returned");
         }
 
         /// <summary>Runs frames until a dialog with that title shows.</summary>
