@@ -28,6 +28,12 @@ namespace UnityEngine.Hosting
 
             /// <summary>The scene's other objects reference this root's components instead of blank ones.</summary>
             public bool Shared { get; set; }
+
+            /// <summary>
+            /// Buttons wired in the editor to a method of this root's scripts: child name → "Method [argument]";
+            /// a click calls the method by name, as the button's persistent onClick listener would.
+            /// </summary>
+            public Dictionary<string, string> Buttons { get; set; } = new Dictionary<string, string>();
         }
 
         private sealed class Table
@@ -170,6 +176,20 @@ namespace UnityEngine.Hosting
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
                     if (concrete == typeof(UI.Button)) Label(child);
                 }
+            }
+        }
+
+        /// <summary>Adds the root's editor-wired buttons (see RootObject.Buttons).</summary>
+        internal static void AddButtons(GameObject root, Dictionary<string, string> buttons)
+        {
+            foreach (var button in buttons)
+            {
+                var child = new GameObject(button.Key, false);
+                child.transform.SetParent(root.transform, false);
+                var parts = button.Value.Split(new[] { ' ' }, 2);
+                ((UI.Button)PlayerLoop.AddComponent(child, typeof(UI.Button), WireDepth)).onClick
+                    .AddListener(() => root.SendMessage(parts[0], parts.Length > 1 ? parts[1] : null));
+                Label(child);
             }
         }
 
