@@ -596,7 +596,7 @@ namespace GameServer
             foreach (var entry in items) NeedRow("Items", (int)entry["ItemId"], "Item_Notfound");
             u.FreeDia += Math.Max(0, r.Int("free_dia"));
             AddHistory(u, "Mini game", 0, Math.Max(0, r.Int("free_dia")));
-            u.Money += Math.Max(0, r.Long("money"));
+            u.Money = Math.Max(0, u.Money + r.Long("money")); // a slot session's losses come back negative
             foreach (var entry in items) Grant(u, (int)entry["ItemId"], (int)entry["GetCount"], "Mini game");
             if (r.Int("game_type") == 2) u.Game.SlotCount = Math.Max(0, r.Int("slot_count"));
             else u.Game.StreetTime = Now().ToString(CultureInfo.InvariantCulture);

@@ -153,7 +153,9 @@ namespace UnityEngine.SceneManagement
             Loaded.Add(loaded);
             _active = loaded;
             // every root object exists before the first Awake runs
-            var roots = Prefabs.SceneRoots(sceneName).Select(root => Prefabs.Build(root.Name, root.Components, false, false)).ToList();
+            var table = Prefabs.SceneRoots(sceneName).ToList();
+            var roots = table.Select(root => Prefabs.Build(root.Name, root.Components, false, false, root.Fields?.Keys)).ToList();
+            for (var i = 0; i < roots.Count; i++) Prefabs.SetFields(roots[i], table[i], roots);
             foreach (var root in roots) root.SetActive(true);
             if (mode == LoadSceneMode.Additive && previous.isLoaded) _active = previous;
         }

@@ -24,7 +24,12 @@ namespace UnityEngine.Hosting
         {
             public string Name { get; set; }
             public List<string> Components { get; set; } = new List<string>();
+            /// <summary>Inspector values the scene holds: field name -> value (a reference is the path of a scene object).</summary>
+            public Dictionary<string, JsonElement> Fields { get; set; }
         }
+
+        /// <summary>Fields the table sets on the object being built, left unwired.</summary>
+        private static ICollection<string> _tableFields;
 
         private sealed class Table
         {
@@ -64,10 +69,11 @@ namespace UnityEngine.Hosting
         }
 
         /// <summary>Builds an object carrying the named components, its references wired, then wakes it.</summary>
-        public static GameObject Build(string name, IEnumerable<string> componentNames, bool asset, bool activate = true)
+        public static GameObject Build(string name, IEnumerable<string> componentNames, bool asset, bool activate = true, ICollection<string> tableFields = null)
         {
             var wasCreatingAssets = PlayerLoop.CreatingAssets;
             PlayerLoop.CreatingAssets = asset;
+            _tableFields = tableFields;
             try
             {
                 var go = new GameObject(name, asset);
@@ -88,7 +94,46 @@ namespace UnityEngine.Hosting
             finally
             {
                 PlayerLoop.CreatingAssets = wasCreatingAssets;
+                _tableFields = null;
             }
+        }
+
+        /// <summary>Sets the table's field values on a scene root's components; references name scene objects by path.</summary>
+        internal static void SetFields(GameObject go, RootObject root, IList<GameObject> roots)
+        {
+            if (root.Fields == null) return;
+            var options = new JsonSerializerOptions { IncludeFields = true, Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } };
+            foreach (var entry in root.Fields)
+            {
+                var owner = go.Components.FirstOrDefault(c => SerializedFields(c.GetType()).Any(f => f.Name == entry.Key));
+                if (owner == null)
+                {
+                    Debug.LogError($"{root.Name} has no field {entry.Key}");
+                    continue;
+                }
+                var field = SerializedFields(owner.GetType()).First(f => f.Name == entry.Key);
+                var type = field.FieldType;
+                var element = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (typeof(Object).IsAssignableFrom(type))
+                    field.SetValue(owner, Reference(entry.Value.GetString(), type, roots));
+                else if (element != null && typeof(Object).IsAssignableFrom(element))
+                {
+                    var list = (IList)Activator.CreateInstance(type);
+                    foreach (var path in entry.Value.EnumerateArray()) list.Add(Reference(path.GetString(), element, roots));
+                    field.SetValue(owner, list);
+                }
+                else field.SetValue(owner, entry.Value.Deserialize(type, options));
+            }
+        }
+
+        private static object Reference(string path, Type type, IList<GameObject> roots)
+        {
+            var names = path.Split('/');
+            var go = roots.FirstOrDefault(r => r.name == names[0]);
+            foreach (var name in names.Skip(1))
+                go = go?.transform.Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(c => c.name == name);
+            if (go == null) throw new ArgumentException("no scene object " + path);
+            return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
         }
 
         /// <summary>
@@ -123,6 +168,7 @@ namespace UnityEngine.Hosting
             {
                 var type = field.FieldType;
                 var value = field.GetValue(component);
+                if (depth == 0 && _tableFields != null && _tableFields.Contains(field.Name)) continue;
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));

@@ -49,9 +49,11 @@ namespace JALRERA.Games
 			// The float Range includes both ends, so a roll equal to total never goes below zero
 			// and falls through to the null return.
 			double rand = UnityEngine.Random.Range(0.0f, (float)total);
+			SlotPatternsRow last = null;
 
 			foreach(SlotPatternsRow row in Rows())
 			{
+				var before = rand;
 				switch (rate)
 				{
 				case Slot.Rate._100:
@@ -72,10 +74,14 @@ namespace JALRERA.Games
 				{
 					return row;
 				}
+				if (rand < before)
+				{
+					last = row;
+				}
 			}
-			// Reached when the table is empty, all weights are zero, or the roll hits the upper
-			// bound.
-			return null;
+			// The roll hit the upper bound: the last row with a weight; null when the table is
+			// empty or all weights are zero.
+			return last;
 		}
 	}
 }

@@ -203,7 +203,7 @@ namespace JALRERA.Slot
             // 一時保存
             UnityEngine.PlayerPrefs.SetInt("DataType"               , 2                    );  // 一時保存タイプ（スロットはType == 2)
             // These keys hold the session so it can be restored; they are rewritten every spin.
-            UnityEngine.PlayerPrefs.SetInt("Grade"                  , (int)Grade             );
+            UnityEngine.PlayerPrefs.SetInt("Grade"                  , IsBegginer ? 1 : 2     );
             UnityEngine.PlayerPrefs.SetInt("SlotCount"              , Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount);
             UnityEngine.PlayerPrefs.SetInt("Medal"                  , Medal                 );
             UnityEngine.PlayerPrefs.SetInt("SoulStone"              , SoulStone             );

@@ -431,11 +431,9 @@ namespace JALRERA.Slot
 								{
 									_btnStart.interactable = true;
 									_btnFinish.interactable = !Controller.Settings.IsAuto && TutorialManager.IsCompleted;
-									// These are set to the inverse of tutorial completion, unlike
-									// every other case in this method.
 									_btnInfo.interactable
 										= _btnAuto.interactable
-											= !TutorialManager.IsCompleted;
+											= TutorialManager.IsCompleted;
 
 									_btnStops.ForEach(button => {
 										button.interactable = false;

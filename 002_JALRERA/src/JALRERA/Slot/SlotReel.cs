@@ -182,6 +182,7 @@ namespace JALRERA.Slot
             {
                 var pos = RollPosition;
                 pos.Set(RollPosition.x, 0, RollPosition.z);
+                RollPosition = pos;
             }
         }
 
@@ -243,7 +244,9 @@ namespace JALRERA.Slot
             }
 
             // 今の位置からStop抽選で使われたPatternを探す
-            System.Func<List<Pattern>, int> FindLastItem = (l) => l.FindLastIndex(row => row == StopPattern);
+            // Outside Beginner the strip carries Gatyacoin_XL where a Medal is drawn.
+            var seek = StopPattern == Pattern.Medal && !Controller.Settings.IsBegginer ? Pattern.Gatyacoin_XL : StopPattern;
+            System.Func<List<Pattern>, int> FindLastItem = (l) => l.FindLastIndex(row => row == seek);
             // Prefers the nearest matching symbol before the current position; if none, uses the
             // last match anywhere on the strip.
             int useIndex = FindLastItem(_patterns.GetRange(0, current));

@@ -1,0 +1,69 @@
+using System.Linq;
+using JALRERA.Games;
+using JALRERA.Manager;
+using JALRERA.Slot;
+using NUnit.Framework;
+using UnityEngine.Hosting;
+using UnityEngine.SceneManagement;
+using Utage;
+
+namespace Game.Tests
+{
+    public class SlotTest : GameFixture
+    {
+        private static SlotMachineController Controller => UnityEngine.Object.FindObjectOfType<SlotMachineController>();
+
+        private static SaveData SaveData => Database.Instance.SaveData;
+
+        /// <summary>
+        /// A player past the tutorial picks the casino on Home, the entrance's scenario shows the
+        /// rates, the player takes one and the scenario ends into the slot.
+        /// </summary>
+        private static void StartToSlot(long money)
+        {
+            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
+            StartToHome();
+            SaveData.BaseData.Money = money;
+            UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Casino); // the casino button
+            Assert.That(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AdvEngine>().Any(e => e.Page.ScenarioLabel == "ArenaEntrance"), 30f), Is.True, "entrance talk");
+            var engine = UnityEngine.Object.FindObjectsOfType<AdvEngine>().First(e => e.Page.ScenarioLabel == "ArenaEntrance");
+            engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // no code yet: Default
+            engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // Default: the rates show
+            Assert.That(TextOf("txtBeginnerCount"), Is.EqualTo("100"));
+            Do("wait 1");
+            Do("click btnRate100");
+            Do("wait 1");
+            Assert.That(engine.Param.GetParameterString("MessageCode"), Is.EqualTo("Entry"));
+            engine.EndScenario();
+            Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Slot" && Controller != null && Controller.State == MachineState.Wait, 30f), Is.True, "slot ready");
+        }
+
+        private static void Spin()
+        {
+            Do("click btnStart");
+            Assert.That(PlayerLoop.RunUntil(() => Controller.State == MachineState.Rolling, 5f), Is.True, "rolling");
+            Do("wait 0.5");
+            Do("click btnStop1");
+            Do("click btnStop2");
+            Do("click btnStop3");
+            Assert.That(PlayerLoop.RunUntil(() => Controller.State == MachineState.Wait, 10f), Is.True, "all stopped");
+        }
+
+        [Test]
+        public void BetSpinStopPayAndFinishHome()
+        {
+            StartToSlot(1000);
+
+            Spin();
+
+            var pattern = Controller.Settings.LotterySystem.Pattern;
+            var payout = Controller.Settings.PayoutSpirit;
+            Assert.That(SaveData.BaseData.Money, Is.EqualTo(1000 - 100 + payout));
+            Assert.That(SaveData.UserGameData.SlotCount, Is.EqualTo(99));
+            Assert.That(TextOf("txtCredit"), Is.EqualTo(payout == 0 ? string.Empty : payout.ToString("#,0")), pattern.ToString());
+
+            Do("click btnFinish");
+            Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 30f), Is.True, "back Home");
+        }
+    }
+}
