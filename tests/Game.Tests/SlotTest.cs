@@ -65,5 +65,73 @@ namespace Game.Tests
             Do("click btnFinish");
             Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 30f), Is.True, "back Home");
         }
+
+        /// <summary>The cell a reel shows on the line.</summary>
+        private static Pattern Shown(SlotReel reel)
+        {
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var patterns = (System.Collections.Generic.List<Pattern>)typeof(SlotReel).GetField("_patterns", flags).GetValue(reel);
+            var index = (int)typeof(SlotReel).GetMethod("CurrentIndex", flags).Invoke(reel, null);
+            return patterns[index % patterns.Count];
+        }
+
+        [Test]
+        public void AWinShowsThreeOfAKindAndPaysALossNeither()
+        {
+            StartToSlot(100000);
+            bool sawWin = false, sawLoss = false;
+            for (var spin = 0; spin < 40 && !(sawWin && sawLoss); spin++)
+            {
+                var money = SaveData.BaseData.Money;
+                Spin();
+                var pattern = Controller.Settings.LotterySystem.Pattern;
+                var shown = new[] { "Reel1", "Reel2", "Reel3" }.Select(n => Shown(UnityEngine.GameObject.Find(n).GetComponent<SlotReel>())).ToList();
+                var paid = SaveData.BaseData.Money - money + 100;
+                if (pattern == Pattern.Empty)
+                {
+                    sawLoss = true;
+                    Assert.That(shown.Distinct().Count(), Is.GreaterThan(1), "a loss shows " + string.Join(",", shown));
+                    Assert.That(paid, Is.Zero);
+                }
+                else
+                {
+                    sawWin = true;
+                    Assert.That(shown, Is.All.EqualTo(pattern), "a win of " + pattern + " shows " + string.Join(",", shown));
+                    Assert.That(paid, Is.EqualTo(Controller.Settings.PayoutSpirit));
+                    Assert.That(paid, pattern == Pattern.Medal || pattern == Pattern.SoulStone ? (NUnit.Framework.Constraints.IResolveConstraint)Is.Zero : Is.Positive);
+                }
+            }
+            Assert.That(sawWin && sawLoss, Is.True);
+        }
+    
+        [Test]
+        public void BeginnersLastSpinOffersTheRewardMovieForMore()
+        {
+            StartToSlot(100000);
+            SaveData.UserGameData.SlotCount = 1; // the day's last spin
+
+            Spin();
+            Assert.That(Interactable("btnStart"), Is.False);
+            WaitFor("btnYes");
+            Do("click btnYes"); // watch the movie
+            Assert.That(PlayerLoop.RunUntil(() => SaveData.UserGameData.SlotCount == 100, 30f), Is.True, "100 more spins");
+            Do("wait 1");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            Assert.That(Interactable("btnStart"), Is.True);
+            Spin();
+            Assert.That(SaveData.UserGameData.SlotCount, Is.EqualTo(99));
+        }
+
+        [Test]
+        public void TooLittleMoneyLeavesOnlyFinish()
+        {
+            StartToSlot(100);
+            while (SaveData.BaseData.Money >= 100) Spin(); // until a loss leaves less than a bet
+            Assert.That(Interactable("btnStart"), Is.False);
+            Assert.That(Interactable("btnFinish"), Is.True);
+        }
+
+        private static bool Interactable(string name) => PlayerLoop.FindGameObject(name).GetComponent<UnityEngine.UI.Button>().IsInteractable();
     }
 }

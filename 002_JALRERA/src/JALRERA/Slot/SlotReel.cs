@@ -143,10 +143,9 @@ namespace JALRERA.Slot
                             break;
                             
                         case State.Sliding:
-                            var number = CurrentIndex() + 1;
-                            // Index 0 is reached as 21 because CurrentIndex() + 1 wraps past the
-                            // last slot; this assumes a 20-pattern strip.
-                            if (_stopIndex == number || (_stopIndex == 0 && number == 21)) // 細かい指定を行った最後のめくれの場合
+                            // The index the snap below lands on (1 to the strip's length, which is index 0).
+                            var number = _patterns.Count - (int) System.Math.Floor((RollPosition.y / -ItemHeight) % _patterns.Count);
+                            if (_stopIndex == number || (_stopIndex == 0 && number == _patterns.Count)) // 細かい指定を行った最後のめくれの場合
                             {
                                 // Snaps the position to a whole item boundary so the symbol lines
                                 // up before stopping.
