@@ -66,9 +66,17 @@ namespace UnityPlayer
             var handlers = go.GetComponents<IEventSystemHandler>();
             if (handlers.Length == 0) return "nothing to click on " + target;
             var data = new PointerEventData { pointerPress = go, position = (Vector2)go.transform.position, clickCount = 1 };
-            foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) h.OnPointerDown(data);
-            foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) h.OnPointerUp(data);
-            foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) h.OnPointerClick(data);
+            Input.SetMouseButton(0, true); // the finger is down through the click
+            try
+            {
+                foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) h.OnPointerDown(data);
+                foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) h.OnPointerUp(data);
+                foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) h.OnPointerClick(data);
+            }
+            finally
+            {
+                Input.SetMouseButton(0, false);
+            }
             PlayerLoop.Step();
             return string.Empty;
         }

@@ -17,7 +17,7 @@ namespace UnityEngine.Hosting
         public const int WireDepth = 3;
 
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
-        private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, RootObject> PrefabTable = new Dictionary<string, RootObject>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
 
         public sealed class RootObject
@@ -34,7 +34,7 @@ namespace UnityEngine.Hosting
         private sealed class Table
         {
             public Dictionary<string, List<RootObject>> Scenes { get; set; }
-            public Dictionary<string, List<string>> Prefabs { get; set; }
+            public Dictionary<string, JsonElement> Prefabs { get; set; }
         }
 
         /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
@@ -43,7 +43,10 @@ namespace UnityEngine.Hosting
             var table = JsonSerializer.Deserialize<Table>(File.ReadAllText(path),
                                                           new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
-            foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
+            foreach (var prefab in table.Prefabs ?? new Dictionary<string, JsonElement>())
+                PrefabTable[prefab.Key] = prefab.Value.ValueKind == JsonValueKind.Array // component types, or {"Components", "Fields"}
+                                              ? new RootObject { Name = prefab.Key, Components = prefab.Value.Deserialize<List<string>>() }
+                                              : prefab.Value.Deserialize<RootObject>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -98,7 +101,7 @@ namespace UnityEngine.Hosting
             }
         }
 
-        /// <summary>Sets the table's field values on a scene root's components; references name scene objects by path.</summary>
+        /// <summary>Sets the table's field values on a scene root's components; references name scene objects by path, or a prefab as "@" and its Resources path.</summary>
         internal static void SetFields(GameObject go, RootObject root, IList<GameObject> roots)
         {
             if (root.Fields == null) return;
@@ -114,7 +117,9 @@ namespace UnityEngine.Hosting
                 var field = SerializedFields(owner.GetType()).First(f => f.Name == entry.Key);
                 var type = field.FieldType;
                 var element = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-                if (typeof(Object).IsAssignableFrom(type))
+                if (entry.Value.ValueKind == JsonValueKind.Null)
+                    field.SetValue(owner, null); // left empty in the inspector
+                else if (typeof(Object).IsAssignableFrom(type))
                     field.SetValue(owner, Reference(entry.Value.GetString(), type, roots));
                 else if (element != null && typeof(Object).IsAssignableFrom(element))
                 {
@@ -128,6 +133,8 @@ namespace UnityEngine.Hosting
 
         private static object Reference(string path, Type type, IList<GameObject> roots)
         {
+            if (path.StartsWith("@")) // a prefab: "@" and its Resources path
+                return type == typeof(GameObject) ? Resources.Load(path.Substring(1)) : ((GameObject)Resources.Load(path.Substring(1))).GetComponent(type);
             var names = path.Split('/');
             var go = roots.FirstOrDefault(r => r.name == names[0]);
             foreach (var name in names.Skip(1))
@@ -143,7 +150,12 @@ namespace UnityEngine.Hosting
         internal static GameObject BuildPrefab(string path)
         {
             var last = path.Split('/').Last();
-            if (PrefabTable.TryGetValue(path, out var components)) return Build(last, components, true);
+            if (PrefabTable.TryGetValue(path, out var entry))
+            {
+                var prefab = Build(last, entry.Components, true, true, entry.Fields?.Keys);
+                SetFields(prefab, entry, new[] { prefab });
+                return prefab;
+            }
             return Build(last, FindType(last) != null ? new[] { last } : new string[0], true);
         }
 

@@ -82,8 +82,8 @@ namespace Games.Scripts.TapGame.Event
 
         public void OnClick(Action complete)
         {
-            _button.onClick.Invoke();
             _onComplete = complete;
+            _button.onClick.Invoke();
         }
     }
 }

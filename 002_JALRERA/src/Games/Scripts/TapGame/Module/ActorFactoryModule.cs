@@ -64,7 +64,7 @@ namespace Games.Scripts.TapGame.Module
         /// <summary>
         /// 生成上限に達しているかどうか
         /// </summary>
-        public bool IsGeneratingUpToMax => MaxSpawnNumber < SdActorCount + CurrentTreasureRedCount + CurrentTreasureBlueCount;
+        public bool IsGeneratingUpToMax => MaxSpawnNumber <= SdActorCount + CurrentTreasureRedCount + CurrentTreasureBlueCount;
 
         /// <summary>
         /// 小悪魔が生成されているかどうか

@@ -68,7 +68,7 @@ namespace Games.Scripts.TapGame.Module
                 y = UnityEngine.Random.Range(center.y - bound.extents.y, center.y + bound.extents.y);
                 tryCount++;
 
-            } while (collider2D.OverlapPoint(new Vector2(x, y)) == false || tryCount <= TryRandomNumber);
+            } while (collider2D.OverlapPoint(new Vector2(x, y)) == false && tryCount <= TryRandomNumber);
 
             return new Vector3(x, y, 1f);
         }
