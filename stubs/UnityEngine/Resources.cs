@@ -57,11 +57,15 @@ namespace UnityEngine
             return prefab;
         }
 
-        /// <summary>No art files exist here, so a sheet holds no sprites.</summary>
+        /// <summary>No art files exist here: a sheet of art holds blank placeholders, as many as a list of art gets.</summary>
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            var one = typeof(T) == typeof(TextAsset) ? Load<T>(path) : null;
-            return one == null ? new T[0] : new[] { one };
+            if (typeof(T) == typeof(TextAsset))
+            {
+                var one = Load<T>(path);
+                return one == null ? new T[0] : new[] { one };
+            }
+            return Enumerable.Range(0, Hosting.Prefabs.ArtCount).Select(i => Load<T>(path + "_" + i)).Where(a => a != null).ToArray();
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object

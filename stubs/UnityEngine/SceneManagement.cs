@@ -153,13 +153,15 @@ namespace UnityEngine.SceneManagement
             Loaded.Add(loaded);
             _active = loaded;
             // every root object exists before the first Awake runs
-            var roots = Prefabs.SceneRoots(sceneName).Select(root =>
+            var table = Prefabs.SceneRoots(sceneName).ToList();
+            var roots = table.Select(root =>
             {
-                var go = Prefabs.Build(root.Name, root.Components, false, false);
+                var go = Prefabs.Build(root.Name, root.Components, false, false, root.Fields?.Keys);
                 if (root.Shared) Prefabs.Share(go);
                 Prefabs.AddButtons(go, root.Buttons);
                 return go;
             }).ToList();
+            for (var i = 0; i < roots.Count; i++) Prefabs.SetFields(roots[i], table[i], roots);
             foreach (var root in roots) root.SetActive(true);
             if (mode == LoadSceneMode.Additive && previous.isLoaded) _active = previous;
         }

@@ -73,10 +73,18 @@ namespace UnityPlayer
             var handlers = go.GetComponents<IEventSystemHandler>();
             if (handlers.Length == 0) return "nothing to click on " + target;
             var data = new PointerEventData { pointerPress = go, position = (Vector2)go.transform.position, clickCount = 1 };
-            // as the event system does, a handler's exception is logged and the others still run
-            foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) Handle(() => h.OnPointerDown(data));
-            foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) Handle(() => h.OnPointerUp(data));
-            foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) Handle(() => h.OnPointerClick(data));
+            Input.SetMouseButton(0, true); // the finger is down through the click
+            try
+            {
+                // as the event system does, a handler's exception is logged and the others still run
+                foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) Handle(() => h.OnPointerDown(data));
+                foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) Handle(() => h.OnPointerUp(data));
+                foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) Handle(() => h.OnPointerClick(data));
+            }
+            finally
+            {
+                Input.SetMouseButton(0, false);
+            }
             PlayerLoop.Step();
             return string.Empty;
         }

@@ -139,8 +139,8 @@ namespace Game.Tests
             Assert.That(CustomAttributer.GetAttribute<DependentAttribute>(typeof(Counted)), Is.Null);
 
             var spriter = new MultipleSpriter();
-            var sprites = spriter.GetSprite("NoSheet");
-            Assert.That(sprites, Is.Empty);
+            var sprites = spriter.GetSprite("Sheet");
+            Assert.That(spriter.EqualSprite(sprites, "Sheet_2"), Is.SameAs(spriter.AtIndex(sprites, 2)));
             Assert.That(spriter.EqualSprite(sprites, "any"), Is.Null);
             Assert.That(spriter.RandomSprite(null), Is.Null);
         }

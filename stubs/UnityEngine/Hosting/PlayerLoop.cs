@@ -89,6 +89,7 @@ namespace UnityEngine.Hosting
             SceneManager.ResetScenes();
             Resources.ClearCache();
             Input.Clear();
+            Random.InitState(1); // a run is repeatable: the same draws each start
             QuitRequested = false;
         }
 

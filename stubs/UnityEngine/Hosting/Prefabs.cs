@@ -17,7 +17,7 @@ namespace UnityEngine.Hosting
         public const int WireDepth = 3;
 
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
-        private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, RootObject> PrefabTable = new Dictionary<string, RootObject>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
 
@@ -34,12 +34,17 @@ namespace UnityEngine.Hosting
             /// a click calls the method by name, as the button's persistent onClick listener would.
             /// </summary>
             public Dictionary<string, string> Buttons { get; set; } = new Dictionary<string, string>();
+            /// <summary>Inspector values the scene holds: field name -> value (a reference is the path of a scene object).</summary>
+            public Dictionary<string, JsonElement> Fields { get; set; }
         }
+
+        /// <summary>Fields the table sets on the object being built, left unwired.</summary>
+        private static ICollection<string> _tableFields;
 
         private sealed class Table
         {
             public Dictionary<string, List<RootObject>> Scenes { get; set; }
-            public Dictionary<string, List<string>> Prefabs { get; set; }
+            public Dictionary<string, JsonElement> Prefabs { get; set; }
         }
 
         /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
@@ -48,7 +53,10 @@ namespace UnityEngine.Hosting
             var table = JsonSerializer.Deserialize<Table>(File.ReadAllText(path),
                                                           new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
-            foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
+            foreach (var prefab in table.Prefabs ?? new Dictionary<string, JsonElement>())
+                PrefabTable[prefab.Key] = prefab.Value.ValueKind == JsonValueKind.Array // component types, or {"Components", "Fields"}
+                                              ? new RootObject { Name = prefab.Key, Components = prefab.Value.Deserialize<List<string>>() }
+                                              : prefab.Value.Deserialize<RootObject>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -81,10 +89,11 @@ namespace UnityEngine.Hosting
         }
 
         /// <summary>Builds an object carrying the named components, its references wired, then wakes it.</summary>
-        public static GameObject Build(string name, IEnumerable<string> componentNames, bool asset, bool activate = true)
+        public static GameObject Build(string name, IEnumerable<string> componentNames, bool asset, bool activate = true, ICollection<string> tableFields = null)
         {
             var wasCreatingAssets = PlayerLoop.CreatingAssets;
             PlayerLoop.CreatingAssets = asset;
+            _tableFields = tableFields;
             try
             {
                 var go = new GameObject(name, asset);
@@ -105,7 +114,50 @@ namespace UnityEngine.Hosting
             finally
             {
                 PlayerLoop.CreatingAssets = wasCreatingAssets;
+                _tableFields = null;
             }
+        }
+
+        /// <summary>Sets the table's field values on a scene root's components; references name scene objects by path, or a prefab as "@" and its Resources path.</summary>
+        internal static void SetFields(GameObject go, RootObject root, IList<GameObject> roots)
+        {
+            if (root.Fields == null) return;
+            var options = new JsonSerializerOptions { IncludeFields = true, Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } };
+            foreach (var entry in root.Fields)
+            {
+                var owner = go.Components.FirstOrDefault(c => SerializedFields(c.GetType()).Any(f => f.Name == entry.Key));
+                if (owner == null)
+                {
+                    Debug.LogError($"{root.Name} has no field {entry.Key}");
+                    continue;
+                }
+                var field = SerializedFields(owner.GetType()).First(f => f.Name == entry.Key);
+                var type = field.FieldType;
+                var element = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (entry.Value.ValueKind == JsonValueKind.Null)
+                    field.SetValue(owner, null); // left empty in the inspector
+                else if (typeof(Object).IsAssignableFrom(type))
+                    field.SetValue(owner, Reference(entry.Value.GetString(), type, roots));
+                else if (element != null && typeof(Object).IsAssignableFrom(element))
+                {
+                    var list = (IList)Activator.CreateInstance(type);
+                    foreach (var path in entry.Value.EnumerateArray()) list.Add(Reference(path.GetString(), element, roots));
+                    field.SetValue(owner, list);
+                }
+                else field.SetValue(owner, entry.Value.Deserialize(type, options));
+            }
+        }
+
+        private static object Reference(string path, Type type, IList<GameObject> roots)
+        {
+            if (path.StartsWith("@")) // a prefab: "@" and its Resources path
+                return type == typeof(GameObject) ? Resources.Load(path.Substring(1)) : ((GameObject)Resources.Load(path.Substring(1))).GetComponent(type);
+            var names = path.Split('/');
+            var go = roots.FirstOrDefault(r => r.name == names[0]);
+            foreach (var name in names.Skip(1))
+                go = go?.transform.Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(c => c.name == name);
+            if (go == null) throw new ArgumentException("no scene object " + path);
+            return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
         }
 
         /// <summary>
@@ -115,7 +167,12 @@ namespace UnityEngine.Hosting
         internal static GameObject BuildPrefab(string path)
         {
             var last = path.Split('/').Last();
-            if (PrefabTable.TryGetValue(path, out var components)) return Build(last, components, true);
+            if (PrefabTable.TryGetValue(path, out var entry))
+            {
+                var prefab = Build(last, entry.Components, true, true, entry.Fields?.Keys);
+                SetFields(prefab, entry, new[] { prefab });
+                return prefab;
+            }
             return Build(last, FindType(last) != null ? new[] { last } : new string[0], true);
         }
 
@@ -159,6 +216,7 @@ namespace UnityEngine.Hosting
             {
                 var type = field.FieldType;
                 var value = field.GetValue(component);
+                if (depth == 0 && _tableFields != null && _tableFields.Contains(field.Name)) continue;
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));

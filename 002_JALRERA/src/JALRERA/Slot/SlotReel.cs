@@ -143,10 +143,9 @@ namespace JALRERA.Slot
                             break;
                             
                         case State.Sliding:
-                            var number = CurrentIndex() + 1;
-                            // Index 0 is reached as 21 because CurrentIndex() + 1 wraps past the
-                            // last slot; this assumes a 20-pattern strip.
-                            if (_stopIndex == number || (_stopIndex == 0 && number == 21)) // 細かい指定を行った最後のめくれの場合
+                            // The index the snap below lands on (1 to the strip's length, which is index 0).
+                            var number = _patterns.Count - (int) System.Math.Floor((RollPosition.y / -ItemHeight) % _patterns.Count);
+                            if (_stopIndex == number || (_stopIndex == 0 && number == _patterns.Count)) // 細かい指定を行った最後のめくれの場合
                             {
                                 // Snaps the position to a whole item boundary so the symbol lines
                                 // up before stopping.
@@ -182,6 +181,7 @@ namespace JALRERA.Slot
             {
                 var pos = RollPosition;
                 pos.Set(RollPosition.x, 0, RollPosition.z);
+                RollPosition = pos;
             }
         }
 
@@ -243,7 +243,9 @@ namespace JALRERA.Slot
             }
 
             // 今の位置からStop抽選で使われたPatternを探す
-            System.Func<List<Pattern>, int> FindLastItem = (l) => l.FindLastIndex(row => row == StopPattern);
+            // Outside Beginner the strip carries Gatyacoin_XL where a Medal is drawn.
+            var seek = StopPattern == Pattern.Medal && !Controller.Settings.IsBegginer ? Pattern.Gatyacoin_XL : StopPattern;
+            System.Func<List<Pattern>, int> FindLastItem = (l) => l.FindLastIndex(row => row == seek);
             // Prefers the nearest matching symbol before the current position; if none, uses the
             // last match anywhere on the strip.
             int useIndex = FindLastItem(_patterns.GetRange(0, current));
