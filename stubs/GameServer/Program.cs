@@ -658,6 +658,7 @@ namespace GameServer
             if (r.Int("scenario") > 0) chara.ScenarioLevel = r.Int("scenario");
             chara.Love += r.Int("love");
             chara.Point += r.Int("point");
+            if (r.Int("point") > 0) u.PointLog.Add(new PointRow { CharacterID = chara.CharacterID, Point = r.Int("point"), Day = DateTime.Today.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) });
             return Answer(u);
         }
 
@@ -786,13 +787,25 @@ namespace GameServer
             });
         }
 
-        // apis/getRanking: the users with character_id, by the points spent on her. Only the current
-        // totals are kept, so every period shows the same list and there is no previous or next one.
+        // apis/getRanking: the users with points spent on character_id in the period that type
+        // ("daily", "weekly" from Monday, "monthly") and date_type (1 = the current one, 2 the one
+        // before...) name; prev is the older period while points were spent before it, next the newer.
         static object Ranking(Req r)
         {
             var characterId = r.Int("character_id");
-            var ranked = _store.All.Where(u => u.Charas.Any(c => c.CharacterID == characterId))
-                .Select(u => new { u.Uid, u.Name, Points = (long)u.Charas.First(c => c.CharacterID == characterId).Point })
+            var page = Math.Max(1, r.Int("date_type", 1));
+            var today = DateTime.Today;
+            DateTime from, to;
+            switch (r.Str("type"))
+            {
+                case "weekly": from = today.AddDays(-(((int)today.DayOfWeek + 6) % 7) - 7 * (page - 1)); to = from.AddDays(7); break;
+                case "monthly": from = new DateTime(today.Year, today.Month, 1).AddMonths(1 - page); to = from.AddMonths(1); break;
+                default: from = today.AddDays(1 - page); to = from.AddDays(1); break;
+            }
+            Func<PointRow, DateTime> day = p => DateTime.ParseExact(p.Day, "yyyy/MM/dd", CultureInfo.InvariantCulture);
+            var log = _store.All.SelectMany(u => u.PointLog.Where(p => p.CharacterID == characterId).Select(p => new { u, p })).ToList();
+            var ranked = log.Where(x => day(x.p) >= from && day(x.p) < to).GroupBy(x => x.u)
+                .Select(g => new { g.Key.Uid, g.Key.Name, Points = g.Sum(x => (long)x.p.Point) })
                 .OrderByDescending(x => x.Points).ToList();
             var ranks = new JsonArray();
             for (int i = 0; i < ranked.Count && i < 100; i++)
@@ -800,7 +813,7 @@ namespace GameServer
             var mine = ranked.FindIndex(x => x.Uid == r.User.Uid);
             return Answer(null, new JsonObject
             {
-                ["prev"] = 0, ["next"] = 0, ["ranks"] = ranks,
+                ["prev"] = log.Any(x => day(x.p) < from) ? page + 1 : 0, ["next"] = page - 1, ["ranks"] = ranks,
                 ["user_rank"] = new JsonObject { ["rank"] = mine < 0 ? -1 : mine + 1, ["name"] = r.User.Name, ["money"] = mine < 0 ? 0 : ranked[mine].Points }
             });
         }

@@ -81,6 +81,9 @@ namespace GameServer
         public int free;
     }
 
+    /// <summary>Points spent on a character on a day (the customer ranking's periods).</summary>
+    public class PointRow { public int CharacterID; public int Point; public string Day; }
+
     public class User
     {
         public string Uid;
@@ -114,6 +117,7 @@ namespace GameServer
         public List<EnqueteRow> Enquetes = new List<EnqueteRow>();
         public List<SpItemRow> SpItems = new List<SpItemRow>();
         public List<DiaHistoryRow> DiaHistory = new List<DiaHistoryRow>();
+        public List<PointRow> PointLog = new List<PointRow>();
 
         public int ItemCount(int itemId)
         {

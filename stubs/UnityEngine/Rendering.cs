@@ -36,20 +36,30 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Plays nothing: a clip "plays" from Play until Stop.</summary>
+    /// <summary>Plays nothing: it logs the clip, which "plays" from Play until Stop, or for the clip's length unless it loops.</summary>
     public sealed class AudioSource : Behaviour
     {
+        private bool _playing;
+        private float _end;
+
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float volume { get; set; } = 1f;
-        public bool isPlaying { get; private set; }
+        public bool isPlaying => _playing && (loop || Time.time < _end);
 
-        public void Play() => isPlaying = clip != null;
+        public void Play()
+        {
+            _playing = clip != null;
+            if (!_playing) return;
+            // a placeholder clip lasts a second
+            _end = Time.time + 1f;
+            Debug.Log($"[Audio] {gameObject.name} plays {clip.name}{(loop ? " (loop)" : string.Empty)}");
+        }
 
         public void PlayDelayed(float delay) => Play();
 
-        public void Stop() => isPlaying = false;
+        public void Stop() => _playing = false;
     }
 
     public sealed class AudioListener : Behaviour

@@ -128,7 +128,8 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        internal readonly List<Toggle> Toggles = new List<Toggle>();
+        // not readonly: a copied group (Instantiate) holds the copied toggles
+        internal List<Toggle> Toggles = new List<Toggle>();
 
         public bool allowSwitchOff { get; set; }
 

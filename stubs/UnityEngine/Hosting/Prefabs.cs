@@ -20,6 +20,7 @@ namespace UnityEngine.Hosting
         private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
+        private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
 
         public sealed class RootObject
         {
@@ -40,6 +41,12 @@ namespace UnityEngine.Hosting
         {
             public Dictionary<string, List<RootObject>> Scenes { get; set; }
             public Dictionary<string, List<string>> Prefabs { get; set; }
+
+            /// <summary>
+            /// Lists of rows the editor would have filled, one row per value of an enum: "Type.listField"
+            /// → the row's enum field, the enum's name, or the rows' names (space-separated).
+            /// </summary>
+            public Dictionary<string, string> Rows { get; set; }
         }
 
         /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
@@ -49,6 +56,7 @@ namespace UnityEngine.Hosting
                                                           new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
             foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
+            foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -162,6 +170,9 @@ namespace UnityEngine.Hosting
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && depth < WireDepth
+                         && RowLists.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var enumField))
+                    field.SetValue(component, Rows(component, type, enumField, depth));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
@@ -177,6 +188,36 @@ namespace UnityEngine.Hosting
                     if (concrete == typeof(UI.Button)) Label(child);
                 }
             }
+        }
+
+        /// <summary>
+        /// A list of rows (see Table.Rows): a child per value of the enum (or name), named after it; a row that
+        /// serializes the enum carries its value; toggle rows are one group, the first on, each with
+        /// the animator of its transition.
+        /// </summary>
+        private static IList Rows(Component owner, Type listType, string enumName, int depth)
+        {
+            var list = (IList)Activator.CreateInstance(listType);
+            var element = listType.GetGenericArguments()[0];
+            var field = SerializedFields(element).FirstOrDefault(f => f.Name == enumName);
+            var enumType = field?.FieldType ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                               .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.IsEnum && (t.FullName == enumName || t.Name == enumName));
+            foreach (var value in enumType != null ? Enum.GetValues(enumType).Cast<object>() : enumName.Split(' '))
+            {
+                var child = new GameObject(value.ToString(), owner.gameObject.IsAsset);
+                child.transform.SetParent(owner.transform, false);
+                // each row is wired as deep as its list's owner, as a prefab of its own would be
+                var row = PlayerLoop.AddComponent(child, element, depth);
+                field?.SetValue(row, value);
+                if (row is UI.Toggle toggle)
+                {
+                    PlayerLoop.AddComponent(child, typeof(Animator), depth);
+                    toggle.group = owner.GetComponent<UI.ToggleGroup>() ?? (UI.ToggleGroup)PlayerLoop.AddComponent(owner.gameObject, typeof(UI.ToggleGroup), depth);
+                    toggle.isOn = list.Count == 0;
+                }
+                list.Add(row);
+            }
+            return list;
         }
 
         /// <summary>Adds the root's editor-wired buttons (see RootObject.Buttons).</summary>

@@ -19,7 +19,7 @@ namespace JALRERA.Games
 
         void Start()
         {
-            RankingUserDataProperty.Subscribe(rankingUserData =>
+            RankingUserDataProperty.Where(rankingUserData => rankingUserData != null).Subscribe(rankingUserData =>
             {
                 // A rank of -1 marks the player as outside the ranking: the saved player name and
                 // a zero amount are shown instead of the row data.

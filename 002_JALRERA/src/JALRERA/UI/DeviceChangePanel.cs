@@ -73,7 +73,7 @@ namespace JALRERA.UI
 			if (IsLoginMethod)
 				_txtLINEDetail.SetTextKey("DetailLoginLine");
 			else
-				_txtLINEDetail.SetTextKey("DetailBackupPasscode");
+				_txtLINEDetail.SetTextKey("DetailBackupLine");
 
 			if (AppSettings.LINE.IsLoggingIn)
 				_txtLINEButton.SetTextKey("LineIsLogin");
