@@ -21,6 +21,7 @@ namespace UnityEngine.Hosting
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
         private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> FrameTable = new Dictionary<string, string>();
 
         public sealed class RootObject
         {
@@ -47,6 +48,9 @@ namespace UnityEngine.Hosting
             /// → the row's enum field, the enum's name, or the rows' names (space-separated).
             /// </summary>
             public Dictionary<string, string> Rows { get; set; }
+
+            /// <summary>References whose blank object sits in a frame of its own (the code hides the frame): "Type.field" → the frame's name.</summary>
+            public Dictionary<string, string> Frames { get; set; }
         }
 
         /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
@@ -57,6 +61,7 @@ namespace UnityEngine.Hosting
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
             foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
             foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
+            foreach (var frame in table.Frames ?? new Dictionary<string, string>()) FrameTable[frame.Key] = frame.Value;
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -182,6 +187,12 @@ namespace UnityEngine.Hosting
                     var concrete = Concrete(type);
                     if (concrete == null) continue;
                     var child = CreateChild(component, field.Name);
+                    if (FrameTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var frameName))
+                    {
+                        var frame = new GameObject(frameName, component.gameObject.IsAsset);
+                        frame.transform.SetParent(component.transform, false);
+                        child.transform.SetParent(frame.transform, false);
+                    }
                     field.SetValue(component, typeof(Transform).IsAssignableFrom(concrete)
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
