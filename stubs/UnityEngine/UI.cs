@@ -128,7 +128,7 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        internal readonly List<Toggle> Toggles = new List<Toggle>();
+        internal List<Toggle> Toggles = new List<Toggle>();
 
         public bool allowSwitchOff { get; set; }
 

@@ -18,6 +18,7 @@ namespace UnityEngine.Hosting
 
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
         private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, ListEntry> ListTable = new Dictionary<string, ListEntry>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
 
@@ -30,19 +31,31 @@ namespace UnityEngine.Hosting
             public bool Shared { get; set; }
         }
 
+        /// <summary>A list field the editor filled: how many entries, and the components each entry carries besides the list's own type.</summary>
+        public sealed class ListEntry
+        {
+            public int Count { get; set; }
+            public List<string> With { get; set; } = new List<string>();
+        }
+
         private sealed class Table
         {
             public Dictionary<string, List<RootObject>> Scenes { get; set; }
             public Dictionary<string, List<string>> Prefabs { get; set; }
+            public Dictionary<string, ListEntry> Lists { get; set; }
         }
 
-        /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
+        /// <summary>
+        /// Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]},
+        /// "Lists": {"Namespace.Type._field": {"Count", "With": [types]}}}.
+        /// </summary>
         public static void LoadTable(string path)
         {
             var table = JsonSerializer.Deserialize<Table>(File.ReadAllText(path),
                                                           new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
             foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
+            foreach (var list in table.Lists ?? new Dictionary<string, ListEntry>()) ListTable[list.Key] = list.Value;
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -156,6 +169,8 @@ namespace UnityEngine.Hosting
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && ListTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var entry))
+                    field.SetValue(component, Entries(component, field.Name, type.GetGenericArguments()[0], entry, depth));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
@@ -171,6 +186,26 @@ namespace UnityEngine.Hosting
                     if (concrete == typeof(UI.Button)) Label(child);
                 }
             }
+        }
+
+        /// <summary>
+        /// A list of components the table says the editor filled: one child named after the field per
+        /// entry; toggles of one list are tabs, in one group on the owner.
+        /// </summary>
+        private static IList Entries(Component owner, string fieldName, Type element, ListEntry entry, int depth)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            var group = typeof(UI.Toggle).IsAssignableFrom(element) ? PlayerLoop.AddComponent(owner.gameObject, typeof(UI.ToggleGroup), depth + 1) as UI.ToggleGroup : null;
+            for (var i = 0; i < entry.Count; i++)
+            {
+                var child = CreateChild(owner, fieldName);
+                foreach (var name in entry.With) PlayerLoop.AddComponent(child, FindType(name), depth + 1);
+                var item = element == typeof(GameObject) ? (object)child : PlayerLoop.AddComponent(child, element, depth + 1);
+                if (item is UI.Toggle toggle) toggle.group = group;
+                if (element == typeof(UI.Button)) Label(child);
+                list.Add(item);
+            }
+            return list;
         }
 
         /// <summary>The label a button made in the editor carries: a child "Text (TMP)" with a TextMeshPro text.</summary>

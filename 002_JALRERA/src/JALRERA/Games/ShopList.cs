@@ -119,18 +119,15 @@ namespace JALRERA.Games {
                                        _toggleBanners[(int) type].isOn = true;
                                        // Sorts by Dia, then by Money when Dia is equal, so a Dia
                                        // of 100 comes before 200, and two items at 100 Dia go by
-                                       // Money. The sort works on the list the first call returns,
-                                       // and the next call builds the rows from a second call.
-                                       Presents.FindAllWithShopEnable().Sort((row1, row2) => {
+                                       // Money. Each tab builds its own table's rows.
+                                       var presents = present ? Presents.FindAllWithShopEnable() : new List<PresentsRow>();
+                                       presents.Sort((row1, row2) => {
                                                          var value = row1.Dia.CompareTo(row2.Dia);
                                                          return value == 0
                                                                     ? row1.Money.CompareTo(row2.Money)
                                                                     : value;
                                                      });
-                                       // Rows from both the Present and Avatar tables are added on
-                                       // every tab; the selected type only sets the toggle and the
-                                       // analytics label.
-                                       Presents.FindAllWithShopEnable().ToObservable()
+                                       presents.ToObservable()
                                                .SelectMany(ShopListRow.CreateAsObservable)
                                                .Subscribe(row => {
                                                               SetScrollContents(row);
@@ -141,13 +138,14 @@ namespace JALRERA.Games {
                                                                                                 .CurrentForceNotify();
                                                                                          };
                                                           });
-                                       Avatars.FindAllWithShopEnable().Sort((row1, row2) => {
+                                       var avatars = present ? new List<AvatarsRow>() : Avatars.FindAllWithShopEnable();
+                                       avatars.Sort((row1, row2) => {
                                                         var value = row1.Dia.CompareTo(row2.Dia);
                                                         return value == 0
                                                                    ? row1.Money.CompareTo(row2.Money)
                                                                    : value;
                                                     });
-                                       Avatars.FindAllWithShopEnable().ToObservable()
+                                       avatars.ToObservable()
                                               .SelectMany(ShopListRow.CreateAvatarAsObservable)
                                               .Subscribe(row => {
                                                              SetScrollContents(row);
