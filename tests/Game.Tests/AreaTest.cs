@@ -16,7 +16,7 @@ namespace Game.Tests
         /// A player past the tutorial (the footer shows, a character contracted) who has earned money
         /// and free dia: both are posted to the server stand-in as the game sends them, before Start.
         /// </summary>
-        internal static void StartToHomeWith(long money, int freeDia)
+        internal static void StartToHomeWith(long money, int freeDia, Action beforeStart = null)
         {
             PlayerPrefs.SetInt("TutorialKey", (int)TutorialManager.Index.Complete);
             PlayerPrefs.Save();
@@ -40,6 +40,7 @@ namespace Game.Tests
                 var contract = new FormUrlEncodedContent(new Dictionary<string, string> { ["uid"] = TextOf("txtUserID").Substring("ID: ".Length), ["character_id"] = "1" });
                 Assert.That(client.PostAsync(url.Replace("bulkGrantItems", "saveUserData"), contract).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
             }
+            beforeStart?.Invoke();
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
             WaitFor("footer/btnArea");

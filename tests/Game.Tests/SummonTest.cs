@@ -1,0 +1,35 @@
+using System.Linq;
+using JALRERA.Games;
+using JALRERA.Manager;
+using NUnit.Framework;
+using UnityEngine.Hosting;
+
+namespace Game.Tests
+{
+    public class SummonTest : GameFixture
+    {
+        [Test]
+        public void OwnedSummonsAreListedAndAnIdleOneIsDispatched()
+        {
+            // two free draws from the gacha endpoint, as the game's gacha sends them, and the free first area
+            AreaTest.StartToHomeWith(0, 0, () => { Post("saveApis/getGachaApi", "gacha_type", "3"); Post("saveApis/getGachaApi", "gacha_type", "3"); Post("areaApis/buyArea", "area_id", "1"); });
+            // the home menu's summon button, as its onClick calls the scene
+            UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Sammons);
+            WaitFor("SummonListRow(Clone)/txtName#2");
+            Assert.That(Shows("SummonListRow(Clone)#3"), Is.False, "only the drawn summons");
+            Assert.That(TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1"), Is.EqualTo("Waiting"));
+            Wait(1);
+
+            Do("click SummonListRow(Clone)/btnSummon#1");
+            WaitFor("DispatchListRow(Clone)/btnAreas#1");
+            Wait(1);
+            Do("click DispatchListRow(Clone)/btnAreas#1");
+            WaitFor("DispatchDetail(Clone)/btnYes");
+            Assert.That(TextOf("DispatchDetail(Clone)/txtAreaName"), Is.EqualTo("Market Street"));
+            Assert.That(TextOf("DispatchDetail(Clone)/txtBaseReward"), Is.EqualTo("100"));
+            Do("click DispatchDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Count(s => !s.DispatchData().IsEmpty()) == 1, 10f), Is.True, "dispatched on the server");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1") == "Market Street", 5f), Is.True, "the row shows its area");
+        }
+    }
+}
