@@ -636,7 +636,7 @@ namespace GameServer
             });
         }
 
-        // saveApis/updateScenario: after a talk: the level reached, love and points gained, money
+        // saveApis/updateScenario: after a talk: a ticket spent, the level reached, love and points gained, money
         // spent on orders, and the presents given (UseItem [{ItemKey, UseCount}]); an avatar given
         // goes to that character.
         static object UpdateScenario(Req r)
@@ -655,6 +655,8 @@ namespace GameServer
                 SpendItem(u, (int)entry["ItemKey"], (int)entry["UseCount"]);
                 GiveAvatar(u, Row("Items", (int)entry["ItemKey"]), chara.CharacterID);
             }
+            // the visit it closes took one of the tickets (the client only asks for one at the gate)
+            u.CharaTicket = Math.Max(0, u.CharaTicket - 1);
             if (r.Int("scenario") > 0) chara.ScenarioLevel = r.Int("scenario");
             chara.Love += r.Int("love");
             chara.Point += r.Int("point");

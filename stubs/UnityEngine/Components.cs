@@ -19,7 +19,15 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public bool IsName(string name) => false;
+        private readonly string _fullPath;
+
+        internal AnimatorStateInfo(string fullPath)
+        {
+            _fullPath = fullPath;
+        }
+
+        /// <summary>The state's "Layer.State" path, or its name alone.</summary>
+        public bool IsName(string name) => _fullPath != null && (_fullPath == name || _fullPath.EndsWith("." + name));
     }
 
     public abstract class ScriptableObject : Object { }

@@ -76,13 +76,28 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps its parameters; no state machine runs.</summary>
+    /// <summary>
+    /// Keeps its parameters. With no controller asset, each layer's state machine is plain: it rests in
+    /// its default state, "Normal" (the state the game's gauges wait for), and a trigger plays the state
+    /// of the trigger's name for one clip, then goes back. The state behaviours the controller would
+    /// carry are made on first ask, and only an animator asked for one runs its states.
+    /// </summary>
     public partial class Animator
     {
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        private readonly HashSet<string> _triggers = new HashSet<string>();
+        private const string DefaultState = "Normal";
+        private const float ClipLength = 0.5f;
+        private static readonly List<Animator> Running = new List<Animator>();
 
-        public void SetTrigger(string name) => _triggers.Add(name);
+        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+        private readonly List<string> _triggers = new List<string>();
+        private readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
+        private string _state = DefaultState;
+        private float _stateEnd;
+
+        public void SetTrigger(string name)
+        {
+            if (!_triggers.Contains(name)) _triggers.Add(name);
+        }
 
         public void ResetTrigger(string name) => _triggers.Remove(name);
 
@@ -92,6 +107,43 @@ namespace UnityEngine
 
         public bool GetBool(string name) => _parameters.TryGetValue(name, out var value) && value is bool b && b;
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => null;
+        public T GetBehaviour<T>() where T : StateMachineBehaviour
+        {
+            var behaviour = _behaviours.OfType<T>().FirstOrDefault();
+            if (behaviour != null) return behaviour;
+            behaviour = (T)System.Activator.CreateInstance(typeof(T), true);
+            _behaviours.Add(behaviour);
+            if (!Running.Contains(this)) Running.Add(this);
+            return behaviour;
+        }
+
+        /// <summary>Each frame, after Update: the animators with behaviours move on through their states.</summary>
+        internal static void UpdateAll()
+        {
+            Running.RemoveAll(a => a == null);
+            foreach (var animator in Running.ToList())
+                if (animator.isActiveAndEnabled) animator.Step();
+        }
+
+        private void Step()
+        {
+            if (_state != DefaultState)
+            {
+                if (Time.time >= _stateEnd) Enter(DefaultState);
+                return;
+            }
+            if (_triggers.Count == 0) return;
+            var trigger = _triggers[0];
+            _triggers.RemoveAt(0);
+            _stateEnd = Time.time + ClipLength;
+            Enter(trigger);
+        }
+
+        private void Enter(string state)
+        {
+            _state = state;
+            var info = new AnimatorStateInfo("Base Layer." + state);
+            foreach (var behaviour in _behaviours.ToList()) behaviour.OnStateEnter(this, info, 0);
+        }
     }
 }

@@ -157,6 +157,7 @@ namespace UnityEngine.SceneManagement
             {
                 var go = Prefabs.Build(root.Name, root.Components, false, false);
                 if (root.Shared) Prefabs.Share(go);
+                if (root.OnClick != null) Prefabs.AddPersistentCall(go, root.OnClick);
                 return go;
             }).ToList();
             foreach (var root in roots) root.SetActive(true);

@@ -14,13 +14,14 @@ namespace UnityPlayer
 {
     public static class Player
     {
-        public const string Help = "commands: click <name|path>[#n, the n-th of that name], type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit, message <object> <method> [args] (a scenario's SendMessageByName through the scene's story engine), param <name> <value> (a scenario's parameter)";
+        public const string Help = "commands: click <name|path>[#n, the n-th of that name], type <name|path> <text>, key <KeyCode>, wait <seconds>, show, quit, message <object> <method> [args] (a scenario's SendMessageByName through the scene's story engine), param <name> <value> (a scenario's parameter), command <id> [args] (a scenario's command, Arg1 on), end (the scenario reaches its end)";
 
         /// <summary>Loads the scene table and the game's scripts, then the first scene.</summary>
         public static void Start(string scene)
         {
             Assembly.Load("Assembly-CSharp");
             PlayerLoop.Reset();
+            GameClockScheduler.Install();
             Prefabs.LoadTable(Path.Combine(AppContext.BaseDirectory, "scenes.json"));
             SceneManager.LoadNow(scene, LoadSceneMode.Single);
             PlayerLoop.Step();
@@ -57,6 +58,17 @@ namespace UnityPlayer
                     if (parts.Length < 3) return "usage: param <name> <value>";
                     if (SceneEngine() == null) return "no story engine";
                     SceneEngine().Param.SetParameter(parts[1], parts[2]);
+                    return string.Empty;
+                case "command":
+                    if (parts.Length < 2) return "usage: command <id> [args]";
+                    if (SceneEngine() == null) return "no story engine";
+                    SceneEngine().ExecuteCommand(parts[1], parts.Length > 2 ? parts[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
+                    PlayerLoop.Step();
+                    return string.Empty;
+                case "end":
+                    if (SceneEngine() == null) return "no story engine";
+                    SceneEngine().EndScenario();
+                    PlayerLoop.Step();
                     return string.Empty;
                 case "quit":
                     Application.Quit();

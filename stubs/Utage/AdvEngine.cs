@@ -226,9 +226,11 @@ namespace Utage
         }
     }
 
-    /// <summary>The characters on stage, each an object under the engine named after the character.</summary>
+    /// <summary>The characters on stage, each an object under the engine named after the character, made from the character prefab.</summary>
     public class AdvGraphicManager
     {
+        private const string CharacterPrefab = "Utage/Character";
+
         private readonly AdvEngine _engine;
         private readonly Dictionary<string, GameObject> _characters = new Dictionary<string, GameObject>();
 
@@ -241,8 +243,9 @@ namespace Utage
         {
             GameObject character;
             if (_characters.TryGetValue(characterName, out character) && character != null) return character;
-            character = new GameObject(characterName);
-            character.transform.SetParent(_engine.transform, false);
+            // a character's setting names its prefab; with no settings sheet every character is "Utage/Character"
+            character = Object.Instantiate(Resources.Load<GameObject>(CharacterPrefab), _engine.transform);
+            character.name = characterName;
             _characters[characterName] = character;
             return character;
         }

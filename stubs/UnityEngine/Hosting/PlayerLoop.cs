@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop: lifecycle messages, coroutines, Invoke, Destroy and
+// Stand-in for the Unity engine's player loop: lifecycle messages, animators, coroutines, Invoke, Destroy and
 // a fixed time step. The host program (stubs/UnityPlayer) and the tests drive it frame by frame.
 using System;
 using System.Collections;
@@ -50,6 +50,7 @@ namespace UnityEngine.Hosting
             RunStarts();
             Broadcast("FixedUpdate");
             Broadcast("Update");
+            Animator.UpdateAll();
             RunInvokes();
             RunCoroutines(false);
             RunStarts();

@@ -18,6 +18,8 @@ namespace UnityEngine.Hosting
 
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
         private static readonly Dictionary<string, List<string>> PrefabTable = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, List<string>> ListTable = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, List<string>> ObjectTable = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
 
@@ -28,21 +30,32 @@ namespace UnityEngine.Hosting
 
             /// <summary>The scene's other objects reference this root's components instead of blank ones.</summary>
             public bool Shared { get; set; }
+
+            /// <summary>A button's persistent onClick call, "Object.Method" or "Object.Method(argument)": a message to the scene's object.</summary>
+            public string OnClick { get; set; }
         }
 
         private sealed class Table
         {
             public Dictionary<string, List<RootObject>> Scenes { get; set; }
             public Dictionary<string, List<string>> Prefabs { get; set; }
+
+            /// <summary>Lists the editor filled: "Type.field" -> the names of the children it holds.</summary>
+            public Dictionary<string, List<string>> Lists { get; set; }
+
+            /// <summary>GameObject references the editor wired to an object with components: "Type.field" -> component types.</summary>
+            public Dictionary<string, List<string>> Objects { get; set; }
         }
 
-        /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}}.</summary>
+        /// <summary>Reads a scene table file: {"Scenes": {name: [{"Name", "Components"}]}, "Prefabs": {path: [types]}, "Lists"/"Objects": {"Type.field": [names/types]}}.</summary>
         public static void LoadTable(string path)
         {
             var table = JsonSerializer.Deserialize<Table>(File.ReadAllText(path),
                                                           new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             foreach (var scene in table.Scenes ?? new Dictionary<string, List<RootObject>>()) Scenes[scene.Key] = scene.Value;
             foreach (var prefab in table.Prefabs ?? new Dictionary<string, List<string>>()) PrefabTable[prefab.Key] = prefab.Value;
+            foreach (var list in table.Lists ?? new Dictionary<string, List<string>>()) ListTable[list.Key] = list.Value;
+            foreach (var entry in table.Objects ?? new Dictionary<string, List<string>>()) ObjectTable[entry.Key] = entry.Value;
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -54,6 +67,16 @@ namespace UnityEngine.Hosting
         {
             SharedComponents.RemoveAll(c => c == null);
             SharedComponents.AddRange(root.GetComponents<Component>().Where(c => !(c is Transform)));
+        }
+
+        /// <summary>Wires the button's onClick as the editor's persistent call would: the message, with its string argument, to the named object.</summary>
+        internal static void AddPersistentCall(GameObject button, string call)
+        {
+            var open = call.IndexOf('(');
+            var target = call.Substring(0, call.LastIndexOf('.', open < 0 ? call.Length - 1 : open));
+            var method = call.Substring(target.Length + 1, (open < 0 ? call.Length : open) - target.Length - 1);
+            var argument = open < 0 ? null : call.Substring(open + 1, call.Length - open - 2);
+            button.GetComponent<UI.Button>().onClick.AddListener(() => GameObject.Find(target).SendMessage(method, argument));
         }
 
         /// <summary>A type by full name, else by short name, from the loaded assemblies.</summary>
@@ -156,10 +179,21 @@ namespace UnityEngine.Hosting
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && depth < WireDepth
+                         && ListTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var names))
+                    field.SetValue(component, Children(component, type.GetGenericArguments()[0], names, depth, (IList)Activator.CreateInstance(type)));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
+                else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
+                    field.SetValue(component, own); // the table put that component on the object itself
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
-                else if (type == typeof(GameObject)) field.SetValue(component, CreateChild(component, field.Name));
+                else if (type == typeof(GameObject))
+                {
+                    var child = CreateChild(component, field.Name);
+                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var types))
+                        foreach (var t in types.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
+                    field.SetValue(component, child);
+                }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
                     var concrete = Concrete(type);
@@ -171,6 +205,22 @@ namespace UnityEngine.Hosting
                     if (concrete == typeof(UI.Button)) Label(child);
                 }
             }
+        }
+
+        /// <summary>A list the editor filled with child objects: one child a name, carrying the element component.</summary>
+        private static IList Children(Component owner, Type element, List<string> names, int depth, IList list)
+        {
+            foreach (var name in names)
+            {
+                var child = CreateChild(owner, name);
+                if (element == typeof(GameObject)) list.Add(child);
+                else if (Concrete(element) is Type concrete)
+                {
+                    list.Add(PlayerLoop.AddComponent(child, concrete, depth + 1));
+                    if (concrete == typeof(UI.Button)) Label(child);
+                }
+            }
+            return list;
         }
 
         /// <summary>The label a button made in the editor carries: a child "Text (TMP)" with a TextMeshPro text.</summary>

@@ -173,7 +173,7 @@ namespace JALRERA.Games.UI.Utages.HellTalk
 
             // If the current chapter's premium is already released, the description is shown in
             // place of the buy button.
-            if ( currentData.IsPremiumReleased( currentData.ScenarioLevelsRow().Chapter ) )
+            if ( currentData.IsPremiumReleased( CharaStills.GetPremiumStillID( currentData.CharacterID, currentData.ScenarioLevelsRow().Chapter ) ) )
             {
                 _txtPremiumDescription.gameObject.SetActive( true );
                 _btnPremiumBanner.gameObject.SetActive( false );
@@ -184,7 +184,7 @@ namespace JALRERA.Games.UI.Utages.HellTalk
             _btnPremiumBanner.OnClickAsObservable().Where( _ => currentData.IsCurrentPremiumChapter() )
                 .SelectMany( _ => CharaPremiumDetail.ShowContentsAsObservable().Do( detail => detail.CharacterData.SetValueAndForceNotify( currentData ) )
                 .SelectMany( detail => detail.OnCloseObservable ) )
-                    .Where( tweenState => tweenState == TweenAnimationState.Start && currentData.IsPremiumReleased( 0 ) )
+                    .Where( tweenState => tweenState == TweenAnimationState.Start && currentData.IsPremiumReleased( CharaStills.GetPremiumStillID( currentData.CharacterID, currentData.ScenarioLevelsRow().Chapter ) ) )
                     .Subscribe( tweenState =>
                     {
                         _txtPremiumDescription.gameObject.SetActive( true );

@@ -1,0 +1,76 @@
+using System.Linq;
+using JALRERA.Games;
+using JALRERA.Manager;
+using NUnit.Framework;
+using UnityEngine.Hosting;
+
+namespace Game.Tests
+{
+    public class HellTest : TalkFixture
+    {
+        /// <summary>One turn: the menu button, then what the talk's scenario leaves in its parameters and its next wait.</summary>
+        private static void Turn(string button, int point, int love, params string[] choose)
+        {
+            WaitFor("talkMenu/" + button);
+            Do("click talkMenu/" + button);
+            foreach (var click in choose)
+            {
+                WaitFor(click);
+                Do("click " + click);
+            }
+            if (choose.Length > 0) Wait(2);     // the list closes, then the menu choice is made
+            Do("param ReturnPoint " + point);
+            Do("param ReturnLove " + love);
+            Do("message hellTalk WaitMessageCode");
+        }
+
+        [Test]
+        public void TicketEntersFourActionsMoveTheGaugesAndTheStoryIsSavedOnLeaving()
+        {
+            PrologueToHome();
+            Do("message homeTalk PlayTutorial Finish");
+            WaitFor("LoginBonusPanel(Clone)");  // the day's first login after the tutorial fills the tickets
+            // money (item 7) and a present (item 11), as a mini game's takings give them
+            Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[{\"ItemId\":7,\"GetCount\":1000},{\"ItemId\":11,\"GetCount\":1}]");
+            Start("Initialize");
+            StartToHome(false);
+            Wait(3);
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
+
+            Do("click btnHell");
+            Do("message hellEntranceTalk WaitMessageCode");
+            WaitFor("btnEntry");
+            Wait(1);
+            Do("click btnEntry");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Wait(1);
+            Do("end");
+            WaitFor("HomeScene/hellTalk");
+
+            Do("command DevilMessage");
+            Do("message hellTalk WaitMessageCode");
+            Turn("btnQuestion", 40, 4);
+            Turn("btnTalking", 20, 2);
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtPointValue") == "60 %", 15f), Is.True, "point gauge after two turns");
+            Assert.That(TextOf("txtLoveValue"), Is.EqualTo("60 %"));
+
+            Turn("btnSpirit", 20, 2, "HellOrderListRow(Clone)", "HellOrderList(Clone)/btnEnter");
+            Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.BaseData.Money < 1000, 5f), Is.True, "the order paid");
+            var money = Database.Instance.SaveData.BaseData.Money;
+
+            Turn("btnPresent", 20, 2, "HellPresentListRow(Clone)/btnConctents", "HellPresentDetail(Clone)/btnEnter");
+            WaitFor("frameStoryStart", 20f);
+            Assert.That(TextOf("hellTalk/txtStoryValue"), Is.EqualTo("1 - 1"));
+
+            Do("click btnStoryStart");
+            Do("message hellTalk WaitMessageCode");
+            Assert.That(PlayerLoop.RunUntil(() => UIManager.Footer.gameObject.activeSelf, 15f), Is.True, "back home");
+            var saved = Post("userApis/getCharacterUserData");
+            Assert.That(saved, Does.Contain("\"ScenarioLevel\":2"));
+            Assert.That(saved, Does.Contain("\"CharaTicket\":2"));
+            Assert.That(saved, Does.Contain("\"Money\":" + money));
+            Assert.That(Characters.CurrentData().ScenarioLevel, Is.EqualTo(2));
+        }
+    }
+}
