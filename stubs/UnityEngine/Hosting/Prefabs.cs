@@ -19,6 +19,7 @@ namespace UnityEngine.Hosting
         private static readonly Dictionary<string, List<RootObject>> Scenes = new Dictionary<string, List<RootObject>>();
         private static readonly Dictionary<string, RootObject> PrefabTable = new Dictionary<string, RootObject>();
         private static readonly Dictionary<string, ListEntry> ListTable = new Dictionary<string, ListEntry>();
+        private static readonly Dictionary<string, List<string>> ObjectTable = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static readonly List<Component> SharedComponents = new List<Component>();
         private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
@@ -44,9 +45,13 @@ namespace UnityEngine.Hosting
         /// <summary>Fields the table sets on the object being built, left unwired.</summary>
         private static ICollection<string> _tableFields;
 
-        /// <summary>A list field the editor filled: how many entries, and the components each entry carries besides the list's own type.</summary>
+        /// <summary>
+        /// A list field the editor filled: the children's names (or how many, named after the field), and the
+        /// components each entry carries besides the list's own type.
+        /// </summary>
         public sealed class ListEntry
         {
+            public List<string> Names { get; set; }
             public int Count { get; set; }
             public List<string> With { get; set; } = new List<string>();
         }
@@ -64,7 +69,11 @@ namespace UnityEngine.Hosting
 
             /// <summary>References whose blank object sits in a frame of its own (the code hides the frame): "Type.field" → the frame's name.</summary>
             public Dictionary<string, string> Frames { get; set; }
-            public Dictionary<string, ListEntry> Lists { get; set; }
+            /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
+            public Dictionary<string, JsonElement> Lists { get; set; }
+
+            /// <summary>GameObject references the editor wired to an object with components: "Type.field" → component types.</summary>
+            public Dictionary<string, List<string>> Objects { get; set; }
         }
 
         /// <summary>
@@ -82,7 +91,11 @@ namespace UnityEngine.Hosting
                                               : prefab.Value.Deserialize<RootObject>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
             foreach (var frame in table.Frames ?? new Dictionary<string, string>()) FrameTable[frame.Key] = frame.Value;
-            foreach (var list in table.Lists ?? new Dictionary<string, ListEntry>()) ListTable[list.Key] = list.Value;
+            foreach (var list in table.Lists ?? new Dictionary<string, JsonElement>())
+                ListTable[list.Key] = list.Value.ValueKind == JsonValueKind.Array
+                                          ? new ListEntry { Names = list.Value.Deserialize<List<string>>() }
+                                          : list.Value.Deserialize<ListEntry>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            foreach (var entry in table.Objects ?? new Dictionary<string, List<string>>()) ObjectTable[entry.Key] = entry.Value;
         }
 
         public static bool HasScene(string name) => Scenes.ContainsKey(name);
@@ -252,9 +265,17 @@ namespace UnityEngine.Hosting
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && ListTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var entry))
                     field.SetValue(component, Entries(component, field.Name, type.GetGenericArguments()[0], entry, depth));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
+                else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
+                    field.SetValue(component, own); // the table put that component on the object itself
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
-                else if (type == typeof(GameObject)) field.SetValue(component, CreateChild(component, field.Name));
+                else if (type == typeof(GameObject))
+                {
+                    var child = CreateChild(component, field.Name);
+                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var types))
+                        foreach (var t in types.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
+                    field.SetValue(component, child);
+                }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
                     var concrete = Concrete(type);
@@ -312,11 +333,11 @@ namespace UnityEngine.Hosting
         {
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
             var group = typeof(UI.Toggle).IsAssignableFrom(element) ? PlayerLoop.AddComponent(owner.gameObject, typeof(UI.ToggleGroup), depth + 1) as UI.ToggleGroup : null;
-            for (var i = 0; i < entry.Count; i++)
+            foreach (var childName in entry.Names ?? Enumerable.Repeat(fieldName, entry.Count).ToList())
             {
-                var child = CreateChild(owner, fieldName);
+                var child = CreateChild(owner, childName);
                 foreach (var name in entry.With) PlayerLoop.AddComponent(child, FindType(name), depth + 1);
-                var item = element == typeof(GameObject) ? (object)child : PlayerLoop.AddComponent(child, element, depth + 1);
+                var item = element == typeof(GameObject) ? (object)child : PlayerLoop.AddComponent(child, Concrete(element) ?? element, depth + 1);
                 if (item is UI.Toggle toggle) toggle.group = group;
                 if (element == typeof(UI.Button)) Label(child);
                 list.Add(item);
