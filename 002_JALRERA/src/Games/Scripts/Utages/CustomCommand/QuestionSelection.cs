@@ -49,8 +49,8 @@ namespace Games.Scripts.Utages.CustomCommand
             var cmdRow = new StringGridRow(RowData.Grid, RowData.RowIndex);
             var paramCharacterStrings = Enumerable.Repeat(string.Empty, RowData.Grid.ColumnIndexTbl.Count).ToList();
             paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Command.QuickToString())] = "DevilMessage";
-            // Passed as-is to DevilMessage, which uses "Pose_Sit" as the pose trigger name.
-            paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg4.QuickToString())] = "Pose_Sit";
+            // Passed as-is to DevilMessage, which uses "Pose_Sit1" as the pose trigger name.
+            paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg4.QuickToString())] = "Pose_Sit1";
             paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg5.QuickToString())] = "Idle1";
             paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg6.QuickToString())] = "Default";
             paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Text.QuickToString())] = devilTextSet;
