@@ -1,5 +1,6 @@
 using JALRERA.Games;
 using JALRERA.Manager;
+using JALRERA.Utility;
 using NUnit.Framework;
 using UnityEngine.Hosting;
 
@@ -39,6 +40,25 @@ namespace Game.Tests
             Do("click btnGachaStone");
             Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.GetDia() == 0, 10f), Is.True, "3 dia spent");
             WaitFor("SummonDetail(Clone)");
+        }
+
+        [Test]
+        public void TheRewardMovieOfferedByTheTalkGivesMedals()
+        {
+            PrologueToHome();
+            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
+            Menu(UIManager.Scene.Gacha);
+            WaitFor("gachaTalk/btnGachaMedal");
+
+            Do("message gachaTalk OpenRewardDialog");
+            WaitFor("Dialog(Clone)");
+            Do("click Dialog(Clone)/btnYes");
+            WaitFor("PresentBoxDetail(Clone)");
+            Assert.That(Database.Instance.SaveData.BaseData.GachaTicket, Is.EqualTo(5));
+            Assert.That(AppConfig.IsWatchedRewardMovie, Is.True, "the talk's lines go back to the usual");
+
+            Do("click PresentBoxDetail(Clone)/btnClose");
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("PresentBoxDetail(Clone)"), 5f), Is.True, "detail closed");
         }
     }
 }
