@@ -19,7 +19,7 @@ namespace Game.Tests
             var owned = SummonCharacters.SaveData().Count;
             WaitFor("SummonListRow(Clone)/txtName#" + owned);
             Assert.That(Shows("SummonListRow(Clone)#" + (owned + 1)), Is.False, "only the drawn summons");
-            Assert.That(TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1"), Is.EqualTo("Waiting"));
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1") == "Waiting", 5f), Is.True, "an idle summon waits");
             Wait(1);
 
             Do("click SummonListRow(Clone)/btnSummon#1");
