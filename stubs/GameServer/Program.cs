@@ -351,7 +351,7 @@ namespace GameServer
             u.DiaHistory.Add(new DiaHistoryRow
             {
                 title = title, contents = title, days = now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture),
-                create_time = now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture),
+                create_time = now.ToString("HH:mm", CultureInfo.InvariantCulture),
                 item_id = itemId, area_id = areaId, character_id = characterId, toll = toll, free = free
             });
         }

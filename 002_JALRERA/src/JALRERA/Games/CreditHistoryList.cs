@@ -70,7 +70,7 @@ namespace JALRERA.Games
 
             _txtEmpty.SetTextKey("EmptyHistoryText");
 
-            _btnClose.GetComponentInChildren<TextMeshProUGUI>().text = TMP_Extentions.ReturnTextKey("BackKana");
+            _btnClose.GetComponentInChildren<TextMeshProUGUI>(true).text = TMP_Extentions.ReturnTextKey("BackKana");
 
             AnalyticsManager.ContentScreen("ソウルストーン履歴", "CreditHistoryList");
 
