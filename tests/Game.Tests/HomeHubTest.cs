@@ -49,7 +49,7 @@ namespace Game.Tests
             => Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == title, 30f), Is.True, title + " never showed");
 
         /// <summary>A player past the tutorial: signed in, a character contracted on the server, then Start.</summary>
-        protected static void StartAfterTutorial()
+        internal static void StartAfterTutorial(System.Action beforeStart = null)
         {
             Start("Initialize");
             WaitFor("btnYes");
@@ -61,6 +61,7 @@ namespace Game.Tests
                 .Subscribe(_ => { }, e => Assert.Fail(e.Message), () => done = true);
             Assert.That(PlayerLoop.RunUntil(() => done, 10f), Is.True, "character contracted");
             TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
+            beforeStart?.Invoke();
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
         }
