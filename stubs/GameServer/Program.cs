@@ -76,6 +76,7 @@ namespace GameServer
 
         static Store _store;
         static JsonObject _master;
+        static string _baseUrl;
         static readonly Random _random = new Random();
         static readonly object _lock = new object();
         static readonly Dictionary<string, Func<Req, object>> _routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgnoreCase);
@@ -93,6 +94,7 @@ namespace GameServer
             }
 
             _master = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "MasterData.json"))).AsObject();
+            _baseUrl = "http://127.0.0.1:" + port + "/";
             _store = new Store(data);
             MapRoutes();
 
@@ -174,6 +176,7 @@ namespace GameServer
             _routes["apis/getMasterData"] = r =>
             {
                 var answer = (JsonObject)_master.DeepClone();
+                answer.Remove("Banners"); // the server's own: the home banners' rows
                 answer["Result"] = JsonSerializer.SerializeToNode(Success(), Store.Json);
                 return answer.ToJsonString();
             };
@@ -234,10 +237,12 @@ namespace GameServer
             });
             _routes["areaApis/useDispatchItem"] = WithUser(UseDispatchItem);
 
-            // Lists (Dia.cs, Ranking.cs, Resource.cs, Sale.cs): no banners or sales events are set up here.
+            // Lists (Dia.cs, Ranking.cs, Resource.cs, Sale.cs): the home banners are MasterData.json's "Banners"
+            // (each image_path a path of this server, answered with an empty body); no sales events are set up here.
             _routes["apis/getDiaHistory"] = WithUser(DiaHistory);
             _routes["apis/getRanking"] = WithUser(Ranking);
-            _routes["banners/getBannersApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = new JsonArray() }));
+            _routes["banners/getBannersApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = Banners() }));
+            foreach (var banner in Table("Banners")) _routes[(string)banner["image_path"]] = r => string.Empty;
             _routes["SalesEvents/getSalesBannerApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = new JsonArray() }));
             _routes["SalesEvents/getSalesEventApi"] = WithUser(r => Answer(null));
 
@@ -311,6 +316,14 @@ namespace GameServer
         // ---- master data ----
 
         static JsonArray Table(string name) { return _master[name] as JsonArray ?? new JsonArray(); }
+
+        // The home banners, each image_path made a full URL of this server.
+        static JsonArray Banners()
+        {
+            var banners = (JsonArray)Table("Banners").DeepClone();
+            foreach (var banner in banners) banner["image_path"] = _baseUrl + (string)banner["image_path"];
+            return banners;
+        }
 
         static JsonNode Row(string table, int id, string key = "ID")
         {

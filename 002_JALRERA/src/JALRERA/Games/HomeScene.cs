@@ -72,7 +72,8 @@ namespace JALRERA.Games
             _txtBattle.SetTextKey("BattleGame");
             
             // This key marks internal data still waiting; the data is deleted whether or not
-            // saving worked, and uploading is tried only when saving succeeds.
+            // saving worked, and uploading is tried only when saving succeeds (deleted once the
+            // upload, which reads it, has ended).
             if (PlayerPrefs.HasKey("DataType"))
             {
                 if (InternalGameData.SaveInternalData())
@@ -83,10 +84,13 @@ namespace JALRERA.Games
                         {
                         })
                         .DoOnCompleted(() => { Debug.Log("InternalGameDataCollectiveReceiptAsObservable"); })
+                        .Finally(InternalGameData.DeleteInternalData)
                         .Subscribe();
                 }
-
-                InternalGameData.DeleteInternalData();
+                else
+                {
+                    InternalGameData.DeleteInternalData();
+                }
             }
 
 
@@ -244,10 +248,9 @@ namespace JALRERA.Games
                                 _rewardVideo.RemainingTimeHander = () =>
                                 {
                                     TimeSpan rest = Rewards.FindSaveData(RewardID.Item).RemainingTimeSpan();
-                                    // Gives the time left as three hours minus the remaining span
-                                    // when a reward is not available, else zero. For example, a
-                                    // remaining span of 1 h gives 2 h.
-                                    return _rewardVideo.CanRewardHandler() ? TimeSpan.Zero : TimeSpan.FromHours(3) - rest;
+                                    // Gives the time left as the row's waiting time minus the
+                                    // elapsed span when a reward is not available, else zero.
+                                    return _rewardVideo.CanRewardHandler() ? TimeSpan.Zero : TimeSpan.FromMinutes(Rewards.FindSaveData(RewardID.Item).SettingTime) - rest;
                                 };
                                 _rewardVideo.ShowRewardContents = () =>
                                 {

@@ -44,9 +44,9 @@ namespace JALRERA.Games
 
         public string GetDateData(double timeStamp)
         {
-            // The epoch is offset by nine hours; a timestamp of 0 yields 09:00 on 1 January 1970
-            // in UTC.
-            return new DateTime(1970, 1, 1, 9, 0, 0, DateTimeKind.Utc).AddSeconds(timeStamp).ToString();
+            // The device's local time of the server's Unix timestamp (read back by ToDate and
+            // compared with DateTime.Now).
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timeStamp).ToLocalTime().ToString();
         }
 
         public bool CanSpecialReward()
