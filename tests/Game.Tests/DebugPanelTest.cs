@@ -1,0 +1,42 @@
+using JALRERA.Manager;
+using JALRERA.Utility;
+using NUnit.Framework;
+using UnityEngine.Hosting;
+
+namespace Game.Tests
+{
+    /// <summary>The debug panel of a debug build at Home: its fields set the player's values and the header follows.</summary>
+    public class DebugPanelTest : GameFixture
+    {
+        [Test]
+        public void FieldsSetDiaMoneyAndTicketsAndTheHeaderFollows()
+        {
+            try
+            {
+                HomeHubTest.StartAfterTutorial(() => AppSettings.IsDebugBuild = true);
+                foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" })
+                {
+                    Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == prompt.Split(':')[0], 30f), Is.True, prompt);
+                    Do("click " + prompt.Split(':')[1]);
+                    if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
+                }
+                Do("message homeTalk WaitMessageCode");
+                WaitFor("DebugButton(Clone)");
+                Do("click btnDebugOpen");
+                Do("type inputCredit 50");
+                Do("type inputMoney 12345");
+                Do("type inputGacha 9");
+                Do("type inputTicket 7");
+                Wait(1);
+                Assert.That(TextOf("txtDiaValue") + " " + TextOf("txtMoneyValue") + " " + TextOf("txtGachaValue"), Is.EqualTo("50 12,345 9"));
+                Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3), "tickets kept to their most");
+                Do("click toggleDebug");
+                Assert.That(AppSettings.IsDebugBuild || Shows("DebugButton(Clone)/panelMenu"), Is.False, "the menu hidden");
+            }
+            finally
+            {
+                AppSettings.IsDebugBuild = false;
+            }
+        }
+    }
+}
