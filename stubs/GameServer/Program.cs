@@ -176,7 +176,8 @@ namespace GameServer
             _routes["apis/getMasterData"] = r =>
             {
                 var answer = (JsonObject)_master.DeepClone();
-                answer.Remove("Banners"); // the server's own: the home banners' rows
+                answer.Remove("Banners"); // the server's own: the home banners' rows and the sales events
+                answer.Remove("SalesEvents");
                 answer["Result"] = JsonSerializer.SerializeToNode(Success(), Store.Json);
                 return answer.ToJsonString();
             };
@@ -238,13 +239,13 @@ namespace GameServer
             _routes["areaApis/useDispatchItem"] = WithUser(UseDispatchItem);
 
             // Lists (Dia.cs, Ranking.cs, Resource.cs, Sale.cs): the home banners are MasterData.json's "Banners"
-            // (each image_path a path of this server, answered with an empty body); no sales events are set up here.
+            // (each image_path a path of this server, answered with an empty body), the sales events its "SalesEvents".
             _routes["apis/getDiaHistory"] = WithUser(DiaHistory);
             _routes["apis/getRanking"] = WithUser(Ranking);
             _routes["banners/getBannersApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = Banners() }));
             foreach (var banner in Table("Banners")) _routes[(string)banner["image_path"]] = r => string.Empty;
             _routes["SalesEvents/getSalesBannerApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = new JsonArray() }));
-            _routes["SalesEvents/getSalesEventApi"] = WithUser(r => Answer(null));
+            _routes["SalesEvents/getSalesEventApi"] = WithUser(r => Answer(null, (JsonObject)NeedRow("SalesEvents", r.Int("event_id"), "Event_Notfound").DeepClone()));
 
             // Reward movies (Reward.cs).
             _routes["rewardApis/checkPlayBack"] = WithUser(r => { RewardRowReady(r.User, r.Int("reward_type_id")); return Answer(r.User); });

@@ -4,12 +4,18 @@ using System.Collections.Generic;
 namespace JALRERA.Games
 {
     /// <summary>
-    /// A sales event's data (SalesEvents/getSalesEventApi). Only the rewards of a rank are read
-    /// so far; the graph bars and users have no members yet.
+    /// A sales event's data (SalesEvents/getSalesEventApi): its title, description, the day the
+    /// rewards are sent and the rewards of each rank (1st, 2nd, 3rd, then 4th to 6th); the graph
+    /// bars and users have no members yet.
     /// </summary>
     [Serializable]
     public class CharaGraphData
     {
+        public string title;
+        public string description;
+        public string distribution_day;
+        public List<RankData> ranks = new List<RankData>();
+
         /// <summary>
         /// The rewards of one rank.
         /// </summary>

@@ -27,7 +27,7 @@ namespace JALRERA.Games
 
 		readonly ReactiveProperty<CharaGraphData> _charaGraphDataProperty = new ReactiveProperty<CharaGraphData>();
 		/// <summary>
-		/// Static and mutable, so it is shared by all instances and any code can change it.
+		/// The event shown: set by the banner that opens the list.
 		/// </summary>
 		public static int eventID = 2;
 		public readonly ReactiveProperty<ListType> ListTypeProperty = new ReactiveProperty<ListType>();
@@ -35,6 +35,36 @@ namespace JALRERA.Games
 		protected override void Start()
 		{
 			base.Start();
+
+			// The event's rewards: one row a rank, then the notice of the day they are sent.
+			_charaGraphDataProperty.Where(data => data != null).Subscribe(data =>
+			{
+				_txtTitle.text = data.title;
+				_txtDiscription.text = data.description;
+				_emptyFrame.SetActive(data.ranks.Count == 0);
+				for (var i = 0; i < data.ranks.Count; i++)
+				{
+					var ranking = i + 1;
+					var rankData = data.ranks[i];
+					CharaGraphCompensationRow.Create(row =>
+					{
+						row._ranking.Value = ranking;
+						row.CharaGraphRankDataProperty.SetValueAndForceNotify(rankData);
+						row.SetParent(_rectContentsParent);
+					});
+				}
+				CharaGraphCompensationRow.Create(row =>
+				{
+					row._ranking.Value = 9;
+					row._distribution_day.Value = data.distribution_day;
+					row.SetParent(_rectContentsParent);
+				});
+			}).AddTo(this);
+
+			ApiManager.AuthAsObservable
+				.SelectMany(api => api.Sale.GetSalesEventDataAsObservable(eventID))
+				.Subscribe(data => _charaGraphDataProperty.Value = data)
+				.AddTo(this);
 		}
 	}
 }

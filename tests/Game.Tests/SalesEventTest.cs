@@ -1,0 +1,29 @@
+using NUnit.Framework;
+using UnityEngine.Hosting;
+
+namespace Game.Tests
+{
+    /// <summary>The sales event's list, opened from its home banner, with the server's event data.</summary>
+    public class SalesEventTest : GameFixture
+    {
+        [Test]
+        public void BannerOpensTheEventWithItsRanksRewards()
+        {
+            HomeHubTest.StartAfterTutorial();
+            foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" })
+            {
+                Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == prompt.Split(':')[0], 30f), Is.True, prompt);
+                Do("click " + prompt.Split(':')[1]);
+                if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
+            }
+            WaitFor("HomeBannerList(Clone)/btnNext");
+            Wait(1);
+            Do("click btnNext");
+            Do("click btnContents");
+            Assert.That(PlayerLoop.RunUntil(() => Shows("CharaGraphList(Clone)") && TextOf("CharaGraphList(Clone)/txtTitle") == "Spring sales", 10f), Is.True, "the event");
+            Wait(1);
+            Assert.That(TextOf("CharaGraphCompensationRow(Clone)/txtItem"), Is.EqualTo("ソウルストーン ×100\nGacha Medal ×3"));
+            Assert.That(TextOf("txtContents"), Does.Contain("2027/01/10"));
+        }
+    }
+}
