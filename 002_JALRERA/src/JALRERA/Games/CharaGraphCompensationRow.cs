@@ -51,21 +51,21 @@ namespace JALRERA.Games
 				case 1:
 					// Sprite name is "ID_" plus the rank, for example "ID_2" for second place.
 					var rImage = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("sprites/rankings", rImage);
+					_imgRank.LoadingSprite("rankings", rImage);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.lightYellow;
 
 					break;
 				case 2:
 					var rImage2 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("sprites/rankings", rImage2);
+					_imgRank.LoadingSprite("rankings", rImage2);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.silver;
 					 
 					break;
 				case 3:
 					var rImage3 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("sprites/rankings", rImage3);
+					_imgRank.LoadingSprite("rankings", rImage3);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.bronze;
 					
