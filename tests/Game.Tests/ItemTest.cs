@@ -1,5 +1,8 @@
 using JALRERA.Games;
+using JALRERA.Manager;
+using JALRERA.UI;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine.Hosting;
 
 namespace Game.Tests
@@ -40,6 +43,40 @@ namespace Game.Tests
             WaitFor("ItemBoxListRow(Clone)/txtName");
             Assert.That(TextOf("ItemBoxListRow(Clone)/txtName"), Does.Contain("Time Smooth"));
             Assert.That(TextOf("ItemBoxListRow(Clone)/txtItemHoldValue"), Does.Contain("1"));
+        }
+        [Test]
+        public void ARecoveryTicketUsedFromTheItemDetailRefillsTheTickets()
+        {
+            AreaTest.StartToHomeWith(0, 0, () =>
+            {
+                Post("saveApis/saveUserItemData", "item_id", "1", "use_flg", "1", "buy_type", "3", "value", "1");
+                Post("saveApis/saveUserData", "chara_ticket", "0");
+            });
+            // as the hell entrance opens it when no ticket is left
+            TweenBaseObject<ItemDetail>.ShowContentsAsObservable().Subscribe(d => d.ItemsRow.SetValueAndForceNotify(Items.FindMaster(ItemID.TicketRecovery)));
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Wait(1);
+            Assert.That(TextOf("ItemDetail(Clone)/txtHoldValue"), Is.EqualTo("1"));
+            Do("click ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => Items.GetItemCount((int)ItemID.TicketRecovery) == 0, 10f), Is.True, "used on the server");
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
+        }
+
+        [Test]
+        public void TheMoneyPackOfTheMoneyLevelIsBoughtWithDia()
+        {
+            AreaTest.StartToHomeWith(0, 5, () => Post("saveApis/saveUserData", "money_level", "2"));
+            Do("click footer/btnItem");
+            var row = 1;
+            WaitFor("ItemListRow(Clone)/txtName#2");
+            while (TextOf("ItemListRow(Clone)/txtName#" + row) != "SpiritoLvDisp") row++;
+            Assert.That(TextOf("ItemListRow(Clone)/txtPrice#" + row), Is.EqualTo("2"));
+            Do("click ItemListRow(Clone)/btnPurchase#" + row);
+            WaitFor("ItemShopDetail(Clone)/btnYes");
+            Do("click ItemShopDetail(Clone)/btnYes");
+            // level 2's pack: 2,000 money for 2 dia
+            Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.BaseData.Money == 2000, 10f), Is.True, "money bought");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtDiaValue") == "3", 5f), Is.True, "dia shown after the purchase");
         }
     }
 }

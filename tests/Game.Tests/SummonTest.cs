@@ -33,5 +33,33 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Count(s => !s.DispatchData().IsEmpty()) == 1, 10f), Is.True, "dispatched on the server");
             Assert.That(PlayerLoop.RunUntil(() => TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1") == "Market Street", 5f), Is.True, "the row shows its area");
         }
+        [Test]
+        public void ARunningDispatchIsHurriedWithTimeSmoothAndCollected()
+        {
+            // a drawn summon working in the free first area (30 minutes: one Time Smooth), two items held
+            AreaTest.StartToHomeWith(0, 0, () =>
+            {
+                Post("areaApis/buyArea", "area_id", "1");
+                Post("saveApis/saveUserItemData", "item_id", "2", "use_flg", "1", "buy_type", "3", "value", "2");
+                Post("areaApis/summonDispatch", "Dispatch", "[{\"AreaId\":1,\"SummonId\":" + Post("saveApis/getGachaApi", "gacha_type", "3").Split(new[] { "\"SummonID\":" }, 2, System.StringSplitOptions.None)[1].Split(',', '}')[0] + "}]");
+            });
+            UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Sammons);
+            WaitFor("SummonListRow(Clone)/btnSummon#1");
+            Wait(1);
+            Do("click SummonListRow(Clone)/btnSummon#1");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Assert.That(TextOf("ItemDetail(Clone)/txtNeedValue"), Is.EqualTo("1"));
+            Do("click ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => Items.GetItemCount((int)ItemID.TimeSmooth) == 1, 10f), Is.True, "one item spent");
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("ItemDetail(Clone)"), 10f), Is.True);
+            Wait(1);
+
+            // the finished row's reward button collects the area's money (more when the drawn summon's type is the area's)
+            var reward = SummonCharacters.SaveData().Single().DispatchData().BonusReward();
+            Assert.That(reward, Is.GreaterThanOrEqualTo(100));
+            Do("click SummonListRow(Clone)/btnRewardGet#1");
+            Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.BaseData.Money == reward, 10f), Is.True, "collected");
+            Assert.That(SummonCharacters.SaveData().All(x => x.DispatchData().IsEmpty()), Is.True);
+        }
     }
 }

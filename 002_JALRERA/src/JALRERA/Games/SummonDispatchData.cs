@@ -91,15 +91,12 @@ namespace JALRERA.Games
         }
 
         /// <summary>
-        /// TimeSmooth items needed to finish the work now: one per started block of the item's
-        /// Value minutes left (one for everything when Value is not set), at least one.
+        /// TimeSmooth items needed to finish the work now: one per started hour left, at least one.
+        /// (The Items master's Value is the count a purchase gives, as the item list shows it.)
         /// </summary>
         public int NeedItemCount()
         {
-            var item = Items.FindMaster(ItemID.TimeSmooth);
-            var minutesPerItem = item != null ? item.Value : 0;
-            if (minutesPerItem <= 0) return 1;
-            var count = (TimeLimit() + minutesPerItem - 1) / minutesPerItem;
+            var count = (TimeLimit() + 59) / 60;
             return count > 1 ? count : 1;
         }
 
