@@ -92,7 +92,7 @@ namespace JALRERA.Games
     public class CharaPremiumDetail : TweenBaseObject<CharaPremiumDetail>
     {
         /// <summary>
-        /// Gem price of one premium story; also passed as StartEP when playback starts.
+        /// Gem price of one premium story.
         /// </summary>
         const int PremiumCost = 10;
 
@@ -266,8 +266,8 @@ namespace JALRERA.Games
 
         private UtageHellTalk.ReflectionData GetReflectionData(int charaId, int chapter)
         {
-            // Starts at episode 1, marked as premium.
-            return new UtageHellTalk.ReflectionData(charaId, chapter, 1, false) { StartEP = PremiumCost, IsPremium = true };
+            // Starts at episode 10 (the premium part), marked as premium.
+            return new UtageHellTalk.ReflectionData(charaId, chapter, 1, false) { StartEP = 10, IsPremium = true };
         }
     }
 }

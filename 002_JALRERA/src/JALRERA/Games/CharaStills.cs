@@ -77,8 +77,9 @@ namespace JALRERA.Games
 
     public static int GetPremiumStillID(int charaId, int chapter)
     {
-      // Throws NullReferenceException when no enabled special still exists for that chapter.
-      return MasterRows(charaId).Find(row => row.IsSpecial && row.Chapter == chapter).ID;
+      // 0 when no enabled special still exists for that chapter.
+      var row = MasterRows(charaId).Find(r => r.IsSpecial && r.Chapter == chapter);
+      return row != null ? row.ID : 0;
     }
   }
 }

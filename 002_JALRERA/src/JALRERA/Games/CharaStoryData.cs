@@ -51,7 +51,7 @@ namespace JALRERA.Games
 		{
 			// 解放済み
 			var charaData = CharacterData();
-			return charaData != null && IsPremium() && charaData.IsPremiumReleased(Chapter);
+			return charaData != null && IsPremium() && charaData.IsPremiumReleased(CharaStills.GetPremiumStillID(CharacterID, Chapter));
 		}
 	}
 }

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using JALRERA.Games;
+using JALRERA.Manager;
+using NUnit.Framework;
+using UnityEngine.Hosting;
+
+namespace Game.Tests
+{
+    public class CharacterTest : GameFixture
+    {
+        [Test]
+        public void TheListHidesLockedOnesAndAPremiumStoryIsBoughtFromTheAlbum()
+        {
+            // character 1 past chapter 1 (scenario level 11), so its special still is offered
+            AreaTest.StartToHomeWith(0, 12, () =>
+            {
+                using (var client = new HttpClient())
+                {
+                    var form = new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        ["uid"] = TextOf("txtUserID").Substring("ID: ".Length),
+                        ["character_id"] = "1", ["scenario"] = "11", ["UseItem"] = "[]"
+                    });
+                    var url = System.Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/saveApis/updateScenario";
+                    Assert.That(client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
+                }
+            });
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#4");
+            Assert.That(TextOf("CharaListRow(Clone)/txtName#1"), Is.EqualTo("Aster"));
+            Assert.That(TextOf("CharaListRow(Clone)/txtName#4"), Is.EqualTo("？？？"), "a character not yet out");
+
+            Do("click CharaListRow(Clone)/btnContents#1");
+            WaitFor("CharaStillRow(Clone)#2");
+            Assert.That(TextOf("CharaAlbum(Clone)/txtName"), Is.EqualTo("Aster"));
+            Assert.That(Shows("CharaStoryRow(Clone)#2"), Is.True, "both chapters");
+            Assert.That(Shows("CharaAlbum(Clone)/btnChange"), Is.False, "already contracted");
+
+            // the special still of chapter 1: the premium offer, bought for 10 of the 12 dia
+            Do("click CharaStillRow(Clone)/btnContents#2");
+            WaitFor("CharaPremiumDetail(Clone)/btnPremiumPurchase");
+            Do("click CharaPremiumDetail(Clone)/btnPremiumPurchase");
+            Assert.That(PlayerLoop.RunUntil(() => Characters.FindSaveData(1).IsPremiumReleased(2), 10f), Is.True, "the server holds the still");
+            Assert.That(Database.Instance.SaveData.BaseData.DiaTotal, Is.EqualTo(2));
+            Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("PurchasePremium") > 0, 5f), Is.True, "offered to play");
+        }
+    }
+}
