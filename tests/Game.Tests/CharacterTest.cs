@@ -37,13 +37,21 @@ namespace Game.Tests
             Assert.That(Shows("CharaStoryRow(Clone)#2"), Is.True, "both chapters");
             Assert.That(Shows("CharaAlbum(Clone)/btnChange"), Is.False, "already contracted");
 
-            // the special still of chapter 1: the premium offer, bought for 10 of the 12 dia
-            Do("click CharaStillRow(Clone)/btnContents#2");
+            // chapter 1's premium story (its special still), bought for 10 of the 12 dia
+            Do("click CharaStoryRow(Clone)/btnContents#1");
+            WaitFor("CharaStoryDetail(Clone)/btnPremiumPurchase");
+            Do("click CharaStoryDetail(Clone)/btnPremiumPurchase");
             WaitFor("CharaPremiumDetail(Clone)/btnPremiumPurchase");
             Do("click CharaPremiumDetail(Clone)/btnPremiumPurchase");
             Assert.That(PlayerLoop.RunUntil(() => Characters.FindSaveData(1).IsPremiumReleased(2), 10f), Is.True, "the server holds the still");
             Assert.That(Database.Instance.SaveData.BaseData.DiaTotal, Is.EqualTo(2));
             Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("PurchasePremium") > 0, 5f), Is.True, "offered to play");
+
+            // the bought still now opens the viewer; the dialog's Yes plays the story
+            Do("click CharaStillRow(Clone)/btnContents#2");
+            WaitFor("CharaStillList(Clone)");
+            Do("click Dialog(Clone)/btnYes#" + AreaTest.DialogTitled("PurchasePremium"));
+            Assert.That(PlayerLoop.RunUntil(() => UIManager.MenuIndexProperty.Value == UIManager.Menu.HellTalkReflection, 5f), Is.True, "the story plays");
         }
     }
 }

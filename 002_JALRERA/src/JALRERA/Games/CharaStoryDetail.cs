@@ -80,7 +80,7 @@ namespace JALRERA.Games
                     if (@_.CharacterData() != null)
                     {
                         // プレミアムルート取得
-                        var charaStill = CharaStills.MasterRows(@_.CharacterID).Find(row => row.Chapter == @_.Chapter);
+                        var charaStill = CharaStills.MasterRows(@_.CharacterID).Find(row => row.Chapter == @_.Chapter && row.IsSpecial);
                         if (charaStill != null)
                         {
                             if (charaStill.IsSpecial)
