@@ -89,6 +89,7 @@ namespace UnityPlayer
             try
             {
                 // as the event system does, a handler's exception is logged and the others still run
+                foreach (var h in handlers.OfType<IPointerEnterHandler>().ToList()) Handle(() => h.OnPointerEnter(data)); // a finger enters where it presses
                 foreach (var h in handlers.OfType<IPointerDownHandler>().ToList()) Handle(() => h.OnPointerDown(data));
                 foreach (var h in handlers.OfType<IPointerUpHandler>().ToList()) Handle(() => h.OnPointerUp(data));
                 foreach (var h in handlers.OfType<IPointerClickHandler>().ToList()) Handle(() => h.OnPointerClick(data));

@@ -1,4 +1,5 @@
 using System.Linq;
+using Games.Scripts.TapGame.Module;
 using JALRERA.Games;
 using JALRERA.Manager;
 using NUnit.Framework;
@@ -10,11 +11,11 @@ namespace Game.Tests
 {
     public class TapGameTest : GameFixture
     {
-        [Test]
-        public void SpiritsWalkInATapScoresAndBackSettles()
+        /// <summary>A player past the tutorial with a contracted character opens the tap game from Home.</summary>
+        private static void ToTapGame(bool firstRun = true)
         {
             TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-            StartToHome();
+            StartToHome(firstRun);
             // a contracted character, as the prologue leaves it: the spirits' points follow its chapter
             Database.Instance.SaveData.BaseData.CharacterId = 1;
             var saved = false;
@@ -26,6 +27,14 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => saved, 30f), Is.True, "character saved");
             UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.TapGame); // the tap game button
             Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "tap game loaded");
+        }
+
+        private static T Module<T>() where T : UnityEngine.Component => UnityEngine.GameObject.Find("TapGameManager").GetComponent<T>();
+
+        [Test]
+        public void SpiritsWalkInATapScoresAndBackSettles()
+        {
+            ToTapGame();
             WaitFor("SdActor(Clone)", 15f);
             var money = Database.Instance.SaveData.BaseData.Money;
             Do("click SdActor(Clone)");
@@ -33,6 +42,47 @@ namespace Game.Tests
             Assert.That(Database.Instance.SaveData.BaseData.Money, Is.GreaterThan(money));
             Do("click btnBack");
             Assert.That(PlayerLoop.RunUntil(() => !SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "back Home");
+        }
+
+        [Test]
+        public void ARedBoxOffersTheMovieForADevilChanceABlueBoxOpens()
+        {
+            ToTapGame();
+            var factory = Module<ActorFactoryModule>();
+            var chances = Items.FindSaveData(ItemID.SmallDevilChance)?.Count ?? 0;
+            factory.SpawnTreasureRedBox();
+            Do("click TreasureActor(Clone)");
+            WaitFor("btnYes");
+            Do("click btnYes"); // watch the movie
+            WaitFor("PresentBoxDetail(Clone)");
+            Assert.That(PlayerLoop.RunUntil(() => (Items.FindSaveData(ItemID.SmallDevilChance)?.Count ?? 0) == chances + 1, 10f), Is.True, "a devil chance granted");
+            Do("wait 3");
+            Assert.That(factory.CurrentTreasureRedCount, Is.Zero);
+
+            factory.SpawnTreasureBlueBox();
+            Do("click TreasureActor(Clone)");
+            Assert.That(factory.CurrentTreasureBlueCount, Is.Zero, "opened");
+            Assert.That(PlayerLoop.RunUntil(() => factory.CanMoving.Value, 10f), Is.True, "moving after the ad");
+        }
+
+        [Test]
+        public void ADevilChanceSpawnsFastForTenSeconds()
+        {
+            ToTapGame();
+            Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[{\"ItemId\":10,\"GetCount\":1}]");
+            Do("click btnBack");
+            Assert.That(PlayerLoop.RunUntil(() => !SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "back Home");
+            ToTapGame(false);
+            var spawner = Module<SdSpawnerModule>();
+            var factory = Module<ActorFactoryModule>();
+            Do("click btnFever");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => spawner.IsFeverTime.Value, 10f), Is.True, "fever");
+            var count = factory.SdActorCount;
+            Do("wait 2");
+            Assert.That(factory.SdActorCount, Is.GreaterThan(count + 5));
+            Assert.That(PlayerLoop.RunUntil(() => !spawner.IsFeverTime.Value, 10f), Is.True, "fever over");
         }
     }
 }
