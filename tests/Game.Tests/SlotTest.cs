@@ -19,11 +19,17 @@ namespace Game.Tests
         /// A player past the tutorial picks the casino on Home, the entrance's scenario shows the
         /// rates, the player takes one and the scenario ends into the slot.
         /// </summary>
-        private static void StartToSlot(long money)
+        private static void StartToSlot(long money, bool senior = false, string takings = null)
         {
             TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
             StartToHome();
+            if (takings != null)
+            {
+                Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", takings); // a mini game's takings
+                StartToHome(false);
+            }
             SaveData.BaseData.Money = money;
+            if (senior) State.ReleasedGrade(Grade.Senior); // as the money a player has earned opens it
             UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Casino); // the casino button
             Assert.That(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AdvEngine>().Any(e => e.Page.ScenarioLabel == "ArenaEntrance"), 30f), Is.True, "entrance talk");
             var engine = UnityEngine.Object.FindObjectsOfType<AdvEngine>().First(e => e.Page.ScenarioLabel == "ArenaEntrance");
@@ -31,6 +37,7 @@ namespace Game.Tests
             engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // Default: the rates show
             Assert.That(TextOf("txtBeginnerCount"), Is.EqualTo("100"));
             Do("wait 1");
+            if (senior) Do("click toggleSenior");
             Do("click btnRate100");
             Do("wait 1");
             Assert.That(engine.Param.GetParameterString("MessageCode"), Is.EqualTo("Entry"));
@@ -130,6 +137,23 @@ namespace Game.Tests
             while (SaveData.BaseData.Money >= 100) Spin(); // until a loss leaves less than a bet
             Assert.That(Interactable("btnStart"), Is.False);
             Assert.That(Interactable("btnFinish"), Is.True);
+        }
+
+        [Test]
+        public void SeniorAutoPlaySpinsByItselfAndSettlesEveryFifty()
+        {
+            StartToSlot(1000000, true, "[{\"ItemId\":4,\"GetCount\":1},{\"ItemId\":7,\"GetCount\":1000000}]");
+            Assert.That(Controller.Settings.IsBegginer, Is.False);
+            Do("click btnAuto");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => Controller.Settings.IsAuto, 10f), Is.True, "auto");
+            Assert.That(PlayerLoop.RunUntil(() => Controller.Settings.Rotate == 50, 300f), Is.True, "50 spins by itself");
+            Do("wait 5"); // the 50th stops, the settlement is sent, the ad between pauses the auto-play
+            var saved = Post("apis/userCheck");
+            Assert.That(saved, Does.Contain("\"SlotCount\":50"));
+            Assert.That(saved, Does.Not.Contain("\"Money\":1000000,"), "the takings settled");
+            Assert.That(Controller.Settings.IsAuto, Is.True, "resumed after the ad");
         }
 
         private static bool Interactable(string name) => PlayerLoop.FindGameObject(name).GetComponent<UnityEngine.UI.Button>().IsInteractable();

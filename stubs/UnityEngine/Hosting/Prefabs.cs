@@ -181,6 +181,11 @@ namespace UnityEngine.Hosting
                 {
                     var list = (IList)Activator.CreateInstance(type);
                     foreach (var path in entry.Value.EnumerateArray()) list.Add(Reference(path.GetString(), element, roots));
+                    if (typeof(UI.Toggle).IsAssignableFrom(element)) // a list of toggles is one set of tabs
+                    {
+                        var group = owner.GetComponent<UI.ToggleGroup>() ?? (UI.ToggleGroup)PlayerLoop.AddComponent(owner.gameObject, typeof(UI.ToggleGroup), 1);
+                        foreach (UI.Toggle toggle in list) toggle.group = group;
+                    }
                     field.SetValue(owner, list);
                 }
                 else field.SetValue(owner, entry.Value.Deserialize(type, options));
