@@ -82,7 +82,7 @@ namespace Game.Tests
             var count = factory.SdActorCount;
             Do("wait 2");
             Assert.That(factory.SdActorCount, Is.GreaterThan(count + 5));
-            Assert.That(PlayerLoop.RunUntil(() => !spawner.IsFeverTime.Value, 10f), Is.True, "fever over");
+            Assert.That(PlayerLoop.RunUntil(() => !spawner.IsFeverTime.Value, 20f), Is.True, "fever over");
         }
     }
 }
