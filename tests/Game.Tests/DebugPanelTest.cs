@@ -13,13 +13,8 @@ namespace Game.Tests
         {
             try
             {
-                HomeHubTest.StartAfterTutorial(() => AppSettings.IsDebugBuild = true);
-                foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" })
-                {
-                    Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == prompt.Split(':')[0], 30f), Is.True, prompt);
-                    Do("click " + prompt.Split(':')[1]);
-                    if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
-                }
+                StartAfterTutorial(() => AppSettings.IsDebugBuild = true);
+                AnswerTheDaysPrompts();
                 Do("message homeTalk WaitMessageCode");
                 WaitFor("DebugButton(Clone)");
                 Do("click btnDebugOpen");

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using JALRERA.Games;
 using JALRERA.Manager;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine;
 using UnityEngine.Hosting;
 using UnityPlayer;
@@ -60,6 +62,39 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+        }
+
+        /// <summary>Runs frames until a dialog with that title shows.</summary>
+        protected static void WaitForDialog(string title)
+            => Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == title, 30f), Is.True, title + " never showed");
+
+        /// <summary>A player past the tutorial: signed in, a character contracted on the server, then Start.</summary>
+        protected static void StartAfterTutorial(System.Action beforeStart = null)
+        {
+            Start("Initialize");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            var done = false;
+            ApiManager.AuthAsObservable
+                .SelectMany(api => api.User.SaveUserDataAsObservable(new BaseData { CharacterId = 1, MoneyLevel = 1, TutorialCompleted = true }))
+                .Subscribe(_ => { }, e => Assert.Fail(e.Message), () => done = true);
+            Assert.That(PlayerLoop.RunUntil(() => done, 10f), Is.True, "character contracted");
+            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
+            beforeStart?.Invoke();
+            Do("click btnStart");
+            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+        }
+
+        /// <summary>Answers the day's prompts at Home in their order: the login bonus, tickets, then (count 4) the review.</summary>
+        protected static void AnswerTheDaysPrompts(int count = 4)
+        {
+            foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" }.Take(count))
+            {
+                WaitForDialog(prompt.Split(':')[0]);
+                Do("click " + prompt.Split(':')[1]);
+                if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
+            }
         }
     }
 }

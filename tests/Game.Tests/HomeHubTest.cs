@@ -43,27 +43,5 @@ namespace Game.Tests
             Do("click btnItem");
             WaitFor("ItemList(Clone)");
         }
-
-        /// <summary>Runs frames until a dialog with that title shows.</summary>
-        protected static void WaitForDialog(string title)
-            => Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == title, 30f), Is.True, title + " never showed");
-
-        /// <summary>A player past the tutorial: signed in, a character contracted on the server, then Start.</summary>
-        internal static void StartAfterTutorial(System.Action beforeStart = null)
-        {
-            Start("Initialize");
-            WaitFor("btnYes");
-            Do("click btnYes");
-            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
-            var done = false;
-            ApiManager.AuthAsObservable
-                .SelectMany(api => api.User.SaveUserDataAsObservable(new BaseData { CharacterId = 1, MoneyLevel = 1, TutorialCompleted = true }))
-                .Subscribe(_ => { }, e => Assert.Fail(e.Message), () => done = true);
-            Assert.That(PlayerLoop.RunUntil(() => done, 10f), Is.True, "character contracted");
-            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-            beforeStart?.Invoke();
-            Do("click btnStart");
-            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
-        }
     }
 }

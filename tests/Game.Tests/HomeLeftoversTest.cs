@@ -10,7 +10,7 @@ namespace Game.Tests
         [Test]
         public void PendingTakingsBannersAndTheRewardVideo()
         {
-            HomeHubTest.StartAfterTutorial(() =>
+            StartAfterTutorial(() =>
             {
                 PlayerPrefs.SetInt("DataType", 1);
                 PlayerPrefs.SetInt("SoulStone", 7);
@@ -23,12 +23,7 @@ namespace Game.Tests
             Assert.That(Post("apis/userCheck"), Does.Contain("\"FreeDia\":7"));
 
             // the day's prompts, then the banners: next, back, a tap follows the link
-            foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" })
-            {
-                Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == prompt.Split(':')[0], 30f), Is.True, prompt);
-                Do("click " + prompt.Split(':')[1]);
-                if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
-            }
+            AnswerTheDaysPrompts();
             WaitFor("HomeBannerListRow(Clone)/btnBanner");
             Wait(1);
             Assert.That(Shows("HomeBannerList(Clone)/btnPrev") || !Shows("HomeBannerList(Clone)/btnNext"), Is.False, "first of two");

@@ -140,32 +140,11 @@ namespace Game.Tests
 
         private static UnityEngine.UI.Button Button(string name) => PlayerLoop.FindGameObject(name).GetComponent<UnityEngine.UI.Button>();
 
-        /// <summary>Runs frames until a dialog with that title (or text) shows.</summary>
-        private static void WaitForDialog(string title)
-            => Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == title, 30f), Is.True, title + " never showed");
-
         /// <summary>A player past the tutorial at Home, the day's prompts answered (login bonus, tickets, and the review unless answered before Start).</summary>
         private static void ToHome(System.Action answered = null)
         {
-            Start("Initialize");
-            WaitFor("btnYes");
-            Do("click btnYes");
-            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
-            var done = false;
-            ApiManager.AuthAsObservable
-                .SelectMany(api => api.User.SaveUserDataAsObservable(new BaseData { CharacterId = 1, MoneyLevel = 1, TutorialCompleted = true }))
-                .Subscribe(_ => { }, e => Assert.Fail(e.Message), () => done = true);
-            Assert.That(PlayerLoop.RunUntil(() => done, 10f), Is.True, "character contracted");
-            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-            answered?.Invoke();
-            Do("click btnStart");
-            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
-            foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" }.Take(answered == null ? 4 : 2))
-            {
-                WaitForDialog(prompt.Split(':')[0]);
-                Do("click " + prompt.Split(':')[1]);
-                if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
-            }
+            StartAfterTutorial(answered);
+            AnswerTheDaysPrompts(answered == null ? 4 : 2);
             Wait(2);
         }
     }

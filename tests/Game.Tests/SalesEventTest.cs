@@ -9,13 +9,8 @@ namespace Game.Tests
         [Test]
         public void BannerOpensTheEventWithItsRanksRewards()
         {
-            HomeHubTest.StartAfterTutorial();
-            foreach (var prompt in new[] { "LoginBonus:btnYes", "HellTicketRecovery:btnYes", "Questionnaire:btnYes", "ReviewRequest:btnNo" })
-            {
-                Assert.That(PlayerLoop.RunUntil(() => Shows("Dialog(Clone)/txtTitle") && TextOf("Dialog(Clone)/txtTitle") == prompt.Split(':')[0], 30f), Is.True, prompt);
-                Do("click " + prompt.Split(':')[1]);
-                if (prompt.StartsWith("LoginBonus")) Do("click btnClose");
-            }
+            StartAfterTutorial();
+            AnswerTheDaysPrompts();
             WaitFor("HomeBannerList(Clone)/btnNext");
             Wait(1);
             Do("click btnNext");

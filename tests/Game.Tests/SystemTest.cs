@@ -13,7 +13,7 @@ namespace Game.Tests
         public void InterstitialEveryFifthCallAndSoundSwitchesKeptAcrossARestart()
         {
             // past scenario level 10, no purchase: interstitials are allowed; ten list buttons, two ads
-            HomeHubTest.StartAfterTutorial(() => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11"));
+            StartAfterTutorial(() => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11"));
             Assert.That(PlayerLoop.RunUntil(() => Log.Any(l => l.Contains("[Audio] SoundManager plays Home")), 10f), Is.True, "home music");
             var before = Log.Count(l => l.StartsWith("ShowInterstitialAd: Network"));
             for (var i = 0; i < 10; i++, Wait(1.1f)) Do("click btnSammons");
