@@ -72,7 +72,7 @@ namespace UnityEngine.Hosting
             /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
             public Dictionary<string, JsonElement> Lists { get; set; }
 
-            /// <summary>GameObject references the editor wired to an object with components: "Type.field" → component types.</summary>
+            /// <summary>References the editor wired to an object with more components: "Type.field" → component types.</summary>
             public Dictionary<string, List<string>> Objects { get; set; }
         }
 
@@ -292,6 +292,8 @@ namespace UnityEngine.Hosting
                         frame.transform.SetParent(component.transform, false);
                         child.transform.SetParent(frame.transform, false);
                     }
+                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var with))
+                        foreach (var t in with.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                     field.SetValue(component, typeof(Transform).IsAssignableFrom(concrete)
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));

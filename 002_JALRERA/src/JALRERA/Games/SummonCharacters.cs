@@ -32,13 +32,12 @@ namespace JALRERA.Games
 		}
 
 		/// <summary>
-		/// Throws when the summon has no save row, because FindSaveData returns null. Without
-		/// EndDays the end time is treated as unbounded.
+		/// Without a save row (not owned) or without EndDays the end time is treated as unbounded.
 		/// </summary>
 		public DateTime WorkingTimeDate()
 		{
-			string endDays = SummonCharacters.FindSaveData(ID).EndDays;
-			if (endDays != null)
+			var data = SummonCharacters.FindSaveData(ID);
+			if (data != null && data.EndDays != null)
 			{
 				return SummonCharacters.FindSaveData(ID).EndDateTime();
 			}
@@ -47,9 +46,13 @@ namespace JALRERA.Games
 			}
 		}
 
+		/// <summary>
+		/// No bonus (0) without a save row (not owned).
+		/// </summary>
 		public double BonusDate()
 		{
-			return SummonCharacters.FindSaveData(ID).BonusRate();
+			var data = SummonCharacters.FindSaveData(ID);
+			return data != null ? data.BonusRate() : 0;
 		}
 
 		/// <summary>

@@ -119,8 +119,9 @@ namespace JALRERA.Games
 						.Subscribe();
 				});
 
+			// A summon not owned (listed by "show all") has no job to start or collect.
 			SummonSelected
-				.Where(a => a != null)
+				.Where(a => a != null && SummonCharacters.FindSaveData(a.ID) != null)
 				.Subscribe(row =>
 				{
 					AnalyticsManager.SelectContent("ボタン", row.Name);
@@ -213,7 +214,7 @@ namespace JALRERA.Games
 				.Where(rows => rows != null)
 				.Subscribe(rows =>
 				{
-					// Rows are created once per saved creature; any beyond the current list length
+					// Rows are created once per master creature; any beyond the current list length
 					// are hidden and disabled instead of destroyed.
 					ContentsRows
 						.ToObservable()
@@ -238,9 +239,9 @@ namespace JALRERA.Games
 
 			_rectContentsParent.RemoveChildrens();
 
-			// One row is created per saved creature, and the first sorted list is pushed only
-			// after all rows exist, so every index below is filled.
-			SummonCharacters.SaveData()
+			// One row is created per master creature, as "show all" lists the unowned ones too, and
+			// the first sorted list is pushed only after all rows exist, so every index below is filled.
+			SummonCharacters.Master()
 				.ToObservable()
 				.SelectMany(_ => ContentChildren<SummonListRow>.CreateAsObservable())
 				.Do(listRow =>
