@@ -70,13 +70,33 @@ namespace Game.Tests
             var row = 1;
             WaitFor("ItemListRow(Clone)/txtName#2");
             while (TextOf("ItemListRow(Clone)/txtName#" + row) != "SpiritoLvDisp") row++;
-            Assert.That(TextOf("ItemListRow(Clone)/txtPrice#" + row), Is.EqualTo("2"));
+            Assert.That(TextOf("ItemListRow(Clone)/framePrice/txtPrice#" + row), Is.EqualTo("2"));
             Do("click ItemListRow(Clone)/btnPurchase#" + row);
             WaitFor("ItemShopDetail(Clone)/btnYes");
             Do("click ItemShopDetail(Clone)/btnYes");
             // level 2's pack: 2,000 money for 2 dia
             Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.BaseData.Money == 2000, 10f), Is.True, "money bought");
             Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtDiaValue") == "3", 5f), Is.True, "dia shown after the purchase");
+        }
+
+        [Test]
+        public void TheMovieRewardPlaysTheAdAndShowsTheItemReceived()
+        {
+            AreaTest.StartToHomeWith(0, 0);
+            Do("click footer/btnItem");
+            var row = 1;
+            WaitFor("ItemListRow(Clone)/txtName#2");
+            while (TextOf("ItemListRow(Clone)/txtName#" + row) != "Movie Reward") row++;
+            Do("click ItemListRow(Clone)/btnPurchase#" + row);
+            WaitFor("ItemShopDetail(Clone)/btnYes");
+            Do("click ItemShopDetail(Clone)/btnYes");
+            // checkPlayBack, the ad watched to the end, playbackPresent: the item is in the server's present box
+            WaitFor("PresentBoxDetailRow(Clone)/txtName");
+            var received = Database.Instance.SaveData.UserRewardItemData;
+            Assert.That(TextOf("PresentBoxDetailRow(Clone)/txtName"), Is.EqualTo(Items.FindMaster(received.ID).Name));
+            Assert.That(Database.Instance.SaveData.UserPresentBoxData.Exists(p => p.ItemID == received.ID), Is.True, "in the present box");
+            Do("click PresentBoxDetail(Clone)/btnClose");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("ItemListRow(Clone)/txtDescription#" + row) == "SoldOut", 5f), Is.True, "not again until the wait is over");
         }
     }
 }
