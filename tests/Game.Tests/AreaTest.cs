@@ -100,5 +100,20 @@ namespace Game.Tests
             Assert.That(TextOf("CreditListRow(Clone)/txtDescription"), Is.EqualTo("10 dia"));
             Assert.That(Areas.GetSaveData(2).ReleaseCount, Is.EqualTo(1), "not expanded");
         }
+
+        [Test]
+        public void AReleasedAreaIsExpandedWithDia()
+        {
+            StartToHomeWith(1000, 5, () => Post("areaApis/buyArea", "area_id", "2"));
+            Do("click footer/btnArea");
+            WaitFor("AreaListRow(Clone)#3");
+            Do("click AreaListRow(Clone)/btnContents#2");
+            WaitFor("AreaDetail(Clone)/btnYes");
+            Assert.That(TextOf("AreaDetail(Clone)/txtReleseValue"), Is.EqualTo("5"));
+            Do("click AreaDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => DialogTitled("AreaExtension") > 0, 5f), Is.True, "expansion told");
+            Assert.That(Areas.GetSaveData(2).ReleaseCount, Is.EqualTo(2), "expanded on the server");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtDiaValue") == "0", 5f), Is.True, "dia shown after the expansion");
+        }
     }
 }
