@@ -53,5 +53,26 @@ namespace Game.Tests
             Do("click Dialog(Clone)/btnYes#" + AreaTest.DialogTitled("PurchasePremium"));
             Assert.That(PlayerLoop.RunUntil(() => UIManager.MenuIndexProperty.Value == UIManager.Menu.HellTalkReflection, 5f), Is.True, "the story plays");
         }
+
+        [Test]
+        public void TheContractIsChangedWithABoysMediatorFromTheAlbum()
+        {
+            AreaTest.StartToHomeWith(0, 0, () => Post("saveApis/saveUserItemData", "item_id", "3", "use_flg", "1", "buy_type", "3", "value", "1"));
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#2");
+            Do("click CharaListRow(Clone)/btnContents#2");
+            WaitFor("CharaAlbum(Clone)/btnChange");
+            Wait(1); // taps count once the album has opened
+            Do("click CharaAlbum(Clone)/btnChange");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Assert.That(TextOf("ItemDetail(Clone)/txtHoldValue"), Is.EqualTo("1"));
+            Do("click ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("ChangeNomination") > 0, 5f), Is.True, "asked to confirm");
+            Do("click Dialog(Clone)/btnYes#" + AreaTest.DialogTitled("ChangeNomination"));
+            Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("ChangeCharaComp") > 0, 10f), Is.True, "change told");
+            Assert.That(Characters.CurrentRow().Name, Is.EqualTo("Briar"), "contracted on the server");
+            Assert.That(Items.GetItemCount((int)ItemID.BoysMediator), Is.EqualTo(0), "the mediator used");
+            Assert.That(Shows("CharaAlbum(Clone)/btnChange"), Is.False, "no second change offered");
+        }
     }
 }
