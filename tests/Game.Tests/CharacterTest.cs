@@ -32,6 +32,9 @@ namespace Game.Tests
             Assert.That(TextOf("CharaListRow(Clone)/txtName#4"), Is.EqualTo("？？？"), "a character not yet out");
 
             Do("click CharaListRow(Clone)/btnContents#1");
+            WaitFor("CharaDetail(Clone)/btnAlbum");
+            Wait(1); // taps count once the detail has opened
+            Do("click CharaDetail(Clone)/btnAlbum");
             WaitFor("CharaStillRow(Clone)#2");
             Assert.That(TextOf("CharaAlbum(Clone)/txtName"), Is.EqualTo("Aster"));
             Assert.That(Shows("CharaStoryRow(Clone)#2"), Is.True, "both chapters");
@@ -55,24 +58,45 @@ namespace Game.Tests
         }
 
         [Test]
-        public void TheContractIsChangedWithABoysMediatorFromTheAlbum()
+        public void TheContractIsChangedWithABoysMediatorFromTheDetail()
         {
             AreaTest.StartToHomeWith(0, 0, () => Post("saveApis/saveUserItemData", "item_id", "3", "use_flg", "1", "buy_type", "3", "value", "1"));
             Do("click footer/btnDevil");
             WaitFor("CharaListRow(Clone)#2");
             Do("click CharaListRow(Clone)/btnContents#2");
-            WaitFor("CharaAlbum(Clone)/btnChange");
-            Wait(1); // taps count once the album has opened
-            Do("click CharaAlbum(Clone)/btnChange");
+            WaitFor("CharaDetail(Clone)/btnChange");
+            Wait(1);
+            Do("click CharaDetail(Clone)/btnChange");
             WaitFor("ItemDetail(Clone)/btnYes");
             Assert.That(TextOf("ItemDetail(Clone)/txtHoldValue"), Is.EqualTo("1"));
             Do("click ItemDetail(Clone)/btnYes");
             Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("ChangeNomination") > 0, 5f), Is.True, "asked to confirm");
             Do("click Dialog(Clone)/btnYes#" + AreaTest.DialogTitled("ChangeNomination"));
-            Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("ChangeCharaComp") > 0, 10f), Is.True, "change told");
+            Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("Briar に契約を変更しました") > 0, 10f), Is.True, "change told");
             Assert.That(Characters.CurrentRow().Name, Is.EqualTo("Briar"), "contracted on the server");
             Assert.That(Items.GetItemCount((int)ItemID.BoysMediator), Is.EqualTo(0), "the mediator used");
-            Assert.That(Shows("CharaAlbum(Clone)/btnChange"), Is.False, "no second change offered");
+            Assert.That(Shows("CharaDetail(Clone)/btnChange"), Is.False, "no second change offered");
+        }
+
+        [Test]
+        public void AvatarPartsChosenInTheDetailAreWorn()
+        {
+            AreaTest.StartToHomeWith(0, 0);
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#1");
+            Do("click CharaListRow(Clone)/btnContents#1");
+            WaitFor("CharaDetail(Clone)/btnAvatar");
+            Wait(1);
+            Do("click CharaDetail(Clone)/btnAvatar");
+            // the jacket on its own, then the second of the accessories
+            WaitFor("CharaAvatarRow(Clone)/toggleContents#3");
+            Wait(1);
+            Do("click CharaAvatarRow(Clone)/toggleContents#1");
+            Do("click CharaAvatarRow(Clone)/toggleContents#3");
+            Do("click CharaAvatar(Clone)/btnChange");
+            Assert.That(PlayerLoop.RunUntil(() => Characters.FindSaveData(1).IsMountingAvatar(23), 10f), Is.True, "worn on the server");
+            Assert.That(Characters.FindSaveData(1).AvatarData(), Is.EqualTo(new Dictionary<string, int> { { "Dress", 21 }, { "Necklace", 0 }, { "Wrist", 23 } }));
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("CharaAvatar(Clone)"), 5f), Is.True, "the avatar screen closes");
         }
     }
 }

@@ -50,15 +50,15 @@ namespace JALRERA.Games
                 SoundManager.PlaySE("OK");
                 AnalyticsManager.SelectContent("ボタン", CharactersRow.Value.Name);
 
-                // Only characters that have appeared open the album; others just get an info
-                // dialog.
+                // Only characters that have appeared open their detail (profile, avatar, album,
+                // contract); others just get an info dialog.
                 if (CharactersRow.Value.Enable)
                 {
-                    TweenBaseObject<CharaAlbum>.ShowContentsAsObservable().Subscribe(detail =>
+                    TweenBaseObject<CharaDetail>.ShowContentsAsObservable().Subscribe(detail =>
                     {
                         detail.CloseButtonEnable.SetValueAndForceNotify(true);
                         detail.CharactersRow = CharactersRow;
-                        // Restores the list screen analytics name when the album closes.
+                        // Restores the list screen analytics name when the detail closes.
                         detail.OnCloseComplete += () => AnalyticsManager.ContentScreen("キャラクター一覧", "CharaList");
                     });
                 }
