@@ -3,6 +3,7 @@ using JALRERA.Games;
 using JALRERA.Manager;
 using JALRERA.Slot;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine.Hosting;
 using UnityEngine.SceneManagement;
 using Utage;
@@ -23,21 +24,32 @@ namespace Game.Tests
         {
             TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
             StartToHome();
-            if (takings != null)
+            if (takings != null || senior)
             {
-                Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", takings); // a mini game's takings
+                if (takings != null) Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", takings); // a mini game's takings
+                if (senior) Post("saveApis/updateScenario", "character_id", "1", "scenario", "11"); // a character past level 10 opens Senior
                 StartToHome(false);
             }
             SaveData.BaseData.Money = money;
-            if (senior) State.ReleasedGrade(Grade.Senior); // as the money a player has earned opens it
             UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Casino); // the casino button
             Assert.That(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<AdvEngine>().Any(e => e.Page.ScenarioLabel == "ArenaEntrance"), 30f), Is.True, "entrance talk");
             var engine = UnityEngine.Object.FindObjectsOfType<AdvEngine>().First(e => e.Page.ScenarioLabel == "ArenaEntrance");
             engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // no code yet: Default
+            Assert.That(Shows("toggleSenior"), Is.False);
             engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // Default: the rates show
             Assert.That(TextOf("txtBeginnerCount"), Is.EqualTo("100"));
+            if (senior)
+            {
+                Assert.That(engine.Param.GetParameterString("MessageCode"), Is.EqualTo("Release_Senior"));
+                Assert.That(Shows("toggleSenior"), Is.True);
+                engine.ExecuteCommand("SendMessageByName", "ArenaEntranceTalk", "WaitMessageCode"); // the release told
+            }
             Do("wait 1");
-            if (senior) Do("click toggleSenior");
+            if (senior)
+            {
+                Do("click toggleSenior");
+                Assert.That(engine.Param.GetParameterString("MessageCode"), Is.EqualTo("Select_Senior"));
+            }
             Do("click btnRate100");
             Do("wait 1");
             Assert.That(engine.Param.GetParameterString("MessageCode"), Is.EqualTo("Entry"));
@@ -151,9 +163,38 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => Controller.Settings.Rotate == 50, 300f), Is.True, "50 spins by itself");
             Do("wait 5"); // the 50th stops, the settlement is sent, the ad between pauses the auto-play
             var saved = Post("apis/userCheck");
-            Assert.That(saved, Does.Contain("\"SlotCount\":50"));
+            Assert.That(saved, Does.Contain("\"SlotCount\":100"), "Senior leaves Beginner's quota");
             Assert.That(saved, Does.Not.Contain("\"Money\":1000000,"), "the takings settled");
             Assert.That(Controller.Settings.IsAuto, Is.True, "resumed after the ad");
+        }
+
+        /// <summary>The lottery's draw replaced on every spin from now, as the debug panel's flags do.</summary>
+        private static void Force(Pattern pattern)
+            => Controller.MachineStateProperty.Where(s => s == MachineState.StartWait).Subscribe(_ => Controller.Settings.LotterySystem.SetPattern(pattern));
+
+        [Test]
+        public void ASeniorMedalStopsOnTheGachaCoin()
+        {
+            StartToSlot(100000, true);
+            Force(Pattern.Medal); // Senior's strip carries Gatyacoin_XL for it
+            Spin();
+            Assert.That(new[] { "Reel1", "Reel2", "Reel3" }.Select(n => Shown(UnityEngine.GameObject.Find(n).GetComponent<SlotReel>())), Is.All.EqualTo(Pattern.Gatyacoin_XL));
+            Assert.That(Controller.Settings.Medal, Is.EqualTo(1));
+        }
+
+        [Test]
+        public void AfterTheFiftySpinSettlementFinishSendsOnlyWhatCameAfter()
+        {
+            StartToSlot(100000, true, "[{\"ItemId\":7,\"GetCount\":100000}]");
+            Force(Pattern.Empty);
+            Controller.Settings.Rotate = 49; // the 50th spin next
+            Spin();
+            Do("wait 2"); // the 50th settles
+            var settled = SaveData.BaseData.Money; // the server's answer
+            Spin();
+            Do("click btnFinish");
+            Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 30f), Is.True, "back Home");
+            Assert.That(Post("apis/userCheck"), Does.Contain("\"Money\":" + (settled - 100) + ","), "one more bet lost");
         }
 
         private static bool Interactable(string name) => PlayerLoop.FindGameObject(name).GetComponent<UnityEngine.UI.Button>().IsInteractable();

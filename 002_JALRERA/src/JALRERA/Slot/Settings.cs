@@ -337,7 +337,15 @@ namespace JALRERA.Slot
             // Deferred: nothing is sent until subscribed, and each subscription sends the report
             // again.
             return Observable.Create<Unit>
-            (observer => ApiManager.AuthAsObservable.SelectMany(api => api.Item.CollectiveReceiptItemDataAsObservable(MiniGameType.Slot, SoulStone, Spirit, getItemData, slotType, Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount)).Subscribe(observer));
+            (observer =>
+            {
+                // What the server has taken leaves the session's tallies, so a later report (after
+                // the 50-spin settlement or the reward-movie continue) sends only what came after.
+                int soulStone = SoulStone, spirit = Spirit;
+                return ApiManager.AuthAsObservable.SelectMany(api => api.Item.CollectiveReceiptItemDataAsObservable(MiniGameType.Slot, soulStone, spirit, getItemData, slotType, Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount))
+                    .Do(_ => { SoulStone -= soulStone; Spirit -= spirit; Medal -= getItemData[0].GetCount; })
+                    .Subscribe(observer);
+            });
             
         }
         
@@ -347,9 +355,8 @@ namespace JALRERA.Slot
         public void Rotation()
         {
             Rotate++;
-            // Decrements the quota for every grade, so it can go below zero outside Beginner; only
-            // the Beginner checks read it.
-            Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount--; // 初心者モード時のみ回転数制限を使う
+            if (IsBegginer)
+                Database<Manager.Database>.Instance.SaveData.UserGameData.SlotCount--; // 初心者モード時のみ回転数制限を使う
         }
 
         /// <summary>

@@ -289,6 +289,9 @@ namespace JALRERA.Games.UI.Utages
                     // シナリオの再生が終わったので、グレードとレートの選択欄を表示
                     AnimationGradeAndRateAsObservable(true)
                         .Subscribe();
+                    // What the player's level has opened (the Home badge) is released next, one message each.
+                    if (State.CanRelease())
+                        goto default;
                     break;
                 case MessageCodes.Empty:
                 case MessageCodes.Entry:
