@@ -1,4 +1,5 @@
 using System.Linq;
+using Games.Scripts.TapGame.Actor;
 using Games.Scripts.TapGame.Module;
 using JALRERA.Games;
 using JALRERA.Manager;
@@ -35,10 +36,25 @@ namespace Game.Tests
         public void SpiritsWalkInATapScoresAndBackSettles()
         {
             ToTapGame();
-            WaitFor("SdActor(Clone)", 15f);
+            // the walk areas as the scene lays them out: the sides off either edge of the centre
+            UnityEngine.GameObject.Find("leftCollider2D").transform.position = new UnityEngine.Vector3(-3, 0, 0);
+            UnityEngine.GameObject.Find("rightCollider2D").transform.position = new UnityEngine.Vector3(3, 0, 0);
+            Do("wait 9");
+            Assert.That(Shows("SdActor(Clone)"), Is.False, "none before the spawn timer");
+            WaitFor("SdActor(Clone)", 2f);
+            var spirit = PlayerLoop.FindGameObject("SdActor(Clone)").transform;
+            Assert.That(System.Math.Abs(spirit.position.x), Is.GreaterThan(2.5f), "comes in from a side");
+            Assert.That(PlayerLoop.RunUntil(() => System.Math.Abs(spirit.position.x) <= 0.5f, 5f), Is.True, "walks into the centre");
+
             var money = Database.Instance.SaveData.BaseData.Money;
             Do("click SdActor(Clone)");
+            var text = UnityEngine.Object.FindObjectsOfType<SpritTextEffectAnimation>().Single(t => t.transform.parent == null); // left behind by the spirit
+            Assert.That(text.GetComponentInChildren<TMPro.TextMeshPro>().text, Is.EqualTo((Database.Instance.SaveData.BaseData.Money - money).ToString()));
+            var y = text.transform.position.y;
+            Do("wait 0.25");
+            Assert.That(text.transform.position.y, Is.GreaterThan(y), "rises");
             Do("wait 1");
+            Assert.That(UnityEngine.Object.FindObjectsOfType<SpritTextEffectAnimation>().Any(t => t.transform.parent == null), Is.False, "gone once risen");
             Assert.That(Database.Instance.SaveData.BaseData.Money, Is.GreaterThan(money));
             Do("click btnBack");
             Assert.That(PlayerLoop.RunUntil(() => !SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "back Home");
