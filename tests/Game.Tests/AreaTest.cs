@@ -41,6 +41,7 @@ namespace Game.Tests
                 Assert.That(client.PostAsync(url.Replace("bulkGrantItems", "saveUserData"), contract).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
             }
             beforeStart?.Invoke();
+            WaitFor("btnStart");
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
             WaitFor("footer/btnArea");

@@ -60,6 +60,7 @@ namespace Game.Tests
                 Do("click btnYes");
             }
             Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            WaitFor("btnStart"); // shown once the master data is in
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
         }
@@ -82,6 +83,7 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => done, 10f), Is.True, "character contracted");
             TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
             beforeStart?.Invoke();
+            WaitFor("btnStart"); // shown once the master data is in
             Do("click btnStart");
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
         }

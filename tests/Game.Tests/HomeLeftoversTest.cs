@@ -33,6 +33,12 @@ namespace Game.Tests
             Do("click btnContents");
             Assert.That(Log, Has.Some.EqualTo("Application.OpenURL https://example.com/news"));
 
+            // left alone, the carousel moves on 4 s after the last change, and from the last back to the first
+            Wait(5.5f);
+            Assert.That(Shows("HomeBannerList(Clone)/btnPrev") && !Shows("HomeBannerList(Clone)/btnNext"), Is.True, "advanced by itself");
+            Wait(5f);
+            Assert.That(Shows("HomeBannerList(Clone)/btnNext") && !Shows("HomeBannerList(Clone)/btnPrev"), Is.True, "back to the first");
+
             // the home talk released as its scenario would: the reward video, its ad, its item, then the countdown
             Do("message homeTalk WaitMessageCode");
             Assert.That(PlayerLoop.RunUntil(() => PlayerLoop.FindGameObject("rewardVideo/btnCM").GetComponent<UnityEngine.UI.Button>().interactable, 5f), Is.True, "reward ready");

@@ -110,6 +110,7 @@ namespace Game.Tests
             WaitFor("btnYes");
             Do("click btnYes");
             Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            WaitFor("btnChange");
             Do("click btnChange");
             WaitFor("DeviceChangePanel(Clone)");
             Do("click btnPassCode");

@@ -21,8 +21,8 @@ namespace Game.Tests
         /// </summary>
         private static void StartToSlot(long money, bool senior = false, string takings = null)
         {
-            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-            StartToHome();
+            StartAfterTutorial();
+            AnswerTheDaysPrompts();
             if (takings != null)
             {
                 Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", takings); // a mini game's takings

@@ -14,17 +14,9 @@ namespace Game.Tests
         /// <summary>A player past the tutorial with a contracted character opens the tap game from Home.</summary>
         private static void ToTapGame(bool firstRun = true)
         {
-            TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-            StartToHome(firstRun);
             // a contracted character, as the prologue leaves it: the spirits' points follow its chapter
-            Database.Instance.SaveData.BaseData.CharacterId = 1;
-            var saved = false;
-            ApiManager.AuthAsObservable
-                .SelectMany(api => api.User.SaveUserDataAsObservable())
-                .SelectMany(_ => ApiManager.AuthAsObservable)
-                .SelectMany(api => api.User.GetSaveDataAsObservable(Database.Instance.SaveData))
-                .Subscribe(_ => { }, () => saved = true);
-            Assert.That(PlayerLoop.RunUntil(() => saved, 30f), Is.True, "character saved");
+            if (firstRun) StartAfterTutorial();
+            else StartToHome(false);
             UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.TapGame); // the tap game button
             Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "tap game loaded");
         }

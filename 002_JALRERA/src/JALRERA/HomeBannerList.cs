@@ -166,7 +166,7 @@ namespace JALRERA {
 
 				// 自動切替機能
 				Observable.Interval(TimeSpan.FromSeconds(1))
-					.Select(_ => DateTime.Now)
+					.Select(_ => Scheduler.DefaultSchedulers.TimeBasedOperations.Now.LocalDateTime)
 					.Subscribe(now => {
 						// Checked every second; the carousel advances after more than 4 seconds
 						// since the last change and wraps back to the first banner at the end.
@@ -188,7 +188,7 @@ namespace JALRERA {
 					.Subscribe(index => {
 						// Any page change, manual or automatic, restarts the 4-second auto-switch
 						// wait.
-						refreshTimer = DateTime.Now;
+						refreshTimer = Scheduler.DefaultSchedulers.TimeBasedOperations.Now.LocalDateTime;
 
 						// 最後のバナー
 						if(index.Current + 1 == _bannersData.Value.banners.Count) {

@@ -24,6 +24,7 @@ namespace UnityEngine.Hosting
         private static readonly List<Component> SharedComponents = new List<Component>();
         private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
         private static readonly Dictionary<string, string> FrameTable = new Dictionary<string, string>();
+        private static readonly HashSet<string> HiddenTable = new HashSet<string>();
 
         public sealed class RootObject
         {
@@ -69,6 +70,9 @@ namespace UnityEngine.Hosting
 
             /// <summary>References whose blank object sits in a frame of its own (the code hides the frame): "Type.field" → the frame's name.</summary>
             public Dictionary<string, string> Frames { get; set; }
+
+            /// <summary>References whose object the scene holds inactive until the code shows it: "Type.field".</summary>
+            public List<string> Hidden { get; set; }
             /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
             public Dictionary<string, JsonElement> Lists { get; set; }
 
@@ -91,6 +95,7 @@ namespace UnityEngine.Hosting
                                               : prefab.Value.Deserialize<RootObject>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
             foreach (var frame in table.Frames ?? new Dictionary<string, string>()) FrameTable[frame.Key] = frame.Value;
+            foreach (var hidden in table.Hidden ?? new List<string>()) HiddenTable.Add(hidden);
             foreach (var list in table.Lists ?? new Dictionary<string, JsonElement>())
                 ListTable[list.Key] = list.Value.ValueKind == JsonValueKind.Array
                                           ? new ListEntry { Names = list.Value.Deserialize<List<string>>() }
@@ -280,6 +285,7 @@ namespace UnityEngine.Hosting
                     if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var types))
                         foreach (var t in types.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                     field.SetValue(component, child);
+                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
@@ -296,6 +302,7 @@ namespace UnityEngine.Hosting
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
                     if (concrete == typeof(UI.Button)) Label(child);
+                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
                 }
             }
         }
