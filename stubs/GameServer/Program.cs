@@ -245,7 +245,7 @@ namespace GameServer
             _routes["banners/getBannersApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = Banners() }));
             foreach (var banner in Table("Banners")) _routes[(string)banner["image_path"]] = r => string.Empty;
             _routes["SalesEvents/getSalesBannerApi"] = WithUser(r => Answer(null, new JsonObject { ["banners"] = new JsonArray() }));
-            _routes["SalesEvents/getSalesEventApi"] = WithUser(r => Answer(null, (JsonObject)NeedRow("SalesEvents", r.Int("event_id"), "Event_Notfound").DeepClone()));
+            _routes["SalesEvents/getSalesEventApi"] = WithUser(SalesEvent);
 
             // Reward movies (Reward.cs).
             _routes["rewardApis/checkPlayBack"] = WithUser(r => { RewardRowReady(r.User, r.Int("reward_type_id")); return Answer(r.User); });
@@ -832,6 +832,22 @@ namespace GameServer
                 ["prev"] = log.Any(x => day(x.p) < from) ? page + 1 : 0, ["next"] = page - 1, ["ranks"] = ranks,
                 ["user_rank"] = new JsonObject { ["rank"] = mine < 0 ? -1 : mine + 1, ["name"] = r.User.Name, ["money"] = mine < 0 ? 0 : ranked[mine].Points }
             });
+        }
+
+        // SalesEvents/getSalesEventApi: the event's row, with "graphs" (each character's points spent
+        // by every user, most first) and "users" (the asking user's own points for each character).
+        static object SalesEvent(Req r)
+        {
+            var answer = (JsonObject)NeedRow("SalesEvents", r.Int("event_id"), "Event_Notfound").DeepClone();
+            var graphs = new JsonArray();
+            foreach (var g in _store.All.SelectMany(u => u.PointLog).GroupBy(p => p.CharacterID).OrderByDescending(g => g.Sum(p => (long)p.Point)))
+                graphs.Add(new JsonObject { ["character_id"] = g.Key, ["total"] = g.Sum(p => (long)p.Point) });
+            var users = new JsonArray();
+            foreach (var g in r.User.PointLog.GroupBy(p => p.CharacterID).OrderBy(g => g.Key))
+                users.Add(new JsonObject { ["character_id"] = g.Key, ["value"] = g.Sum(p => (long)p.Point) });
+            answer["graphs"] = graphs;
+            answer["users"] = users;
+            return Answer(null, answer);
         }
 
         /// <summary>A reward movie (reward_type_id 1 item, 2 gacha, 3 slot) may be claimed once every RewardWaitMinutes.</summary>

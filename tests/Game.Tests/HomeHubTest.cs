@@ -43,5 +43,19 @@ namespace Game.Tests
             Do("click btnItem");
             WaitFor("ItemList(Clone)");
         }
+
+        [Test]
+        public void StartShowsOnceTheMasterDataIsInAndHomeStartsClean()
+        {
+            Start("Initialize");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            WaitFor("btnStart");
+            Assert.That(Characters.Master()?.Count ?? 0, Is.GreaterThan(0), "the master data is in when Start shows");
+            Do("click btnStart");
+            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+            Wait(1);
+            Assert.That(Log, Has.None.StartsWith("Exception"));
+        }
     }
 }

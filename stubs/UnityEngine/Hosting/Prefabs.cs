@@ -349,7 +349,9 @@ namespace UnityEngine.Hosting
             {
                 var child = CreateChild(owner, childName);
                 foreach (var name in entry.With) PlayerLoop.AddComponent(child, FindType(name), depth + 1);
-                var item = element == typeof(GameObject) ? (object)child : PlayerLoop.AddComponent(child, Concrete(element) ?? element, depth + 1);
+                var item = element == typeof(GameObject) ? (object)child
+                           : typeof(Transform).IsAssignableFrom(element) ? child.transform
+                           : PlayerLoop.AddComponent(child, Concrete(element) ?? element, depth + 1);
                 if (item is UI.Toggle toggle) toggle.group = group;
                 if (element == typeof(UI.Button)) Label(child);
                 list.Add(item);

@@ -5,8 +5,8 @@ namespace JALRERA.Games
 {
     /// <summary>
     /// A sales event's data (SalesEvents/getSalesEventApi): its title, description, the day the
-    /// rewards are sent and the rewards of each rank (1st, 2nd, 3rd, then 4th to 6th); the graph
-    /// bars and users have no members yet.
+    /// rewards are sent, the rewards of each rank (1st, 2nd, 3rd, then 4th to 6th), each
+    /// character's sales (most first) and the player's own sales for each character.
     /// </summary>
     [Serializable]
     public class CharaGraphData
@@ -15,6 +15,8 @@ namespace JALRERA.Games
         public string description;
         public string distribution_day;
         public List<RankData> ranks = new List<RankData>();
+        public List<GraphData> graphs = new List<GraphData>();
+        public List<UserData> users = new List<UserData>();
 
         /// <summary>
         /// The rewards of one rank.
@@ -39,19 +41,23 @@ namespace JALRERA.Games
         }
 
         /// <summary>
-        /// One bar of the graph.
+        /// One bar of the graph: a character's sales from every player.
         /// </summary>
         [Serializable]
         public class GraphData
         {
+            public int character_id;
+            public long total;
         }
 
         /// <summary>
-        /// One user of the event ranking.
+        /// The player's own sales for one character.
         /// </summary>
         [Serializable]
         public class UserData
         {
+            public int character_id;
+            public long value;
         }
     }
 }

@@ -26,6 +26,14 @@ namespace JALRERA.Games
 
 		void Start()
 		{
+			CharaGraphDataProperty.Where(data => data != null).Subscribe(data =>
+			{
+				var charactersRow = Characters.FindMaster(data.character_id);
+				if(charactersRow != null)
+					_imgIcon.LoadingSprite("characters", charactersRow.Spell);
+				_txtNumber.text = data.total.ToString("N0");
+				_charaGraphBar.fillAmount = _maxTotal.Value > 0 ? (float)data.total / _maxTotal.Value : 0f;
+			}).AddTo(this);
 		}
 	}
 }

@@ -23,6 +23,16 @@ namespace JALRERA.Games
 
 		void Start()
 		{
+			CharaGraphUserDataProperty.Where(data => data != null).Subscribe(data =>
+			{
+				var charactersRow = Characters.FindMaster(data.character_id);
+				if(charactersRow != null)
+				{
+					_txtName.text = charactersRow.Name;
+					_imgIcon.LoadingSprite("characters", charactersRow.Spell);
+				}
+				_txtValue.text = data.value.ToString("N0");
+			}).AddTo(this);
 		}
 	}
 }
