@@ -167,6 +167,9 @@ namespace GameServer
                 var user = _store.Create(r.Str("os") ?? "Other");
                 // Debug builds register with debug=2 and start a new save with this wallet (SaveData.Init).
                 if (r.Int("debug") == 2) { user.Money = 999999999; user.FreeDia = 999; }
+                // Each reward movie's row, not yet watched, with the wait between two: the client turns
+                // a reward without its row off (the menu's and the item list's reward video).
+                for (var id = 1; id <= 3; id++) user.Rewards.Add(new RewardRow { RewardID = id, StartTime = "0", SettingType = 1, SettingTime = RewardWaitMinutes });
                 _store.Save();
                 return Answer(null, new JsonObject { ["UID"] = user.Uid });
             };

@@ -66,6 +66,24 @@ namespace Game.Tests
         }
 
         [Test]
+        public void RewardVideoRowPlaysTheAdGrantsAnItemThenCountsDown()
+        {
+            ToHome();
+            Do("click HomeScene/btnMenu");
+            Assert.That(PlayerLoop.RunUntil(() => Button("RewardVideo/rewardContents/btnCM").interactable, 5f), Is.True, "ready");
+            Do("click RewardVideo/rewardContents/btnCM");
+            WaitFor("ItemShopDetail(Clone)");
+            Do("click ItemShopDetail(Clone)/btnYes");
+            WaitFor("PresentBoxDetailRow(Clone)");
+            Assert.That(Log, Has.Some.Match("rewarded .*playing"), "the ad");
+            Assert.That(Log, Has.Some.Contains("rewardApis/playbackPresent"));
+            Assert.That(Post("apis/userCheck"), Does.Contain("\"PresentBoxData\":[{"), "the item in the present box");
+            Wait(1.5f);
+            Assert.That(TextOf("RewardVideo/rewardContents/txtTimer"), Does.StartWith("00:59:"));
+            Assert.That(Button("RewardVideo/rewardContents/btnCM").interactable, Is.False);
+        }
+
+        [Test]
         public void PresentBoxGetsOneThenAll()
         {
             // the review answered before Start: its reward and the login bonus are in the box

@@ -82,10 +82,8 @@ namespace JALRERA.Games
 									}
 									else
 									{
-										// This subtracts the value from RemainingTimeSpan from a
-										// fixed three hours. For example, 1 hour gives 2 hours
-										// left.
-										remainingTime = TimeSpan.FromHours(3) - remainingTime;
+										// SettingTime is in minutes: the wait minus the time passed.
+										remainingTime = TimeSpan.FromMinutes(rewardSave.SettingTime) - remainingTime;
 									}
 
 									return remainingTime;
