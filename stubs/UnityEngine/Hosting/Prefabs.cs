@@ -25,6 +25,7 @@ namespace UnityEngine.Hosting
         private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
         private static readonly Dictionary<string, string> FrameTable = new Dictionary<string, string>();
         private static readonly HashSet<string> HiddenTable = new HashSet<string>();
+        private static readonly HashSet<string> ParentTable = new HashSet<string>();
 
         public sealed class RootObject
         {
@@ -73,6 +74,9 @@ namespace UnityEngine.Hosting
 
             /// <summary>References whose object the scene holds inactive until the code shows it: "Type.field".</summary>
             public List<string> Hidden { get; set; }
+
+            /// <summary>References the editor wired to the script of their type on an object above: "Type.field".</summary>
+            public List<string> Parents { get; set; }
             /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
             public Dictionary<string, JsonElement> Lists { get; set; }
 
@@ -96,6 +100,7 @@ namespace UnityEngine.Hosting
             foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
             foreach (var frame in table.Frames ?? new Dictionary<string, string>()) FrameTable[frame.Key] = frame.Value;
             foreach (var hidden in table.Hidden ?? new List<string>()) HiddenTable.Add(hidden);
+            foreach (var parent in table.Parents ?? new List<string>()) ParentTable.Add(parent);
             foreach (var list in table.Lists ?? new Dictionary<string, JsonElement>())
                 ListTable[list.Key] = list.Value.ValueKind == JsonValueKind.Array
                                           ? new ListEntry { Names = list.Value.Deserialize<List<string>>() }
@@ -278,6 +283,7 @@ namespace UnityEngine.Hosting
                 else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
                     field.SetValue(component, own); // the table put that component on the object itself
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
+                else if (ParentTable.Contains(field.DeclaringType.FullName + "." + field.Name) && Above(component, type) is Component above) field.SetValue(component, above);
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject))
                 {
@@ -386,6 +392,13 @@ namespace UnityEngine.Hosting
         {
             if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
             if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
+            return null;
+        }
+
+        private static Component Above(Component component, Type type)
+        {
+            for (var t = component.transform.parent; t != null; t = t.parent)
+                if (t.gameObject.GetComponent(type) is Component found) return found;
             return null;
         }
 
