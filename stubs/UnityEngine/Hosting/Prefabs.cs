@@ -24,6 +24,8 @@ namespace UnityEngine.Hosting
         private static readonly List<Component> SharedComponents = new List<Component>();
         private static readonly Dictionary<string, string> RowLists = new Dictionary<string, string>();
         private static readonly Dictionary<string, string> FrameTable = new Dictionary<string, string>();
+        private static readonly HashSet<string> HiddenTable = new HashSet<string>();
+        private static readonly HashSet<string> ParentTable = new HashSet<string>();
 
         public sealed class RootObject
         {
@@ -69,6 +71,12 @@ namespace UnityEngine.Hosting
 
             /// <summary>References whose blank object sits in a frame of its own (the code hides the frame): "Type.field" → the frame's name.</summary>
             public Dictionary<string, string> Frames { get; set; }
+
+            /// <summary>References whose object the scene holds inactive until the code shows it: "Type.field".</summary>
+            public List<string> Hidden { get; set; }
+
+            /// <summary>References the editor wired to the script of their type on an object above: "Type.field".</summary>
+            public List<string> Parents { get; set; }
             /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
             public Dictionary<string, JsonElement> Lists { get; set; }
 
@@ -91,6 +99,8 @@ namespace UnityEngine.Hosting
                                               : prefab.Value.Deserialize<RootObject>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             foreach (var rows in table.Rows ?? new Dictionary<string, string>()) RowLists[rows.Key] = rows.Value;
             foreach (var frame in table.Frames ?? new Dictionary<string, string>()) FrameTable[frame.Key] = frame.Value;
+            foreach (var hidden in table.Hidden ?? new List<string>()) HiddenTable.Add(hidden);
+            foreach (var parent in table.Parents ?? new List<string>()) ParentTable.Add(parent);
             foreach (var list in table.Lists ?? new Dictionary<string, JsonElement>())
                 ListTable[list.Key] = list.Value.ValueKind == JsonValueKind.Array
                                           ? new ListEntry { Names = list.Value.Deserialize<List<string>>() }
@@ -273,6 +283,7 @@ namespace UnityEngine.Hosting
                 else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
                     field.SetValue(component, own); // the table put that component on the object itself
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
+                else if (ParentTable.Contains(field.DeclaringType.FullName + "." + field.Name) && Above(component, type) is Component above) field.SetValue(component, above);
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject))
                 {
@@ -280,6 +291,7 @@ namespace UnityEngine.Hosting
                     if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var types))
                         foreach (var t in types.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                     field.SetValue(component, child);
+                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
@@ -298,6 +310,7 @@ namespace UnityEngine.Hosting
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
                     if (concrete == typeof(UI.Button)) Label(child);
+                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
                 }
             }
         }
@@ -344,7 +357,9 @@ namespace UnityEngine.Hosting
             {
                 var child = CreateChild(owner, childName);
                 foreach (var name in entry.With) PlayerLoop.AddComponent(child, FindType(name), depth + 1);
-                var item = element == typeof(GameObject) ? (object)child : PlayerLoop.AddComponent(child, Concrete(element) ?? element, depth + 1);
+                var item = element == typeof(GameObject) ? (object)child
+                           : typeof(Transform).IsAssignableFrom(element) ? child.transform
+                           : PlayerLoop.AddComponent(child, Concrete(element) ?? element, depth + 1);
                 if (item is UI.Toggle toggle) toggle.group = group;
                 if (element == typeof(UI.Button)) Label(child);
                 list.Add(item);
@@ -379,6 +394,13 @@ namespace UnityEngine.Hosting
         {
             if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
             if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
+            return null;
+        }
+
+        private static Component Above(Component component, Type type)
+        {
+            for (var t = component.transform.parent; t != null; t = t.parent)
+                if (t.gameObject.GetComponent(type) is Component found) return found;
             return null;
         }
 
