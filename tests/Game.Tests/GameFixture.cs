@@ -14,6 +14,10 @@ namespace Game.Tests
     /// <summary>Tests of the game's jobs: each starts the game from its first scene against the server stand-in.</summary>
     public abstract class GameFixture : PlayerFixture
     {
+        /// <summary>The footer's menu is a static of the game: each test starts on Home, as a new process would.</summary>
+        [SetUp]
+        public void StartOnHome() => UIManager.MenuIndexProperty.Value = UIManager.Menu.Home;
+
         /// <summary>Whether an active object of that name or path is on the screen.</summary>
         protected static bool Shows(string nameOrPath) => PlayerLoop.FindGameObject(nameOrPath) != null;
 

@@ -9,16 +9,22 @@ namespace Game.Tests
 {
     public class ItemTest : GameFixture
     {
+        /// <summary>Opens the item list from the footer (once) and gives the number of the row with this name.</summary>
+        private static int ItemRow(string name)
+        {
+            if (!Shows("ItemList(Clone)")) Do("click footer/btnItem");
+            WaitFor("ItemListRow(Clone)/txtName#2");
+            var row = 1;
+            while (TextOf("ItemListRow(Clone)/txtName#" + row) != name) row++;
+            return row;
+        }
+
         [Test]
         public void AnItemBoughtWithDiaIsHeldInTheItemBoxAndTooLittleDiaIsTold()
         {
             AreaTest.StartToHomeWith(0, 2);
-            Do("click footer/btnItem");
-            WaitFor("ItemListRow(Clone)/txtName#2");
-            Assert.That(TextOf("ItemListRow(Clone)/txtName#2"), Is.EqualTo("Time Smooth ×1"));
-
             // Time Smooth costs 1 dia of the 2: the server holds one, the header shows 1 dia left
-            Do("click ItemListRow(Clone)/btnPurchase#2");
+            Do("click ItemListRow(Clone)/btnPurchase#" + ItemRow("Time Smooth ×1"));
             WaitFor("ItemShopDetail(Clone)/btnYes");
             Assert.That(TextOf("ItemShopDetail(Clone)/txtHoldValue"), Is.EqualTo("0"));
             Do("click ItemShopDetail(Clone)/btnYes");
@@ -28,7 +34,7 @@ namespace Game.Tests
             Wait(1);
 
             // Boys Mediator costs 5: the credit-empty dialog, nothing bought
-            Do("click ItemListRow(Clone)/btnPurchase#4");
+            Do("click ItemListRow(Clone)/btnPurchase#" + ItemRow("Boys Mediator ×1"));
             WaitFor("ItemShopDetail(Clone)/btnYes");
             Do("click ItemShopDetail(Clone)/btnYes");
             Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("MissingSoulStone") > 0, 5f), Is.True, "credit-empty dialog");
@@ -66,10 +72,7 @@ namespace Game.Tests
         public void TheMoneyPackOfTheMoneyLevelIsBoughtWithDia()
         {
             AreaTest.StartToHomeWith(0, 5, () => Post("saveApis/saveUserData", "money_level", "2"));
-            Do("click footer/btnItem");
-            var row = 1;
-            WaitFor("ItemListRow(Clone)/txtName#2");
-            while (TextOf("ItemListRow(Clone)/txtName#" + row) != "SpiritoLvDisp") row++;
+            var row = ItemRow("SpiritoLvDisp");
             Assert.That(TextOf("ItemListRow(Clone)/framePrice/txtPrice#" + row), Is.EqualTo("2"));
             Do("click ItemListRow(Clone)/btnPurchase#" + row);
             WaitFor("ItemShopDetail(Clone)/btnYes");
@@ -83,10 +86,7 @@ namespace Game.Tests
         public void TheMovieRewardPlaysTheAdAndShowsTheItemReceived()
         {
             AreaTest.StartToHomeWith(0, 0);
-            Do("click footer/btnItem");
-            var row = 1;
-            WaitFor("ItemListRow(Clone)/txtName#2");
-            while (TextOf("ItemListRow(Clone)/txtName#" + row) != "Movie Reward") row++;
+            var row = ItemRow("Movie Reward");
             Do("click ItemListRow(Clone)/btnPurchase#" + row);
             WaitFor("ItemShopDetail(Clone)/btnYes");
             Do("click ItemShopDetail(Clone)/btnYes");
