@@ -72,5 +72,50 @@ namespace Game.Tests
             Assert.That(saved, Does.Contain("\"Money\":" + money));
             Assert.That(Characters.CurrentData().ScenarioLevel, Is.EqualTo(2));
         }
-    }
+    
+        [Test]
+        public void WithNoTicketTheGateOffersRecoveryBoughtWithDiaThenEnters()
+        {
+            StartAfterTutorial();
+            AnswerTheDaysPrompts();
+            // the day's tickets spent, and the dia for one Ticket Recovery (3)
+            Post("saveApis/saveUserData", "chara_ticket", "0");
+            Post("saveApis/bulkGrantItems", "game_type", "1", "free_dia", "3");
+            Start("Initialize");
+            StartToHome(false);
+            WaitForDialog("Questionnaire");     // asked again on the day's next start
+            Do("click btnNo");
+            Wait(3);
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(0));
+
+            Do("click btnHell");
+            Do("message hellEntranceTalk WaitMessageCode");
+            WaitFor("btnEntry");
+            Wait(1);
+            Do("click btnEntry");
+            WaitForDialog("MissingTicket");
+            Do("click Dialog(Clone)/btnYes");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Assert.That(TextOf("ItemDetail(Clone)/txtHoldWarning"), Is.EqualTo("MissingItem"));
+            Do("click ItemDetail(Clone)/btnYes");
+            WaitFor("ItemShopDetail(Clone)/btnYes");
+            Do("click ItemShopDetail(Clone)/btnYes");
+            WaitForDialog("ItemShop");
+            Do("click Dialog(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("ItemDetail(Clone)/txtHoldValue") == "1", 10f), Is.True, "the recovery bought");
+            Do("click ItemDetail(Clone)/btnYes");
+            WaitForDialog("HellTicketRecovery");
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
+            Do("click Dialog(Clone)/btnYes");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Wait(1);
+            Do("end");
+            WaitFor("HomeScene/hellTalk");
+            var saved = Post("userApis/getBaseUserData");    // the ticket entered on is spent when the talk is left
+            Assert.That(saved, Does.Contain("\"FreeDia\":0"));
+            Assert.That(saved, Does.Contain("\"CharaTicket\":3"));
+            Assert.That(saved, Does.Contain("{\"ItemID\":1,\"Count\":0,"));
+        }
+}
 }
