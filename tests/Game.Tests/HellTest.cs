@@ -117,5 +117,45 @@ namespace Game.Tests
             Assert.That(saved, Does.Contain("\"CharaTicket\":3"));
             Assert.That(saved, Does.Contain("{\"ItemID\":1,\"Count\":0,"));
         }
+
+        [Test]
+        public void TheAlbumsChapterReplayStepsItsEpisodes()
+        {
+            // character 1 past chapter 1 (scenario level 11)
+            StartAfterTutorial(() => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11", "UseItem", "[]"));
+            AnswerTheDaysPrompts();
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#4");
+            Do("click CharaListRow(Clone)/btnContents#1");
+            WaitFor("CharaStoryRow(Clone)#2");
+            Do("click CharaStoryRow(Clone)/btnContents#1");
+            WaitFor("CharaStoryDetail(Clone)/btnAllPlay");
+            Do("click CharaStoryDetail(Clone)/btnAllPlay");
+            WaitFor("HomeScene/hellTalk");
+            var engine = UnityEngine.Object.FindObjectsOfType<Utage.AdvEngine>().First(e => e.Page.ScenarioLabel == "HellReflection");
+
+            Do("message hellTalk WaitMessageCode");     // the greeting's end: episode 1 plays
+            WaitFor("talkReflection");
+            Assert.That(engine.Param.GetParameterInt("CurrentChapter"), Is.EqualTo(1));
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(1));
+            Assert.That(Shows("talkReflection/frameMenus"), Is.False, "no menu while the episode plays");
+            Do("message hellTalk WaitMessageCode");     // the episode's end
+            WaitFor("talkReflection/frameMenus");
+
+            Do("click btnNext");
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(2));
+            Do("message hellTalk WaitMessageCode");
+            WaitFor("talkReflection/frameMenus");
+            Assert.That(PlayerLoop.FindGameObject("btnPrev").GetComponent<UnityEngine.UI.Button>().interactable, Is.True);
+            Do("click btnPrev");
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(1));
+            Do("message hellTalk WaitMessageCode");
+            WaitFor("talkReflection/frameMenus");
+            Assert.That(PlayerLoop.FindGameObject("btnPrev").GetComponent<UnityEngine.UI.Button>().interactable, Is.False, "episode 1 is the first");
+
+            Do("click btnClose");
+            Assert.That(PlayerLoop.RunUntil(() => UIManager.Footer.gameObject.activeSelf && UIManager.MenuIndexProperty.Value == UIManager.Menu.Home, 10f), Is.True, "back home");
+            Assert.That(Characters.CurrentData().ScenarioLevel, Is.EqualTo(11), "a replay moves no progress");
+        }
 }
 }

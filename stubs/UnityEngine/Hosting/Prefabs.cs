@@ -192,6 +192,14 @@ namespace UnityEngine.Hosting
             }
         }
 
+        /// <summary>The nearest component of that type on the objects above the component's own.</summary>
+        private static Component Owner(Component component, Type type)
+        {
+            for (var t = component.transform.parent; t != null; t = t.parent)
+                if (t.gameObject.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) is Component found) return found;
+            return null;
+        }
+
         private static object Reference(string path, Type type, IList<GameObject> roots)
         {
             if (path.StartsWith("@")) // a prefab: "@" and its Resources path
@@ -272,6 +280,8 @@ namespace UnityEngine.Hosting
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
                 else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
                     field.SetValue(component, own); // the table put that component on the object itself
+                else if (type.Assembly != typeof(Component).Assembly && Owner(component, type) is Component owner)
+                    field.SetValue(component, owner); // a script's reference back to the one that holds it
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject))
