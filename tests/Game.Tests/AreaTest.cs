@@ -70,7 +70,7 @@ namespace Game.Tests
             Assert.That(TextOf("AreaListRow(Clone)/txtMoneyValue#2"), Is.EqualTo("1,000"));
 
             // Harbour costs 1,000 of the 3,000: released, the server keeps it and the money shown drops
-            Do("click AreaListRow(Clone)/btnContents#2");
+            Do("click AreaListRow(Clone)#2");
             WaitFor("AreaDetail(Clone)/btnYes");
             Assert.That(TextOf("AreaDetail(Clone)/txtName"), Is.EqualTo("Harbour"));
             Do("click AreaDetail(Clone)/btnYes");
@@ -81,7 +81,7 @@ namespace Game.Tests
             CloseDialog();
 
             // Old Town costs 5,000: the money-empty dialog, nothing bought
-            Do("click AreaListRow(Clone)/btnContents#3");
+            Do("click AreaListRow(Clone)#3");
             WaitFor("AreaDetail(Clone)/btnYes");
             Do("click AreaDetail(Clone)/btnYes");
             Assert.That(PlayerLoop.RunUntil(() => DialogTitled("MissingSpirito") > 0, 5f), Is.True, "money-empty dialog");
@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => !Shows("AreaDetail(Clone)"), 5f), Is.True, "detail closed");
 
             // Harbour's expansion costs 5 dia of the 2: the credit-empty dialog, then the dia shop
-            Do("click AreaListRow(Clone)/btnContents#2");
+            Do("click AreaListRow(Clone)#2");
             WaitFor("AreaDetail(Clone)/btnYes");
             Assert.That(TextOf("AreaDetail(Clone)/txtTitle"), Is.EqualTo("AreaExtension"));
             Do("click AreaDetail(Clone)/btnYes");

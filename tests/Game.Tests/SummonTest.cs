@@ -22,10 +22,10 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => TextOf("SummonListRow(Clone)/dispatchCondition/txtAreaName#1") == "Waiting", 5f), Is.True, "an idle summon waits");
             Wait(1);
 
-            Do("click SummonListRow(Clone)/btnSummon#1");
-            WaitFor("DispatchListRow(Clone)/btnAreas#1");
+            Do("click SummonListRow(Clone)#1");
+            WaitFor("DispatchListRow(Clone)#1");
             Wait(1);
-            Do("click DispatchListRow(Clone)/btnAreas#1");
+            Do("click DispatchListRow(Clone)#1");
             WaitFor("DispatchDetail(Clone)/btnYes");
             Assert.That(TextOf("DispatchDetail(Clone)/txtAreaName"), Is.EqualTo("Market Street"));
             Assert.That(TextOf("DispatchDetail(Clone)/txtBaseReward"), Is.EqualTo("100"));
@@ -44,9 +44,9 @@ namespace Game.Tests
                 Post("areaApis/summonDispatch", "Dispatch", "[{\"AreaId\":1,\"SummonId\":" + Post("saveApis/getGachaApi", "gacha_type", "3").Split(new[] { "\"SummonID\":" }, 2, System.StringSplitOptions.None)[1].Split(',', '}')[0] + "}]");
             });
             UnityEngine.Object.FindObjectOfType<HomeScene>().OnClickMenu(UIManager.Scene.Sammons);
-            WaitFor("SummonListRow(Clone)/btnSummon#1");
+            WaitFor("SummonListRow(Clone)#1");
             Wait(1);
-            Do("click SummonListRow(Clone)/btnSummon#1");
+            Do("click SummonListRow(Clone)#1");
             WaitFor("ItemDetail(Clone)/btnYes");
             Assert.That(TextOf("ItemDetail(Clone)/txtNeedValue"), Is.EqualTo("1"));
             Do("click ItemDetail(Clone)/btnYes");

@@ -1,3 +1,4 @@
+using System.Linq;
 using JALRERA.Games;
 using JALRERA.Manager;
 using NUnit.Framework;
@@ -18,6 +19,51 @@ namespace Game.Tests
 
             Do("message homeTalk PlayTutorial Finish");
             Assert.That(PlayerLoop.RunUntil(() => TutorialManager.IsCompleted && Shows("HomeScene/homeTalk"), 30f), Is.True, "tutorial complete");
+        }
+    
+        /// <summary>A PlayTutorial message of the talk's scenario, then what it asks of the player.</summary>
+        private static void Step(string talk, string step, params string[] clicks)
+        {
+            Do("message " + talk + " PlayTutorial " + step);
+            foreach (var click in clicks)
+            {
+                WaitFor(click);
+                Do("click " + click);
+            }
+        }
+
+        [Test]
+        public void TheStepsFromTheGachaToTheBattleAdvanceToComplete()
+        {
+            PrologueToHome();
+            Step("homeTalk", "Next_Gacha", "btnGacha");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Gacha));
+            WaitFor("HomeScene/gachaTalk");
+            Step("gachaTalk", "Play_Gacha", "pickupPanel/btnGachaMedal(Clone)", "gachaTalk/btnGachaMedal");
+            WaitFor("SummonDetail(Clone)/btnClose", 20f);
+            Do("click SummonDetail(Clone)/btnClose");
+            Wait(2);
+            Step("gachaTalk", "Next_Area", "footer/btnArea");
+            Assert.That(PlayerLoop.RunUntil(() => TutorialManager.CurrentIndex == TutorialManager.Index.Area, 5f), Is.True, "area step");
+            Assert.That(Log, Has.Some.EqualTo("Tutorial_3"));
+
+            Step("homeTalk", "Next_Area");
+            WaitFor("AreaListRow(Clone)#1");
+            Wait(1);
+            Step("homeTalk", "Select_Area", "AreaListRow(Clone)#1", "AreaDetail(Clone)/btnYes", "Dialog(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => Areas.GetSaveData(1) != null, 10f), Is.True, "area 1 released");
+            Wait(2);
+            Step("homeTalk", "Close_Area");
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("AreaList(Clone)"), 5f), Is.True, "area list closed");
+
+            Step("homeTalk", "Next_Dispatch", "btnSammons");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Summons));
+            Step("homeTalk", "Open_Summons");
+            WaitFor("SummonListRow(Clone)#1");
+            Wait(1);
+            Step("homeTalk", "Select_Summon", "SummonListRow(Clone)#1", "DispatchListRow(Clone)#1", "DispatchDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Last().IsDispatched(), 10f), Is.True, "dispatched");
+            Wait(2);
         }
     }
 }

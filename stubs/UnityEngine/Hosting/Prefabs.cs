@@ -72,7 +72,7 @@ namespace UnityEngine.Hosting
             /// <summary>Lists the editor filled: "Type.field" → the children's names, or {"Count", "With": [types]}.</summary>
             public Dictionary<string, JsonElement> Lists { get; set; }
 
-            /// <summary>GameObject references the editor wired to an object with components: "Type.field" → component types.</summary>
+            /// <summary>References the editor wired to an object with (more) components: "Type.field" → component types.</summary>
             public Dictionary<string, List<string>> Objects { get; set; }
         }
 
@@ -306,6 +306,8 @@ namespace UnityEngine.Hosting
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
                     if (concrete == typeof(UI.Button)) Label(child);
+                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var more))
+                        foreach (var t in more.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                 }
             }
         }
