@@ -28,6 +28,7 @@ namespace Game.Tests
             foreach (var click in clicks)
             {
                 WaitFor(click);
+                Wait(1);    // as a player does, once the screen has shown and the hand points
                 Do("click " + click);
             }
         }
@@ -64,6 +65,22 @@ namespace Game.Tests
             Step("homeTalk", "Select_Summon", "SummonListRow(Clone)#1", "DispatchListRow(Clone)#1", "DispatchDetail(Clone)/btnYes");
             Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Last().IsDispatched(), 10f), Is.True, "dispatched");
             Wait(2);
+
+            // the player comes back while the summon works, holding a Time Smooth (item 2)
+            Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[{\"ItemId\":2,\"GetCount\":1}]");
+            Start("Initialize");
+            StartToHome(false);
+            Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_5_1"), 10f), Is.True, "the summon step resumed");
+            WaitFor("SummonListRow(Clone)#1");
+            Wait(1);
+            Step("homeTalk", "Timer_Summon", "SummonListRow(Clone)#1", "ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Last().IsWorkFinished() && !Shows("ItemDetail(Clone)"), 10f), Is.True, "hurried");
+            Wait(1);
+            Step("homeTalk", "Reward_Summon", "SummonListRow(Clone)/btnRewardGet#1");
+            Assert.That(PlayerLoop.RunUntil(() => !SummonCharacters.SaveData().Last().IsDispatched(), 10f), Is.True, "the reward collected");
+            Wait(2);
+            Step("homeTalk", "Next_Home");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HomeTapGame));
         }
     }
 }
