@@ -75,7 +75,7 @@ namespace Game.Tests
             ToTapGame(false);
             var spawner = Module<SdSpawnerModule>();
             var factory = Module<ActorFactoryModule>();
-            Do("click btnFever");
+            Do("click FeverButton");
             WaitFor("ItemDetail(Clone)/btnYes");
             Do("click ItemDetail(Clone)/btnYes");
             Assert.That(PlayerLoop.RunUntil(() => spawner.IsFeverTime.Value, 10f), Is.True, "fever");

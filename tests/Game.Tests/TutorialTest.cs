@@ -66,8 +66,8 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => SummonCharacters.SaveData().Last().IsDispatched(), 10f), Is.True, "dispatched");
             Wait(2);
 
-            // the player comes back while the summon works, holding a Time Smooth (item 2)
-            Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[{\"ItemId\":2,\"GetCount\":1}]");
+            // the player comes back while the summon works, holding a Time Smooth (item 2) and a Small Devil Chance (10)
+            Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[{\"ItemId\":2,\"GetCount\":1},{\"ItemId\":10,\"GetCount\":1}]");
             Start("Initialize");
             StartToHome(false);
             Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_5_1"), 10f), Is.True, "the summon step resumed");
@@ -81,6 +81,20 @@ namespace Game.Tests
             Wait(2);
             Step("homeTalk", "Next_Home");
             Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HomeTapGame));
+
+            Step("homeTalk", "Next_TapGame", "btnTapGame");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.TapGame));
+            Assert.That(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "tap game loaded");
+            Wait(2);
+            Step("homeTalk", "Wait_Tap");
+            Step("homeTalk", "Take_Tap", "SdActor(Clone)");
+            Step("homeTalk", "Push_Fever", "FeverButton", "ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => (Items.FindSaveData(ItemID.SmallDevilChance)?.Count ?? 0) == 0, 10f), Is.True, "the chance used");
+            Wait(12);   // the fever's ten seconds
+            Step("homeTalk", "Next_Home");
+            Assert.That(PlayerLoop.RunUntil(() => !UnityEngine.SceneManagement.SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "back Home");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HomeHell));
+            Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_8"), 10f), Is.True, "the gate step");
         }
     }
 }
