@@ -95,6 +95,48 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => !UnityEngine.SceneManagement.SceneManager.GetSceneByName("TapGame").isLoaded, 30f), Is.True, "back Home");
             Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HomeHell));
             Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_8"), 10f), Is.True, "the gate step");
+
+            Step("homeTalk", "Next_Gate", "btnHell");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HellGate));
+            WaitFor("HomeScene/hellEntranceTalk");
+            Step("hellEntranceTalk", "Present");    // the scenario's gift of tickets
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
+            Step("hellEntranceTalk", "Push_Gate", "btnEntry", "ItemDetail(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TutorialManager.CurrentIndex == TutorialManager.Index.Hell, 10f), Is.True, "entered");
+            Do("end");
+            WaitFor("HomeScene/hellTalk");
+
+            // the hell talk's turns: each action the scenario points at, then what it leaves in its parameters
+            Do("command DevilMessage");
+            Do("message hellTalk WaitMessageCode");
+            foreach (var turn in new[] { "Select_Question:talkMenu/btnQuestion:40", "Select_Talk:talkMenu/btnTalking:20",
+                                         "Select_Spirit:talkMenu/btnSpirit:20", "Select_Free:talkMenu/btnTalking:20" })
+            {
+                var cells = turn.Split(':');
+                Assert.That(PlayerLoop.RunUntil(() => Shows("talkMenu/btnQuestion"), 10f), Is.True, "the menu for " + cells[0]);
+                Wait(1);
+                if (cells[0] == "Select_Free")
+                {
+                    Step("hellTalk", "Select_Present");     // points at the present button for a second
+                    Wait(2);
+                }
+                Step("hellTalk", cells[0], cells[1]);
+                if (cells[0] == "Select_Spirit")
+                {
+                    WaitFor("HellOrderListRow(Clone)");
+                    Wait(1);
+                    Assert.That(TextOf("HellOrderListRow(Clone)/txtOrderName#2"), Is.EqualTo("Tea"));
+                    Do("click HellOrderListRow(Clone)#2");  // the 100 the player can pay from the summon's reward
+                    WaitFor("HellOrderList(Clone)/btnEnter");
+                    Do("click HellOrderList(Clone)/btnEnter");
+                    Wait(2);
+                }
+                Do("param ReturnPoint " + cells[2]);
+                Do("param ReturnLove 2");
+                Do("message hellTalk WaitMessageCode");
+            }
+            Assert.That(PlayerLoop.RunUntil(() => TutorialManager.CurrentIndex == TutorialManager.Index.HomeShop && UIManager.Footer.gameObject.activeSelf, 15f), Is.True, "the four turns used, back home");
+            Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_11"), 10f), Is.True, "the shop step");
         }
     }
 }
