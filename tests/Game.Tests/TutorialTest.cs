@@ -137,6 +137,42 @@ namespace Game.Tests
             }
             Assert.That(PlayerLoop.RunUntil(() => TutorialManager.CurrentIndex == TutorialManager.Index.HomeShop && UIManager.Footer.gameObject.activeSelf, 15f), Is.True, "the four turns used, back home");
             Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_11"), 10f), Is.True, "the shop step");
+
+            Step("homeTalk", "Next_Shop", "footer/btnShop");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Shop));
+            WaitFor("ShopList(Clone)");
+            Wait(1);
+            Step("homeTalk", "Open_Shop");
+            var money = Database.Instance.SaveData.BaseData.Money;
+            Step("homeTalk", "Present Spirit");
+            Assert.That(Database.Instance.SaveData.BaseData.Money, Is.EqualTo(money + 2000));
+            Step("homeTalk", "Next_Home");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.HomeBattle));
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("ShopList(Clone)"), 5f), Is.True, "shop closed");
+
+            Step("homeTalk", "Next_BattleEntrance", "btnBattle");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Battle));
+            Step("homeTalk", "Next_Battle");
+            Assert.That(PlayerLoop.RunUntil(() => Shows("SlotMachine") && Shows("btnStart"), 30f), Is.True, "the slot");
+            Wait(2);
+            Step("homeTalk", "Play_Battle");
+            var controller = UnityEngine.Object.FindObjectOfType<JALRERA.Slot.SlotMachineController>();
+            for (var spin = 0; spin < 5; spin++)
+            {
+                Assert.That(PlayerLoop.RunUntil(() => controller.State == JALRERA.Slot.MachineState.Wait, 10f), Is.True, "spin " + spin);
+                Do("click SlotMachine/btnStart");
+                Wait(1);
+                Do("click btnStop1");
+                Do("click btnStop2");
+                Do("click btnStop3");
+                Wait(2);
+            }
+            Assert.That(controller.Settings.Rotate, Is.EqualTo(5), "five spins");
+            Wait(3);
+            Step("homeTalk", "Next_Home");
+            Assert.That(PlayerLoop.RunUntil(() => !Shows("SlotMachine") && UIManager.Footer.gameObject.activeSelf, 30f), Is.True, "the slot settled, back home");
+            Step("homeTalk", "Finish");
+            Assert.That(PlayerLoop.RunUntil(() => TutorialManager.IsCompleted && Shows("HomeScene/homeTalk"), 30f), Is.True, "tutorial complete");
         }
     }
 }
