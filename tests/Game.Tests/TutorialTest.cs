@@ -36,6 +36,9 @@ namespace Game.Tests
         [Test]
         public void TheStepsFromTheGachaToTheBattleAdvanceToComplete()
         {
+            // the slot's choices as a fresh start of the program has them (another test's casino visit set them)
+            SlotScene.SelectedGrade = JALRERA.Slot.Grade.Senior;
+            SlotScene.SelectedRate = default(JALRERA.Slot.Rate);
             PrologueToHome();
             Step("homeTalk", "Next_Gacha", "btnGacha");
             Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Gacha));
