@@ -72,5 +72,90 @@ namespace Game.Tests
             Assert.That(saved, Does.Contain("\"Money\":" + money));
             Assert.That(Characters.CurrentData().ScenarioLevel, Is.EqualTo(2));
         }
-    }
+    
+        [Test]
+        public void WithNoTicketTheGateOffersRecoveryBoughtWithDiaThenEnters()
+        {
+            StartAfterTutorial();
+            AnswerTheDaysPrompts();
+            // the day's tickets spent, and the dia for one Ticket Recovery (3)
+            Post("saveApis/saveUserData", "chara_ticket", "0");
+            Post("saveApis/bulkGrantItems", "game_type", "1", "free_dia", "3");
+            Start("Initialize");
+            StartToHome(false);
+            WaitForDialog("Questionnaire");     // asked again on the day's next start
+            Do("click btnNo");
+            Wait(3);
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(0));
+
+            Do("click btnHell");
+            Do("message hellEntranceTalk WaitMessageCode");
+            WaitFor("btnEntry");
+            Wait(1);
+            Do("click btnEntry");
+            WaitForDialog("MissingTicket");
+            Do("click Dialog(Clone)/btnYes");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Assert.That(TextOf("ItemDetail(Clone)/txtHoldWarning"), Is.EqualTo("MissingItem"));
+            Do("click ItemDetail(Clone)/btnYes");
+            WaitFor("ItemShopDetail(Clone)/btnYes");
+            Do("click ItemShopDetail(Clone)/btnYes");
+            WaitForDialog("ItemShop");
+            Do("click Dialog(Clone)/btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("ItemDetail(Clone)/txtHoldValue") == "1", 10f), Is.True, "the recovery bought");
+            Do("click ItemDetail(Clone)/btnYes");
+            WaitForDialog("HellTicketRecovery");
+            Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
+            Do("click Dialog(Clone)/btnYes");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Wait(1);
+            Do("end");
+            WaitFor("HomeScene/hellTalk");
+            var saved = Post("userApis/getBaseUserData");    // the ticket entered on is spent when the talk is left
+            Assert.That(saved, Does.Contain("\"FreeDia\":0"));
+            Assert.That(saved, Does.Contain("\"CharaTicket\":3"));
+            Assert.That(saved, Does.Contain("{\"ItemID\":1,\"Count\":0,"));
+        }
+
+        [Test]
+        public void TheAlbumsChapterReplayStepsItsEpisodes()
+        {
+            // character 1 past chapter 1 (scenario level 11)
+            StartAfterTutorial(() => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11", "UseItem", "[]"));
+            AnswerTheDaysPrompts();
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#4");
+            Do("click CharaListRow(Clone)/btnContents#1");
+            WaitFor("CharaStoryRow(Clone)#2");
+            Do("click CharaStoryRow(Clone)/btnContents#1");
+            WaitFor("CharaStoryDetail(Clone)/btnAllPlay");
+            Do("click CharaStoryDetail(Clone)/btnAllPlay");
+            WaitFor("HomeScene/hellTalk");
+            var engine = UnityEngine.Object.FindObjectsOfType<Utage.AdvEngine>().First(e => e.Page.ScenarioLabel == "HellReflection");
+
+            Do("message hellTalk WaitMessageCode");     // the greeting's end: episode 1 plays
+            WaitFor("talkReflection");
+            Assert.That(engine.Param.GetParameterInt("CurrentChapter"), Is.EqualTo(1));
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(1));
+            Assert.That(Shows("talkReflection/frameMenus"), Is.False, "no menu while the episode plays");
+            Do("message hellTalk WaitMessageCode");     // the episode's end
+            WaitFor("talkReflection/frameMenus");
+
+            Do("click btnNext");
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(2));
+            Do("message hellTalk WaitMessageCode");
+            WaitFor("talkReflection/frameMenus");
+            Assert.That(PlayerLoop.FindGameObject("btnPrev").GetComponent<UnityEngine.UI.Button>().interactable, Is.True);
+            Do("click btnPrev");
+            Assert.That(engine.Param.GetParameterInt("CurrentEP"), Is.EqualTo(1));
+            Do("message hellTalk WaitMessageCode");
+            WaitFor("talkReflection/frameMenus");
+            Assert.That(PlayerLoop.FindGameObject("btnPrev").GetComponent<UnityEngine.UI.Button>().interactable, Is.False, "episode 1 is the first");
+
+            Do("click btnClose");
+            Assert.That(PlayerLoop.RunUntil(() => UIManager.Footer.gameObject.activeSelf && UIManager.MenuIndexProperty.Value == UIManager.Menu.Home, 10f), Is.True, "back home");
+            Assert.That(Characters.CurrentData().ScenarioLevel, Is.EqualTo(11), "a replay moves no progress");
+        }
+}
 }

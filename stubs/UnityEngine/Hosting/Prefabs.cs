@@ -202,6 +202,7 @@ namespace UnityEngine.Hosting
             }
         }
 
+        /// <summary>The nearest component of that type on the objects above the component's own.</summary>
         private static object Reference(string path, Type type, IList<GameObject> roots)
         {
             if (path.StartsWith("@")) // a prefab: "@" and its Resources path
