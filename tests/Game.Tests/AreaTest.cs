@@ -108,7 +108,7 @@ namespace Game.Tests
             StartToHomeWith(1000, 5, () => Post("areaApis/buyArea", "area_id", "2"));
             Do("click footer/btnArea");
             WaitFor("AreaListRow(Clone)#3");
-            Do("click AreaListRow(Clone)/btnContents#2");
+            Do("click AreaListRow(Clone)#2");
             WaitFor("AreaDetail(Clone)/btnYes");
             Assert.That(TextOf("AreaDetail(Clone)/txtReleseValue"), Is.EqualTo("5"));
             Do("click AreaDetail(Clone)/btnYes");

@@ -61,12 +61,7 @@ namespace Game.Tests
         public void TheContractIsChangedWithABoysMediatorFromTheDetail()
         {
             AreaTest.StartToHomeWith(0, 0, () => Post("saveApis/saveUserItemData", "item_id", "3", "use_flg", "1", "buy_type", "3", "value", "1"));
-            Do("click footer/btnDevil");
-            WaitFor("CharaListRow(Clone)#2");
-            Do("click CharaListRow(Clone)/btnContents#2");
-            WaitFor("CharaDetail(Clone)/btnChange");
-            Wait(1);
-            Do("click CharaDetail(Clone)/btnChange");
+            FromCharacterDetail(2, "btnChange");
             WaitFor("ItemDetail(Clone)/btnYes");
             Assert.That(TextOf("ItemDetail(Clone)/txtHoldValue"), Is.EqualTo("1"));
             Do("click ItemDetail(Clone)/btnYes");
@@ -82,12 +77,7 @@ namespace Game.Tests
         public void AvatarPartsChosenInTheDetailAreWorn()
         {
             AreaTest.StartToHomeWith(0, 0);
-            Do("click footer/btnDevil");
-            WaitFor("CharaListRow(Clone)#1");
-            Do("click CharaListRow(Clone)/btnContents#1");
-            WaitFor("CharaDetail(Clone)/btnAvatar");
-            Wait(1);
-            Do("click CharaDetail(Clone)/btnAvatar");
+            FromCharacterDetail(1, "btnAvatar");
             // the jacket on its own, then the second of the accessories
             WaitFor("CharaAvatarRow(Clone)/toggleContents#3");
             Wait(1);

@@ -92,6 +92,17 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
         }
 
+        /// <summary>From Home's footer: the character list, that row's detail, then the detail's button (btnAlbum, btnAvatar, btnChange).</summary>
+        protected static void FromCharacterDetail(int row, string button)
+        {
+            Do("click footer/btnDevil");
+            WaitFor("CharaListRow(Clone)#" + row);
+            Do("click CharaListRow(Clone)/btnContents#" + row);
+            WaitFor("CharaDetail(Clone)/" + button);
+            Wait(1); // taps count once the detail has opened
+            Do("click CharaDetail(Clone)/" + button);
+        }
+
         /// <summary>Answers the day's prompts at Home in their order: the login bonus, tickets, then (count 4) the review.</summary>
         protected static void AnswerTheDaysPrompts(int count = 4)
         {

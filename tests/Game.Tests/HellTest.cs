@@ -124,9 +124,7 @@ namespace Game.Tests
             // character 1 past chapter 1 (scenario level 11)
             StartAfterTutorial(() => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11", "UseItem", "[]"));
             AnswerTheDaysPrompts();
-            Do("click footer/btnDevil");
-            WaitFor("CharaListRow(Clone)#4");
-            Do("click CharaListRow(Clone)/btnContents#1");
+            FromCharacterDetail(1, "btnAlbum");
             WaitFor("CharaStoryRow(Clone)#2");
             Do("click CharaStoryRow(Clone)/btnContents#1");
             WaitFor("CharaStoryDetail(Clone)/btnAllPlay");

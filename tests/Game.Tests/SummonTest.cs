@@ -101,7 +101,7 @@ namespace Game.Tests
             });
             AnswerTheDaysPrompts();
             Do("click btnSammons");
-            WaitFor("SummonListRow(Clone)/btnSummon#2");
+            WaitFor("SummonListRow(Clone)#2");
             Wait(1);
             var reward = SummonCharacters.SaveData().Where(x => x.IsWorkFinished()).Sum(x => x.DispatchData().BonusReward());
             Assert.That(reward, Is.GreaterThanOrEqualTo(350));
@@ -167,7 +167,7 @@ namespace Game.Tests
             Assert.That(PlayerLoop.FindGameObject("SummonListRow(Clone)/txtName#" + unowned).GetComponent<TMPro.TextMeshProUGUI>().enabled, Is.False, "its name is hidden");
 
             // tapping it sends nothing anywhere; its detail opens without a level
-            Do("click SummonListRow(Clone)/btnSummon#" + unowned);
+            Do("click SummonListRow(Clone)#" + unowned);
             Wait(1);
             Assert.That(Shows("DispatchList(Clone)"), Is.False);
             Do("click SummonListRow(Clone)/btnDetail#" + unowned);
