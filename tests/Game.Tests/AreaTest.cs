@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Net.Http;
 using JALRERA.Games;
 using JALRERA.Manager;
 using NUnit.Framework;
@@ -18,32 +16,11 @@ namespace Game.Tests
         /// </summary>
         internal static void StartToHomeWith(long money, int freeDia, Action beforeStart = null)
         {
-            PlayerPrefs.SetInt("TutorialKey", (int)TutorialManager.Index.Complete);
-            PlayerPrefs.Save();
-            Start("Initialize");
-            WaitFor("btnYes");
-            Do("click btnYes");
-            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
-            using (var client = new HttpClient())
+            StartAfterTutorial(() =>
             {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["uid"] = TextOf("txtUserID").Substring("ID: ".Length),
-                    ["game_type"] = "1",
-                    ["GetItems"] = "[]",
-                    ["money"] = money.ToString(),
-                    ["free_dia"] = freeDia.ToString()
-                });
-                var url = Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/saveApis/bulkGrantItems";
-                Assert.That(client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
-                // the character the tutorial's contract saves
-                var contract = new FormUrlEncodedContent(new Dictionary<string, string> { ["uid"] = TextOf("txtUserID").Substring("ID: ".Length), ["character_id"] = "1" });
-                Assert.That(client.PostAsync(url.Replace("bulkGrantItems", "saveUserData"), contract).Result.Content.ReadAsStringAsync().Result, Does.Contain("\"success\""));
-            }
-            beforeStart?.Invoke();
-            WaitFor("btnStart");
-            Do("click btnStart");
-            Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+                Post("saveApis/bulkGrantItems", "game_type", "1", "GetItems", "[]", "money", money.ToString(), "free_dia", freeDia.ToString());
+                beforeStart?.Invoke();
+            });
             WaitFor("footer/btnArea");
         }
 
