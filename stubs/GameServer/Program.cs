@@ -843,8 +843,9 @@ namespace GameServer
         {
             var answer = (JsonObject)NeedRow("SalesEvents", r.Int("event_id"), "Event_Notfound").DeepClone();
             var graphs = new JsonArray();
-            foreach (var g in _store.All.SelectMany(u => u.PointLog).GroupBy(p => p.CharacterID).OrderByDescending(g => g.Sum(p => (long)p.Point)))
-                graphs.Add(new JsonObject { ["character_id"] = g.Key, ["total"] = g.Sum(p => (long)p.Point) });
+            foreach (var g in _store.All.SelectMany(u => u.PointLog).GroupBy(p => p.CharacterID)
+                         .Select(g => new { Id = g.Key, Total = g.Sum(p => (long)p.Point) }).OrderByDescending(g => g.Total))
+                graphs.Add(new JsonObject { ["character_id"] = g.Id, ["total"] = g.Total });
             var users = new JsonArray();
             foreach (var g in r.User.PointLog.GroupBy(p => p.CharacterID).OrderBy(g => g.Key))
                 users.Add(new JsonObject { ["character_id"] = g.Key, ["value"] = g.Sum(p => (long)p.Point) });

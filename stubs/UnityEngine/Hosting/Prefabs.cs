@@ -271,47 +271,48 @@ namespace UnityEngine.Hosting
             {
                 var type = field.FieldType;
                 var value = field.GetValue(component);
+                var key = field.DeclaringType.FullName + "." + field.Name; // how the table names the reference
                 if (depth == 0 && _tableFields != null && _tableFields.Contains(field.Name)) continue;
                 if (value is Object o ? o != null : value != null) continue;
                 if (type == typeof(string)) field.SetValue(component, string.Empty);
                 else if (type.IsArray) field.SetValue(component, Art(field.Name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), IsArt(type.GetElementType()) ? ArtCount : 0)));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && depth < WireDepth
-                         && RowLists.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var enumField))
+                         && RowLists.TryGetValue(key, out var enumField))
                     field.SetValue(component, Rows(component, type, enumField, depth));
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && ListTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var entry))
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && ListTable.TryGetValue(key, out var entry))
                     field.SetValue(component, Entries(component, field.Name, type.GetGenericArguments()[0], entry, depth));
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Art(field.Name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type)));
                 else if (!typeof(Transform).IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type) && component.GetComponent(type) is Component own && own != component)
                     field.SetValue(component, own); // the table put that component on the object itself
                 else if (SharedComponents.FirstOrDefault(c => c != null && type.IsInstanceOfType(c)) is Component shared) field.SetValue(component, shared);
-                else if (ParentTable.Contains(field.DeclaringType.FullName + "." + field.Name) && Above(component, type) is Component above) field.SetValue(component, above);
+                else if (ParentTable.Contains(key) && Above(component, type) is Component above) field.SetValue(component, above);
                 else if (depth >= WireDepth) continue;
                 else if (type == typeof(GameObject))
                 {
                     var child = CreateChild(component, field.Name);
-                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var types))
+                    if (ObjectTable.TryGetValue(key, out var types))
                         foreach (var t in types.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                     field.SetValue(component, child);
-                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
+                    if (HiddenTable.Contains(key)) child.SetActive(false);
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
                     var concrete = Concrete(type);
                     if (concrete == null) continue;
                     var child = CreateChild(component, field.Name);
-                    if (FrameTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var frameName))
+                    if (FrameTable.TryGetValue(key, out var frameName))
                     {
                         var frame = new GameObject(frameName, component.gameObject.IsAsset);
                         frame.transform.SetParent(component.transform, false);
                         child.transform.SetParent(frame.transform, false);
                     }
-                    if (ObjectTable.TryGetValue(field.DeclaringType.FullName + "." + field.Name, out var with))
+                    if (ObjectTable.TryGetValue(key, out var with))
                         foreach (var t in with.Select(FindType).Where(t => t != null)) PlayerLoop.AddComponent(child, t, depth + 1);
                     field.SetValue(component, typeof(Transform).IsAssignableFrom(concrete)
                                                   ? child.transform
                                                   : PlayerLoop.AddComponent(child, concrete, depth + 1));
                     if (concrete == typeof(UI.Button)) Label(child);
-                    if (HiddenTable.Contains(field.DeclaringType.FullName + "." + field.Name)) child.SetActive(false);
+                    if (HiddenTable.Contains(key)) child.SetActive(false);
                 }
             }
         }
