@@ -34,6 +34,7 @@ namespace Game.Tests
             Do("click CharaListRow(Clone)/btnContents#1");
             WaitFor("CharaDetail(Clone)/btnAlbum");
             Wait(1); // taps count once the detail has opened
+            Assert.That(TextOf("CharaProfileListRow(Clone)/txtValue#2"), Is.EqualTo("Reading"), "the character's answer to the second question");
             Do("click CharaDetail(Clone)/btnAlbum");
             WaitFor("CharaStillRow(Clone)#2");
             Assert.That(TextOf("CharaAlbum(Clone)/txtName"), Is.EqualTo("Aster"));

@@ -9,6 +9,50 @@ namespace Game.Tests
     public class DebugPanelTest : GameFixture
     {
         [Test]
+        public void ANewPlayersTutorialSkipYesGoesOnToThePrologue()
+        {
+            try
+            {
+                AppSettings.IsDebugBuild = true;
+                Start("Initialize");
+                WaitFor("btnYes");
+                Do("click btnYes");
+                WaitFor("btnStart");
+                Do("click btnStart");
+                WaitForDialog("TutorialSkip");
+                Do("click btnYes");
+                Assert.That(PlayerLoop.RunUntil(() => SystemManager.IsDataInitialized, 60f), Is.True, "Home loaded");
+                Wait(2);
+                Assert.That(TutorialManager.IsCompleted, Is.False);
+                Assert.That(Log, Has.None.StartsWith("Exception"), "Home starts");
+                Do("message prologueTalk InputName");
+                WaitFor("inputField");
+            }
+            finally
+            {
+                AppSettings.IsDebugBuild = false;
+            }
+        }
+
+        [Test]
+        public void TheTalksDebugPanelStartsInTheHellTalk()
+        {
+            try
+            {
+                StartAfterTutorial(() => AppSettings.IsDebugBuild = true);
+                AnswerTheDaysPrompts();
+                HellTest.EnterWithATicket();
+                Wait(1);
+                Assert.That(Log, Has.None.StartsWith("Exception"));
+                Assert.That(PlayerLoop.FindGameObject("btnScenarioStart").GetComponent<UnityEngine.UI.Button>().interactable, Is.False, "no scenario chosen yet");
+            }
+            finally
+            {
+                AppSettings.IsDebugBuild = false;
+            }
+        }
+
+        [Test]
         public void FieldsSetDiaMoneyAndTicketsAndTheHeaderFollows()
         {
             try

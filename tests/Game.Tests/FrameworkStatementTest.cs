@@ -25,15 +25,20 @@ namespace Game.Tests
             invoker.SetCommand(macro);
 
             invoker.Do();
+            invoker.SetCommand(new SimpleCommand(() => order.Add("c"), () => order.Add("undo c")));
+            invoker.Do();
+            invoker.SetCommand(macro);
             invoker.Do();
             Assert.That(receiver.Count, Is.EqualTo(110));
             Assert.That(Log, Is.EqualTo(new[] { "Action!\t10", "Action!\t110" }));
             invoker.Undo();
             Assert.That(receiver.Count, Is.EqualTo(10));
             invoker.Undo();
+            Assert.That(receiver.Count, Is.EqualTo(10), "the other command's undo comes next");
+            invoker.Undo();
             invoker.Undo();
             Assert.That(receiver.Count, Is.EqualTo(0), "undo with an empty stack does nothing");
-            Assert.That(order.GetRange(4, 4), Is.EqualTo(new[] { "/10", "-1", "/10", "-1" }));
+            Assert.That(order.GetRange(5, 5), Is.EqualTo(new[] { "/10", "-1", "undo c", "/10", "-1" }));
         }
 
         [Test]

@@ -24,6 +24,21 @@ namespace Game.Tests
             Do("message hellTalk WaitMessageCode");
         }
 
+        /// <summary>From Home: the hell gate, its entry paid with a ticket, until the hell talk shows.</summary>
+        internal static void EnterWithATicket()
+        {
+            Do("click btnHell");
+            Do("message hellEntranceTalk WaitMessageCode");
+            WaitFor("btnEntry");
+            Wait(1);
+            Do("click btnEntry");
+            WaitFor("ItemDetail(Clone)/btnYes");
+            Do("click ItemDetail(Clone)/btnYes");
+            Wait(1);
+            Do("end");
+            WaitFor("HomeScene/hellTalk");
+        }
+
         [Test]
         public void TicketEntersFourActionsMoveTheGaugesAndTheStoryIsSavedOnLeaving()
         {
@@ -37,16 +52,7 @@ namespace Game.Tests
             Wait(3);
             Assert.That(Database.Instance.SaveData.BaseData.CharacterTicket, Is.EqualTo(3));
 
-            Do("click btnHell");
-            Do("message hellEntranceTalk WaitMessageCode");
-            WaitFor("btnEntry");
-            Wait(1);
-            Do("click btnEntry");
-            WaitFor("ItemDetail(Clone)/btnYes");
-            Do("click ItemDetail(Clone)/btnYes");
-            Wait(1);
-            Do("end");
-            WaitFor("HomeScene/hellTalk");
+            EnterWithATicket();
 
             Do("command DevilMessage");
             Do("message hellTalk WaitMessageCode");

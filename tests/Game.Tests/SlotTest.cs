@@ -2,6 +2,7 @@ using System.Linq;
 using JALRERA.Games;
 using JALRERA.Manager;
 using JALRERA.Slot;
+using JALRERA.Utility;
 using NUnit.Framework;
 using UniRx;
 using UnityEngine.Hosting;
@@ -80,6 +81,8 @@ namespace Game.Tests
             Assert.That(SaveData.BaseData.Money, Is.EqualTo(1000 - 100 + payout));
             Assert.That(SaveData.UserGameData.SlotCount, Is.EqualTo(99));
             Assert.That(TextOf("txtCredit"), Is.EqualTo(payout == 0 ? string.Empty : payout.ToString("#,0")), pattern.ToString());
+
+            Assert.That(Shows("debugPanelPrefab"), Is.False, "no debug panel in a normal build");
 
             Do("click btnFinish");
             Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 30f), Is.True, "back Home");
@@ -195,6 +198,23 @@ namespace Game.Tests
             Do("click btnFinish");
             Assert.That(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 30f), Is.True, "back Home");
             Assert.That(Post("apis/userCheck"), Does.Contain("\"Money\":" + (settled - 100) + ","), "one more bet lost");
+        }
+
+        [Test]
+        public void TheDebugBuildsPanelForcesTheScenesSlot()
+        {
+            try
+            {
+                AppSettings.IsDebugBuild = true;
+                StartToSlot(100000);
+                Do("click SlotDebugPanel(Clone)/toggleBarFlag");
+                Spin();
+                Assert.That(Controller.Settings.LotterySystem.Pattern, Is.EqualTo(Pattern.Magic));
+            }
+            finally
+            {
+                AppSettings.IsDebugBuild = false;
+            }
         }
 
         private static bool Interactable(string name) => PlayerLoop.FindGameObject(name).GetComponent<UnityEngine.UI.Button>().IsInteractable();

@@ -37,9 +37,7 @@ namespace PrimeFramework.Statement.Command
 				return;
 			}
 			action();
-			// Remove deletes the first equal delegate, which may be an earlier entry when the same
-			// command was done twice.
-			_list.Remove(action);
+			_list.RemoveAt(_list.Count - 1);
 		}
 	}
 }

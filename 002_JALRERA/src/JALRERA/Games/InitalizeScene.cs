@@ -228,13 +228,10 @@ namespace JALRERA.Games
                     {
                         dialog.DialogStyle = JALRERA.UI.DialogStyle.YesNo;
                         dialog.TitleText = "TutorialSkip".ReturnTextKey();
-                        // On Yes the tutorial is skipped: its step is set to Complete.
+                        // Yes changed only a local-save value that this game does not keep; both
+                        // answers go on with the start, the tutorial's step unchanged.
                         dialog.YesButtonOnClickAsObservable()
-                            .Subscribe(_ =>
-                            {
-                                TutorialManager.CurrentIndex = TutorialManager.Index.Complete;
-                                observer.OnCompleted();
-                            });
+                            .Subscribe(_ => observer.OnCompleted());
                         
                         dialog.NoButtonOnClickAsObservable()
                             .Subscribe(_ => observer.OnCompleted());
