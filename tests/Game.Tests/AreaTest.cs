@@ -45,7 +45,7 @@ namespace Game.Tests
             Do("click footer/btnArea");
             WaitFor("AreaListRow(Clone)#3");
             Assert.That(TextOf("AreaListRow(Clone)/txtName#2"), Is.EqualTo("Harbour"));
-            Assert.That(TextOf("AreaListRow(Clone)/txtMoneyValue#2"), Is.EqualTo("1,000"));
+            Assert.That(TextOf("AreaListRow(Clone)/frameMoney/txtMoneyValue#2"), Is.EqualTo("1,000"));
 
             // Harbour costs 1,000 of the 3,000: released, the server keeps it and the money shown drops
             Do("click AreaListRow(Clone)#2");
@@ -55,7 +55,7 @@ namespace Game.Tests
             WaitFor("Dialog(Clone)");
             Assert.That(PlayerLoop.RunUntil(() => Areas.GetSaveData(2) != null, 10f), Is.True, "released on the server");
             Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtMoneyValue") == "2,000", 5f), Is.True, "money shown after the release");
-            Assert.That(TextOf("AreaListRow(Clone)/txtDiaValue#2"), Is.EqualTo("5"), "now offers the expansion");
+            Assert.That(TextOf("AreaListRow(Clone)/frameDia/txtDiaValue"), Is.EqualTo("5"), "now offers the expansion, the only one");
             CloseDialog();
 
             // Old Town costs 5,000: the money-empty dialog, nothing bought
