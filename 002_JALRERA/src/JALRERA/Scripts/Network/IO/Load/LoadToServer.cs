@@ -35,13 +35,8 @@ namespace JALRERA.Scripts.Network.IO.Load
                                 return api.MasterData.GetMasterDataObservable();
                             }
                         )
-                        .Do(
-                            (json) =>
-                            {
-                            }
-                        )
-                        .DoOnError(observer.OnError)
-                        .Subscribe();
+                        .Select((json) => (T)(object)json)
+                        .Subscribe(observer);
                 }
             );
         }
