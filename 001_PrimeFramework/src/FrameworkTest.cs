@@ -40,9 +40,9 @@ namespace PrimeFramework
                                                               {
                                                                   // Hiding before any page exists does nothing.
                                                                   if (_ui == null) return;
-                                                                  // _ui keeps the quit page, so a later true does not
-                                                                  // create a new one.
+                                                                  // _ui is cleared, so a later true creates a new page.
                                                                   _ui.ForceQuit();
+                                                                  _ui = null;
                                                               }
                                                           });
 

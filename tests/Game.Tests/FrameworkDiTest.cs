@@ -56,6 +56,10 @@ namespace Game.Tests
             Assert.That(error, Is.TypeOf<Container.MissingDeleteException>());
 
             var manager = Object.FindObjectOfType<EmptyManager>();
+            var onManager = manager.gameObject.AddComponent<TestModule>();
+            Container.DeleteModule<EmptyManager, TestModule>().Subscribe();
+            Wait(0.1f);
+            Assert.That(onManager == null && manager != null, "a module on the manager's own object goes alone");
             Container.DeleteManager<EmptyManager>().Subscribe();
             Wait(0.1f);
             Assert.That(manager == null);

@@ -64,6 +64,8 @@ namespace Game.Tests
             Assert.That(_target.transform.localScale.x, Is.EqualTo(1.04f).Within(1e-5));
             scale.Draging(At(5, 0), _target);
             Assert.That(_target.transform.localScale.x, Is.EqualTo(1.04f * 0.96f).Within(1e-5));
+            scale.Draging(At(5, 10), _target);
+            Assert.That(_target.transform.localScale.x, Is.EqualTo(1.04f * 0.96f).Within(1e-5), "a drag with no horizontal move keeps the scale");
         }
 
         [Test]

@@ -75,6 +75,16 @@ namespace Game.Tests
             Assert.That(values, Is.EqualTo(new Dictionary<string, int> { { "a", 1 }, { "b", 2 } }));
             Assert.That(Log, Has.Exactly(1).Contains("[c]キーが存在しません"));
 
+            var count = 1;
+            var nested = new Serializer("nested") { Serializers = { new LambdaSerializer("n", w => w.Write(count), (r, bytes) => count = r.ReadInt32()) } };
+            nested.OnSaveSerialize(new BinaryWriter(new MemoryStream()));
+            count = 2;
+            var again = new MemoryStream();
+            nested.OnSaveSerialize(new BinaryWriter(again));
+            again.Position = 0;
+            nested.OnLoadSerialize(new BinaryReader(again), null);
+            Assert.That(count, Is.EqualTo(2), "a table saved again writes its new values");
+
             var actors = new BinaryActorList();
             var information = new ActorCommonInformation("tree", "plant");
             actors.MultiDictionary.Add(information, "x");

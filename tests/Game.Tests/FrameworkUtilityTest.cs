@@ -143,6 +143,9 @@ namespace Game.Tests
             Assert.That(spriter.EqualSprite(sprites, "Sheet_2"), Is.SameAs(spriter.AtIndex(sprites, 2)));
             Assert.That(spriter.EqualSprite(sprites, "any"), Is.Null);
             Assert.That(spriter.RandomSprite(null), Is.Null);
+
+            var saved = JsonUtility.FromJson<SimpleTransform>(JsonUtility.ToJson(new SimpleTransform { LocalSccale = new Vector3(2, 2, 2) }));
+            Assert.That(saved.LocalSccale, Is.EqualTo(new Vector3(2, 2, 2)), "the components survive serialization");
         }
     }
 }

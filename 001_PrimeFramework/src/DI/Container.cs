@@ -103,9 +103,9 @@ namespace PrimeFramework.DI
                                                    TModuler moduler = manager.GetComponentInChildren<TModuler>();
                                                    if (moduler != null)
                                                    {
-                                                       // Destroys the module's whole object, which may be
-                                                       // the manager's own object.
-                                                       UnityEngine.Object.Destroy(moduler.gameObject);
+                                                       // Destroys the module's own object, or only the module
+                                                       // when it sits on the manager's object.
+                                                       UnityEngine.Object.Destroy(moduler.gameObject == manager.gameObject ? (UnityEngine.Object) moduler : moduler.gameObject);
                                                        observer.OnNext(Unit.Default);
                                                        observer.OnCompleted();
                                                    }

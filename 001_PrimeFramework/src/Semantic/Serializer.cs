@@ -121,6 +121,7 @@ namespace PrimeFramework.Semantic
 
 		public void OnSaveSerialize(BinaryWriter binaryWriter)
 		{
+			Buffers.Clear();
 			Write();
 			Export(binaryWriter);
 		}

@@ -32,9 +32,9 @@ namespace PrimeFramework.Utilities
             var digit = 0;
             // The decimal digit count comes from the float's string form. For example, 0.25 gives
             // "0.25", so digit is 2.
-            if (percent.ToString(CultureInfo.InvariantCulture).IndexOf(".") > 0)
+            if (percent.ToString("0.#######", CultureInfo.InvariantCulture).IndexOf(".") > 0)
             {
-                digit = percent.ToString(CultureInfo.InvariantCulture).Split('.')[1].Length;
+                digit = percent.ToString("0.#######", CultureInfo.InvariantCulture).Split('.')[1].Length;
             }
 
             //0.01%とかの小数点以下の桁があった際の為に小数点以下の桁の長さ分のべき乗数を得る

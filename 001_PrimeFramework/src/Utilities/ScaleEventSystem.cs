@@ -31,6 +31,10 @@ namespace PrimeFramework.Utilities
             {
                 direction = -1;
             }
+            else if (_previousX - ex == 0)
+            {
+                direction = 0;
+            }
 
             // With Power 0.04 each event multiplies the scale by 1.04 or 0.96. For example, 1
             // becomes 1.04.

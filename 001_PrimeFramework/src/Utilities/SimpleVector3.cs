@@ -21,11 +21,15 @@ namespace PrimeFramework.Utilities
             SetVector3(position);
         }
 
-        public float X { get; set; }
+        [SerializeField] private float _x;
+        [SerializeField] private float _y;
+        [SerializeField] private float _z;
 
-        public float Y { get; set; }
+        public float X { get { return _x; } set { _x = value; } }
 
-        public float Z { get; set; }
+        public float Y { get { return _y; } set { _y = value; } }
+
+        public float Z { get { return _z; } set { _z = value; } }
 
         /// <summary>
         ///     Vector3 からX、Y、Z を取り出して、変数に代入する。

@@ -44,6 +44,7 @@ namespace PrimeFramework.Utilities
             if (!CanDrag)
                 return;
 
+            _beginDirection = Direction.None;
             _screenPoint = Camera.main.WorldToScreenPoint(targetGameObject.transform.position);
 
             var curScreenX = Input.mousePosition.x;

@@ -27,7 +27,7 @@ namespace PrimeFramework.Utilities
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            if (InputController.TouchCount() == 1) CanTap = true;
+            CanTap = InputController.TouchCount() == 1;
             if (!CanTap) return;
 
             _tapEventData.DownData = eventData;
