@@ -47,7 +47,7 @@ namespace JALRERA.Games
 			}
 
 			// The float Range includes both ends, so a roll equal to total never goes below zero
-			// and falls through to the null return.
+			// and falls through to the last row with a weight.
 			double rand = UnityEngine.Random.Range(0.0f, (float)total);
 			SlotPatternsRow last = null;
 

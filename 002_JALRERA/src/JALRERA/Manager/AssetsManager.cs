@@ -128,7 +128,7 @@ namespace JALRERA.Manager
 		{
 			return Observable.Create<T>(observer =>
 			{
-				LoadingResourceAsObservable<T>(bundleName, assetPath).Subscribe(observer.OnNext,
+				return LoadingResourceAsObservable<T>(bundleName, assetPath).Subscribe(observer.OnNext,
 				exception =>
 				{
 					if (isResources)
@@ -141,8 +141,6 @@ namespace JALRERA.Manager
 
 					LoadingAssetBundleAsObservable<T>(bundleName, assetPath).Subscribe(observer);
 				}, observer.OnCompleted);
-
-				return Disposable.Empty;
 			});
 		}
 

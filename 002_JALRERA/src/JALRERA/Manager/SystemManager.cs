@@ -195,7 +195,7 @@ namespace JALRERA.Manager
                 var www = WWW.LoadFromCacheOrDownload("file://" + ScreenCapturePath(fileName), 0);
 
 				return Observable.IntervalFrame(1)
-				.TakeWhile(_ => !www.isDone)
+				.SkipWhile(_ => !www.isDone).Take(1)
                 .Select(_ => {
 					return www.texture;
                 })

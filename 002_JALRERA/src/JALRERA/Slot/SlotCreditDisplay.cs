@@ -38,7 +38,7 @@ namespace JALRERA.Slot {
                                        RewardDisplay();
                                        break;
                                }
-                           });
+                           }).AddTo(this);
         }
 
         private void Reset() {

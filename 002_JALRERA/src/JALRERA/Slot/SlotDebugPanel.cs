@@ -70,7 +70,7 @@ namespace JALRERA.Slot {
                                        _txtLottery.text = Controller.Settings.LotterySystem.ToString();
                                        break;
                                }
-                           });
+                           }).AddTo(this);
         }
     }
 }

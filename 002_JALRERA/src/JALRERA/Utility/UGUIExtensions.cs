@@ -63,7 +63,7 @@ namespace JALRERA.Utility
                     image.enabled = true;
                     image.texture = texture;
                     observer.OnNext(Unit.Default);
-                });
+                }, observer.OnCompleted);
             });
         }
 
