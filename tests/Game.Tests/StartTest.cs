@@ -1,5 +1,8 @@
+using System;
 using JALRERA.Manager;
 using NUnit.Framework;
+using UniRx;
+using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.SceneManagement;
 
@@ -21,6 +24,33 @@ namespace Game.Tests
             Assert.That(Uid, Is.EqualTo(uid));
             Assert.That(SceneManager.GetActiveScene().name, Is.EqualTo("Home"));
             Assert.That(TextOf("header/txtDiaValue"), Is.EqualTo("7"));
+        }
+
+        [Test]
+        public void RefusalsFromTheServerAreNotTakenForSuccess()
+        {
+            Start("Initialize");
+            WaitFor("btnYes");
+            Do("click btnYes");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("txtUserID").StartsWith("ID: "), 30f), Is.True, "signed in");
+            var uid = Uid;
+
+            // a LINE account that no data is linked to: the restoration is refused, the uid stays
+            Exception error = null;
+            ApiManager.AuthAsObservable.SelectMany(api => api.Line.LINELoginRestorationAsObservable("U0123456789"))
+                .Subscribe(_ => { }, e => error = e);
+            Assert.That(PlayerLoop.RunUntil(() => error != null, 10f), Is.True, "the refusal reached the caller");
+            Assert.That(Uid, Is.EqualTo(uid));
+
+            // a saved uid that the server doesn't know is not shown as signed in, and its callers hear so
+            PlayerLoop.Reset();
+            PlayerPrefs.SetString(AuthenticationToken.UidPlayerPrefsPath, "0123456789abcdef0123456789abcdef");
+            Start("Initialize");
+            Wait(5f);
+            Assert.That(TextOf("txtUserID"), Is.Empty);
+            error = null;
+            ApiManager.AuthAsObservable.Subscribe(_ => { }, e => error = e);
+            Assert.That(PlayerLoop.RunUntil(() => error != null, 10f), Is.True, "the sign-in's refusal reached the caller");
         }
 
         [Test]

@@ -76,7 +76,7 @@ namespace _SQ.Scripts.Api
                     _api = new JALRERA.Manager.Api(token);
                     observer.OnNext(_api);
                     observer.OnCompleted();
-                });
+                }, observer.OnError);
 
                 return Disposable.Create(() => { });
             });
@@ -90,12 +90,12 @@ namespace _SQ.Scripts.Api
             return Observable.Create<JALRERA.Manager.IAuthenticationToken>(observer =>
             {
                 // Saves the uid before passing the token on; this stream never completes, so
-                // callers should take only the first value.
+                // callers should take only the first value. A failed sign-in is passed on.
                 JALRERA.Manager.AuthenticationToken.CreateAndResotreFromPrefsAsObservable().Subscribe(token =>
                 {
                     token.SaveUid();
                     observer.OnNext(token);
-                });
+                }, observer.OnError);
                 return Disposable.Create(() => { });
             });
         }

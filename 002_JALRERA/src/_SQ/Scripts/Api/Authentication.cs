@@ -50,21 +50,19 @@ namespace _SQ.Scripts.Api
             param.Add("os", osName);
 
             // The inner subscription is not tied to the returned disposable, so disposing it
-            // neither cancels the request nor stops OnNext. A network error never reaches the
-            // observer.
+            // neither cancels the request nor stops OnNext. A refused registration reaches the
+            // observer as OnError.
             return Observable.Create<AuthenticationToken>
                 (observer =>
                 {
-                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(NewUserRegist, param)).Subscribe
+                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(NewUserRegist, param)).CheckApiResultSuccessObservable().Subscribe
                         (s =>
                         {
-                            // The response is not passed through CheckApiResultSuccessObservable,
-                            // so the uid is read whatever the result code is.
                             var uid = ApiUtility.Uid(s);
                             var authToken = new AuthenticationToken(uid);
                             observer.OnNext(authToken);
                             observer.OnCompleted();
-                        });
+                        }, observer.OnError);
 
                     return Disposable.Create(() => { });
                 });
@@ -83,14 +81,14 @@ namespace _SQ.Scripts.Api
             return Observable.Create<IAuthenticationToken>
                 (observer =>
                 {
-                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(NewUserRegistForDebug, param)).Subscribe
+                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(NewUserRegistForDebug, param)).CheckApiResultSuccessObservable().Subscribe
                         (s =>
                         {
                             var uid = ApiUtility.Uid(s);
                             var authToken = new AuthenticationToken(uid);
                             observer.OnNext(authToken);
                             observer.OnCompleted();
-                        });
+                        }, observer.OnError);
 
                     return Disposable.Create(() => { });
                 });
@@ -102,8 +100,8 @@ namespace _SQ.Scripts.Api
         /// <returns>モジュール</returns>
         public IObservable<IAuthenticationToken> UserResistedAsObservable(IAuthenticationToken token)
         {
-            // Any success response passes the caller's own token back unchanged; the response body
-            // is not read.
+            // A success response passes the caller's own token back unchanged; a refused check (a
+            // uid the server does not know) reaches the observer as OnError.
             var param = token.SetUid();
 
             var osName = "Other";
@@ -120,12 +118,12 @@ namespace _SQ.Scripts.Api
             return Observable.Create<IAuthenticationToken>
                 (observer =>
                 {
-                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(UserCheck, param)).Subscribe
+                    Method.GetMethodConnectionAsObservable(Method.GetApiURL(UserCheck, param)).CheckApiResultSuccessObservable().Subscribe
                         (s =>
                         {
                             observer.OnNext(token);
                             observer.OnCompleted();
-                        });
+                        }, observer.OnError);
 
                     return Disposable.Create(() => { });
                 });

@@ -87,7 +87,7 @@ namespace _SQ.Scripts.Api
                                 {
                                     observer.OnNext(_authenticationToken);
                                     observer.OnCompleted();
-                                });
+                                }, observer.OnError);
                         }, observer.OnError);
 
                     return Disposable.Create(() => { });

@@ -55,8 +55,8 @@ namespace _SQ.Scripts.Api
                             {
                                 observer.OnNext(_authenticationToken);
                                 observer.OnCompleted();
-                            });
-                    });
+                            }, observer.OnError);
+                    }, observer.OnError);
             });
         }
     }

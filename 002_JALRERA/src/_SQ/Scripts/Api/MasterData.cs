@@ -41,7 +41,7 @@ namespace _SQ.Scripts.Api
 
                         observer.OnNext(result);
                         observer.OnCompleted();
-                    })
+                    }, observer.OnError)
                     ;
             });
         }
