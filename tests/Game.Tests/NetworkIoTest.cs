@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using _SQ.Scripts.Api.Utility;
+using Firebase.Database;
 using JALRERA.Games;
 using JALRERA.Scripts.Network.Conflict;
 using JALRERA.Scripts.Network.IO;
@@ -55,6 +58,20 @@ namespace Game.Tests
             Assert.That(SpinWait.SpinUntil(() => loaded != null, 5000), Is.True, "loaded from Firebase");
             Assert.That(loaded.Priority, Is.EqualTo(2));
             Assert.That(loaded.Value, Is.EqualTo(1234567));
+
+            // a path that holds a list, not a Snapshot: the load ends in an error
+            FirebaseDatabase.DefaultInstance.GetReference(io.FirebasePath).SetRawJsonValueAsync("[1,2]");
+            Exception loadError = null;
+            io.LoadFromFirebase().Subscribe(_ => { }, e => loadError = e);
+            Assert.That(SpinWait.SpinUntil(() => loadError != null, 5000), Is.True, "the error reached the caller");
+        }
+
+        [Test]
+        public void JsonHelperReadsBackTheListItWrote()
+        {
+            var json = JsonHelper.ToJson(new[] { new Snapshot { Priority = 1, Value = 5 }, new Snapshot { Priority = 2, Value = 9 } });
+            var read = (Snapshot[])JsonHelper.FromJson<Snapshot>(json);
+            Assert.That(read.Select(s => s.Value), Is.EqualTo(new[] { 5L, 9L }));
         }
 
         [Test]

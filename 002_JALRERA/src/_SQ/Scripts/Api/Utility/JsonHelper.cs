@@ -13,8 +13,8 @@ namespace _SQ.Scripts.Api.Utility
             if (json.StartsWith("["))
             {
                 json = "{\"Items\":" + json + "}";
-                Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(json);
-                return (T[])(object)wrapper.Items;
+                Wrapper<T[]> wrapper = JsonUtility.FromJson<Wrapper<T[]>>(json);
+                return wrapper.Items;
             }
 
             T t = JsonUtility.FromJson<T>(json);

@@ -44,9 +44,20 @@ namespace JALRERA.Scripts.Network.IO.Load
                         else if (task.IsCompleted)
                         {
                             // The snapshot's raw JSON is passed to JsonUtility as it is. The shape
-                            // of T must match the stored JSON fields.
+                            // of T must match the stored JSON fields; JSON that does not fit T is
+                            // reported as OnError.
                             string rawData = task.Result.GetRawJsonValue();
-                            observer.OnNext(UnityEngine.JsonUtility.FromJson<T>(rawData));
+                            T data;
+                            try
+                            {
+                                data = UnityEngine.JsonUtility.FromJson<T>(rawData);
+                            }
+                            catch (Exception exception)
+                            {
+                                observer.OnError(exception);
+                                return;
+                            }
+                            observer.OnNext(data);
                             observer.OnCompleted();
                         }
                         else
