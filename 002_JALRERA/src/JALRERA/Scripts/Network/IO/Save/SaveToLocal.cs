@@ -35,7 +35,9 @@ namespace JALRERA.Scripts.Network.IO.Save
                             // leave the file partial or empty.
                             sw = new StreamWriter(path: condition.Path, append: false, encoding: Encoding.UTF8);
                             sw.Write(data);
-                            // OnNext fires before the writer is flushed and closed in finally.
+                            // Flushed before OnNext, so a failed write is reported as OnError;
+                            // the writer is closed in finally.
+                            sw.Flush();
                             observer.OnNext(Unit.Default);
                             observer.OnCompleted();
                         }
