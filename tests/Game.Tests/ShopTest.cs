@@ -10,11 +10,14 @@ namespace Game.Tests
         public void TabsListTheirTableSortedAndPurchasesAreMadeOrTold()
         {
             AreaTest.StartToHomeWith(1000, 2);
+            Presents.FindMaster(13).IsAvatar = true; // an avatar present
             Do("click footer/btnShop");
             WaitFor("ShopListRow(Clone)/txtName#3");
             Wait(1);
             Assert.That(TextOf("ShopListRow(Clone)/txtName#1"), Is.EqualTo("Flower Bouquet"), "sorted by dia, then money");
             Assert.That(TextOf("ShopListRow(Clone)/txtName#3"), Is.EqualTo("Silver Ring"));
+            Assert.That(TextOf("ShopListRow(Clone)/txtAvatarMoneyValue#3") + " " + TextOf("ShopListRow(Clone)/txtPriceValue#3"),
+                        Is.EqualTo("3 2,000"), "an avatar present's dia and money, each in its frame as an avatar's");
             Assert.That(Shows("ShopListRow(Clone)#4"), Is.False, "the presents tab lists no avatars");
 
             // a present for money: 500 of the 1,000

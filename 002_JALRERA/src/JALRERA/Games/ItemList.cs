@@ -47,9 +47,9 @@ namespace JALRERA.Games
             // Clears existing rows so that restarting this screen does not duplicate the list.
             _rectContentsParent.RemoveChildrens();
 
-            // Rows are created asynchronously through SelectMany, so they are added in the order
-            // their creations complete.
-            Items.FindAllWithSortedShopEnables().ToObservable().SelectMany(ItemListRow.CreateAsObservable).Subscribe(row =>
+            // Rows are created one after another through Concat, so they are added in the sorted
+            // order whenever their creations complete.
+            Items.FindAllWithSortedShopEnables().ToObservable().Select(ItemListRow.CreateAsObservable).Concat().Subscribe(row =>
             {
                 SetScrollContents(row);
             });

@@ -128,7 +128,8 @@ namespace JALRERA.Games {
                                                                     : value;
                                                      });
                                        presents.ToObservable()
-                                               .SelectMany(ShopListRow.CreateAsObservable)
+                                               .Select(ShopListRow.CreateAsObservable)
+                                               .Concat()
                                                .Subscribe(row => {
                                                               SetScrollContents(row);
                                                               // After a purchase the list is rebuilt so sold-out
@@ -146,7 +147,8 @@ namespace JALRERA.Games {
                                                                    : value;
                                                     });
                                        avatars.ToObservable()
-                                              .SelectMany(ShopListRow.CreateAvatarAsObservable)
+                                              .Select(ShopListRow.CreateAvatarAsObservable)
+                                              .Concat()
                                               .Subscribe(row => {
                                                              SetScrollContents(row);
                                                              row.OnPurchaseCompletion = () => {

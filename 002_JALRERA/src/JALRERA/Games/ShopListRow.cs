@@ -116,14 +116,15 @@ namespace JALRERA.Games {
                                                                                 });
            
                                                                         });
-            // An avatar present shows Money in the avatar money frame and Dia in the price text,
-            // with no description.
+            // An avatar present shows Dia in the avatar money frame and Money in the price frame,
+            // as an avatar does, with no description.
             if (_presentsRow.IsAvatar) {
                 _imgIconBackground.LoadingSprite("utilities", "BgGreen");
                 _avatarMoneyFrame.SetActive(true);
-                _txtAvatarMoneyValue.text = $"{_presentsRow.Money.Numbers()}";
+                _priceValueFrame.SetActive(true);
+                _txtAvatarMoneyValue.text = $"{_presentsRow.Dia.Numbers()}";
                 _txtDescription.gameObject.SetActive(false);
-                _txtPriceValue.text = $"{_presentsRow.Dia.Numbers()}";
+                _txtPriceValue.text = $"{_presentsRow.Money.Numbers()}";
             } else {
                 _imgIconBackground.LoadingSprite("utilities", "BgGreen");
                 _txtDescription.text = _presentsRow.Description;
