@@ -82,16 +82,35 @@ namespace Game.Tests
         [Test]
         public void AReleasedAreaIsExpandedWithDia()
         {
-            StartToHomeWith(1000, 5, () => Post("areaApis/buyArea", "area_id", "2"));
+            StartToHomeWith(1000, 10, () => Post("areaApis/buyArea", "area_id", "2"));
             Do("click footer/btnArea");
             WaitFor("AreaListRow(Clone)#3");
             Do("click AreaListRow(Clone)#2");
             WaitFor("AreaDetail(Clone)/btnYes");
             Assert.That(TextOf("AreaDetail(Clone)/txtReleseValue"), Is.EqualTo("5"));
             Do("click AreaDetail(Clone)/btnYes");
+            Do("click AreaDetail(Clone)/btnYes"); // pressed again before the purchase is answered
             Assert.That(PlayerLoop.RunUntil(() => DialogTitled("AreaExtension") > 0, 5f), Is.True, "expansion told");
-            Assert.That(Areas.GetSaveData(2).ReleaseCount, Is.EqualTo(2), "expanded on the server");
-            Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtDiaValue") == "0", 5f), Is.True, "dia shown after the expansion");
+            Wait(2);
+            Assert.That(Areas.GetSaveData(2).ReleaseCount, Is.EqualTo(2), "expanded once on the server");
+            Assert.That(PlayerLoop.RunUntil(() => TextOf("header/txtDiaValue") == "5", 5f), Is.True, "dia shown after the expansion");
+        }
+
+        [Test]
+        public void AFullyExpandedAreaOnlyCloses()
+        {
+            StartToHomeWith(1000, 20, () => { for (var i = 0; i < 4; i++) Post("areaApis/buyArea", "area_id", "2"); });
+            Do("click footer/btnArea");
+            WaitFor("AreaListRow(Clone)#3");
+            Do("click AreaListRow(Clone)#2");
+            WaitFor("AreaDetail(Clone)/btnFrameClose");
+            Wait(1);
+            Assert.That(Shows("AreaDetail(Clone)/frameButtons"), Is.False, "no Yes/No at the maximum");
+            var detail = PlayerLoop.FindGameObject("AreaDetail(Clone)");
+            detail.GetComponent<AreaDetail>().OnClicked(detail); // a select input
+            Wait(2);
+            Assert.That(Log, Has.None.Contains("areaApis/buyArea"), "nothing bought");
+            Assert.That(TextOf("header/txtDiaValue"), Is.EqualTo("5"));
         }
     }
 }

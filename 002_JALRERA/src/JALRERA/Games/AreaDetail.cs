@@ -66,9 +66,11 @@ namespace JALRERA.Games
             AnalyticsManager.ContentScreen("エリア紹介詳細", nameof(AreaDetail));
 
             selectedObserver
+                .Where(_ => _frameButtons.activeSelf && _btnYes.interactable)
                 .Subscribe(_ =>
                 {
-                    // A select input acts the same as pressing Yes.
+                    // A select input acts the same as pressing Yes, while the Yes/No frame shows and
+                    // no purchase is running.
                     _btnYes.onClick.Invoke();
                 });
 
@@ -89,6 +91,7 @@ namespace JALRERA.Games
                         // dialog and credit list are shown instead.
                         if (Database.Instance.SaveData.UseDiaCheck(AreaRow.Value.Extension))
                         {
+                            _btnYes.interactable = false;
                             BuyAreaDataAsObservable(AreaRow.Value.ID)
                                 .AsUnitObservable()
                                 .DoOnCompleted(() =>
@@ -138,6 +141,7 @@ namespace JALRERA.Games
 
                         if (Database.Instance.SaveData.UseMoneyCheck(AreaRow.Value.Release))
                         {
+                            _btnYes.interactable = false;
                             BuyAreaDataAsObservable(AreaRow.Value.ID)
                                 .AsUnitObservable()
                                 .DoOnCompleted(() =>
