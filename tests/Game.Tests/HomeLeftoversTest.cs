@@ -1,4 +1,6 @@
+using JALRERA.Games;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine;
 using UnityEngine.Hosting;
 
@@ -38,6 +40,13 @@ namespace Game.Tests
             Assert.That(Shows("HomeBannerList(Clone)/btnPrev") && !Shows("HomeBannerList(Clone)/btnNext"), Is.True, "advanced by itself");
             Wait(5f);
             Assert.That(Shows("HomeBannerList(Clone)/btnNext") && !Shows("HomeBannerList(Clone)/btnPrev"), Is.True, "back to the first");
+
+            // a banner whose image fails to download hides its row, and the failure goes no further
+            HomeBannerListRow row = null;
+            HomeBannerListRow.CreateAsObservable(new BannerData { id = 3, url = "nothing", image_path = System.Environment.GetEnvironmentVariable("JALRERA_API_URL") + "/banners/images/missing.png" })
+                             .Subscribe(r => row = r);
+            Assert.That(PlayerLoop.RunUntil(() => row != null && !row.gameObject.activeSelf, 5f), Is.True, "row hidden");
+            Assert.That(Log, Has.None.Contains("WWWErrorException"), "the error is handled");
 
             // the home talk released as its scenario would: the reward video, its ad, its item, then the countdown
             Do("message homeTalk WaitMessageCode");

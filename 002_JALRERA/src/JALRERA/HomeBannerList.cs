@@ -129,11 +129,13 @@ namespace JALRERA {
 										contents.SetParent(parent);
 										contents._bannersData.SetValueAndForceNotify(bannersData);
 									} else {
+										contents.Dismiss();
 										observer.OnCompleted();
 									}
 								} else {
 									// Unlike the character banners, an empty event banner list
 									// ends in an error rather than a quiet completion.
+									contents.Dismiss();
 									observer.OnError(new Exception("Not enough banners"));
 								}
 							});

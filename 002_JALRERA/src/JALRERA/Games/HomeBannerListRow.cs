@@ -47,9 +47,9 @@ namespace JALRERA.Games
 
 			BannerData
 				.Where(data => !data.IsEmpty())
-				.SelectMany(data => ApiManager.AuthAsObservable
+				.Select(data => ApiManager.AuthAsObservable
 					.SelectMany(api => api.Resource.BannerLoadingAsObservable(data.image_path))
-					.DoOnError(exception => { gameObject.SetActive(false); })
+					.CatchIgnore((Exception exception) => { gameObject.SetActive(false); })
 					.Do(texture =>
 					    {
 							_imgBanner.enabled = true;
@@ -110,7 +110,7 @@ namespace JALRERA.Games
 									break;
 	                        }
 					    })
-				).Subscribe().AddTo(this);
+				).Switch().Subscribe().AddTo(this);
 
 			_btnBanner
 				.OnClickAsObservable()
