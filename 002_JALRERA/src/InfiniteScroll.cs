@@ -135,9 +135,10 @@ public class InfiniteScroll : UIBehaviour
         }
 
         // CurrentItemNo is decremented before the position is computed, because the moved item
-        // becomes the new first one. With ItemHeight 100, a difference of 0 and a position of 0,
-        // this runs twice, leaving the difference at 200 and CurrentItemNo at -2.
-        while (AnchoredPosition - DiffPreFramePosition + ItemHeight * 2 > 0)
+        // becomes the new first one. With ItemScale 100, a difference of 0 and a position of 0,
+        // this runs once, leaving the difference at 100 and CurrentItemNo at -1. Its threshold
+        // sits one item above the forward loop's, so no item is moved back in the same frame.
+        while (AnchoredPosition - DiffPreFramePosition + ItemScale > 0)
         {
             // 無限スクロールトリガー
             DiffPreFramePosition += ItemScale;

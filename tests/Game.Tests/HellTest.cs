@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using JALRERA.Games;
+using JALRERA.Games.UI.Utages.HellTalk;
 using JALRERA.Manager;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine.Hosting;
 
 namespace Game.Tests
@@ -61,8 +64,14 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => TextOf("txtPointValue") == "60 %", 15f), Is.True, "point gauge after two turns");
             Assert.That(TextOf("txtLoveValue"), Is.EqualTo("60 %"));
 
+            // what the talk's scenario reads once the menu is chosen: the order's ID
+            var orderIds = new List<int>();
+            WaitFor("talkMenu/btnSpirit");
+            UnityEngine.Object.FindObjectOfType<TalkMenu>().SelectedMenuProperty.Where(menu => menu == TalkMenu.Menu.Spirits)
+                .Subscribe(_ => orderIds.Add(UnityEngine.Object.FindObjectsOfType<Utage.AdvEngine>().Max(e => e.Param.GetParameterInt("OrderID"))));
             Turn("btnSpirit", 20, 2, "HellOrderListRow(Clone)", "HellOrderList(Clone)/btnEnter");
             Assert.That(PlayerLoop.RunUntil(() => Database.Instance.SaveData.BaseData.Money < 1000, 5f), Is.True, "the order paid");
+            Assert.That(orderIds, Has.Count.EqualTo(1).And.All.GreaterThan(0), "the order's ID set when its menu is published");
             var money = Database.Instance.SaveData.BaseData.Money;
 
             Turn("btnPresent", 20, 2, "HellPresentListRow(Clone)/btnConctents", "HellPresentDetail(Clone)/btnEnter");

@@ -36,6 +36,11 @@ namespace Game.Tests
             WaitFor("SdActor(Clone)", 2f);
             var spirit = PlayerLoop.FindGameObject("SdActor(Clone)").transform;
             Assert.That(System.Math.Abs(spirit.position.x), Is.GreaterThan(2.5f), "comes in from a side");
+            // a walk stopped on the way completes as a finished one, with its walker
+            var walked = new System.Collections.Generic.List<UnityEngine.GameObject>();
+            spirit.GetComponent<WalkAction>().CompleteEvent.OnEventAsObservable.Subscribe(walked.Add);
+            spirit.GetComponent<WalkAction>().Stop();
+            Assert.That(walked, Is.EqualTo(new[] { spirit.gameObject }));
             Assert.That(PlayerLoop.RunUntil(() => System.Math.Abs(spirit.position.x) <= 0.5f, 5f), Is.True, "walks into the centre");
 
             var money = Database.Instance.SaveData.BaseData.Money;

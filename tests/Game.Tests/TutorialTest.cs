@@ -34,6 +34,22 @@ namespace Game.Tests
         }
 
         [Test]
+        public void TheSummonStepWithNoSummonYetOpensTheSummonList()
+        {
+            PrologueToHome();
+            Step("homeTalk", "Next_Gacha", "btnGacha");
+            Assert.That(TutorialManager.CurrentIndex, Is.EqualTo(TutorialManager.Index.Gacha));
+            // the player leaves before the gacha's draw: Home sends the step on to the summons, as none exists
+            StartToHome(false);
+            Assert.That(PlayerLoop.RunUntil(() => Log.Contains("Tutorial_5"), 10f), Is.True, "the summon step");
+            Assert.That(SummonCharacters.SaveData(), Is.Empty);
+
+            StartToHome(false);
+            Assert.That(PlayerLoop.RunUntil(() => Log.Count(line => line == "Tutorial_5") == 2, 10f), Is.True, "the summon step resumed");
+            WaitFor("SummonList(Clone)", 5f);
+        }
+
+        [Test]
         public void TheStepsFromTheGachaToTheBattleAdvanceToComplete()
         {
             // the slot's choices as a fresh start of the program has them (another test's casino visit set them)

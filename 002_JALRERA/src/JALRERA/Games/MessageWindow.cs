@@ -52,6 +52,8 @@ namespace JALRERA.Games {
 
         IDisposable _messageObserver;
 
+        readonly SerialDisposable _arrowObserver = new SerialDisposable();
+
         private void Start()
         {
             // The window stays hidden until the tutorial is completed.
@@ -104,9 +106,9 @@ namespace JALRERA.Games {
 
             _btnArrow.gameObject.SetActive(true);
             _btnArrow.enabled = true;
-            // Each call adds another click subscription to the same button. Only the first click
+            // Each call replaces the earlier message's click subscription. Only the first click
             // per message plays the sound and sets skip.
-            _btnArrow.OnClickAsObservable().Where(_ => isSkip == false).Subscribe(_ =>
+            _arrowObserver.Disposable = _btnArrow.OnClickAsObservable().Where(_ => isSkip == false).Subscribe(_ =>
             {
                 SoundManager.PlaySE("OK");
                 isSkip = true;

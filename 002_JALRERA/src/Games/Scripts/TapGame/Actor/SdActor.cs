@@ -256,10 +256,10 @@ namespace Games.Scripts.TapGame.Actor
             SpawnEffect();
             iTween.Pause(gameObject);
             var disposable = new SingleAssignmentDisposable();
-            // Waits for the effect animation, and skips the exit while movement is blocked; the
+            // Waits for the effect animation, then until movement is no longer blocked; the
             // subscription disposes itself after the first exit starts.
             disposable.Disposable = Observable.Timer(TimeSpan.FromSeconds(DestroyAnimationWaitTime))
-                .Where(l => _actorFactoryModule.CanMoving.Value).Subscribe(unit =>
+                .SelectMany(l => _actorFactoryModule.CanMoving.Where(b => b)).Subscribe(unit =>
                 {
                     iTween.Resume(gameObject);
                     Walk(WalkStyleEnum.OutSide);

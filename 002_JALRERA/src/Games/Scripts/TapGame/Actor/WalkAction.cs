@@ -57,8 +57,11 @@ namespace Games.Scripts.TapGame.Actor
                 return;
             }
             iTween.Stop(_target, "move");
+            // Raises the walker itself; the field is cleared first, as a listener may start the
+            // next walk.
+            var target = _target;
             _target = null;
-            OnComplete();
+            _stopEventer.Observer().OnNext(target);
         }
     }
 }

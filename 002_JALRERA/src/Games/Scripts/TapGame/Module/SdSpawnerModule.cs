@@ -132,9 +132,9 @@ namespace Games.Scripts.TapGame.Module
                 })
                 .Do(time =>
                 {
-                    // Gives a 0 to 1 fraction of the fever elapsed; for example, 5.5 / 10 gives
-                    // 0.55.
-                    FeverTimer.SetValueAndForceNotify(time / FeverTime);
+                    // Gives a 1 to 0 fraction of the fever left, draining from the full start; for
+                    // example, 5.5 of 10 gives 0.45.
+                    FeverTimer.SetValueAndForceNotify(1 - time / FeverTime);
                     _actorFactoryModule.SpawnCharacter(false);
                     _actorFactoryModule.UpdateLocalSdActorCount();
                 })

@@ -22,6 +22,10 @@ namespace Games.Scripts.Utages.CustomCommand
             // such as "Talk_7" for Arg1 "Talk" and a draw of 7.
             int max = ParseCellOptional<int>(AdvColumnName.Arg3, 20);
 
+            // Reseeds from the current millisecond, so only 1000 different seeds are possible and
+            // two commands in the same millisecond give the same number. It reseeds once per
+            // command, not per redraw, so a redraw does not repeat a taken number.
+            UnityEngine.Random.InitState(DateTime.Now.Millisecond);
             int result = Lottery(engine, min, max);
 
             var jumpLabel = $"{label}_{result}";
@@ -30,9 +34,6 @@ namespace Games.Scripts.Utages.CustomCommand
 
         private int Lottery(AdvEngine engine, int min, int max)
         {
-            // Reseeds from the current millisecond, so only 1000 different seeds are possible and
-            // two draws in the same millisecond give the same number.
-            UnityEngine.Random.InitState(DateTime.Now.Millisecond);
             // Range with int bounds excludes the upper bound, hence max+1 to make max reachable.
             int lottery = UnityEngine.Random.Range(min, max+1);
             

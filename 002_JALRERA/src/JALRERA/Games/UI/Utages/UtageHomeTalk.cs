@@ -125,9 +125,10 @@ namespace JALRERA.Games.UI.Utages
                 }
                 else if (TutorialManager.CurrentEqual(TutorialManager.Index.Summons))
                 {
-                    // This uses the most recently summoned character.
-                    var summonCharaData = SummonCharacters.SaveData().Last();
-                    if (summonCharaData.IsDispatched())
+                    // This uses the most recently summoned character, if any: the Gacha step
+                    // sends here also when none exists.
+                    var summonCharaData = SummonCharacters.SaveData().LastOrDefault();
+                    if (summonCharaData != null && summonCharaData.IsDispatched())
                     {
                         // "_1" is for a dispatched summon still working, "_2" for one whose work
                         // is finished. The suffix picks a different message variant.

@@ -95,8 +95,8 @@ namespace JALRERA.Games.UI.Utages.HellTalk
                                 {
                                     if ( ordersRow.Purchase() )
                                     {
-                                        SelectedMenuProperty.SetValueAndForceNotify( menu );
                                         Engine.Param.TrySetParameter( "OrderID", ordersRow.ID );
+                                        SelectedMenuProperty.SetValueAndForceNotify( menu );
                                     }
                                     else
                                     {
