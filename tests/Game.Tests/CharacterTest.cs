@@ -50,12 +50,29 @@ namespace Game.Tests
             Assert.That(PlayerLoop.RunUntil(() => Characters.FindSaveData(1).IsPremiumReleased(2), 10f), Is.True, "the server holds the still");
             Assert.That(Database.Instance.SaveData.BaseData.DiaTotal, Is.EqualTo(2));
             Assert.That(PlayerLoop.RunUntil(() => AreaTest.DialogTitled("PurchasePremium") > 0, 5f), Is.True, "offered to play");
+            var offer = PlayerLoop.FindGameObject("Dialog(Clone)/txtTitle#" + AreaTest.DialogTitled("PurchasePremium")).transform.parent;
+            Assert.That(offer.Find("btnNo").gameObject.activeSelf, Is.True, "from the album: asked Yes/No");
 
             // the bought still now opens the viewer; the dialog's Yes plays the story
             Do("click CharaStillRow(Clone)/btnContents#2");
             WaitFor("CharaStillList(Clone)");
             Do("click Dialog(Clone)/btnYes#" + AreaTest.DialogTitled("PurchasePremium"));
             Assert.That(PlayerLoop.RunUntil(() => UIManager.MenuIndexProperty.Value == UIManager.Menu.HellTalkReflection, 5f), Is.True, "the story plays");
+        }
+
+        [Test]
+        public void TheFooterLeavesTheStillViewer()
+        {
+            AreaTest.StartToHomeWith(0, 0, () => Post("saveApis/updateScenario", "character_id", "1", "scenario", "11", "UseItem", "[]"));
+            FromCharacterDetail(1, "btnAlbum");
+            WaitFor("CharaStillRow(Clone)#1");
+            Wait(1);
+            Do("click CharaStillRow(Clone)/btnContents#1");
+            WaitFor("CharaStillList(Clone)");
+            Wait(1);
+            Do("click footer/btnItem");
+            Assert.That(PlayerLoop.RunUntil(() => Shows("ItemList(Clone)"), 5f), Is.True, "the item list opens");
+            Assert.That(Shows("CharaStillList(Clone)"), Is.False, "the viewer is gone");
         }
 
         [Test]

@@ -99,9 +99,10 @@ namespace JALRERA.Games
 
 					rankingData.items.ForEach(rankingItemData=> 
 					{
-						// A newline is added before every entry after the first, so the text has
-						// no trailing break.
-						if(_itemTxt.Length != 0)
+						// A newline is added before every entry after the first, once only, as an
+						// entry that adds no text leaves it open; the one left at the end is
+						// trimmed, so the text has no trailing break or blank line.
+						if(_itemTxt.Length != 0 && !_itemTxt.EndsWith("\n"))
 							_itemTxt += "\n";
 
 						// Categories 4, 5 and 6 add no text, but still count toward the icon
@@ -135,7 +136,7 @@ namespace JALRERA.Games
 						}
 					});
 
-					_txtItem.text = _itemTxt;
+					_txtItem.text = _itemTxt.TrimEnd('\n');
 					
 				});
 			}

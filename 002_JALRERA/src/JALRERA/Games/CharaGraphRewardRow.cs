@@ -49,6 +49,7 @@ namespace JALRERA.Games
 						break;
 					case ItemCategory.Presents:
 						// Presents and stills show only the icon, with no count.
+						_imgIcon.LoadingSprite("presents", itemData.item_id);
 						_txtValue.gameObject.SetActive(false);
 						break;
 					case ItemCategory.Still:

@@ -209,8 +209,8 @@ namespace JALRERA.Games
                                         album.CharactersRow.CurrentForceNotify();
                                     }
 
-                                    // From home the dialog offers Yes/No; elsewhere it is just OK.
-                                    Dialog.Open(isCurrentHome ? DialogStyle.YesNo : DialogStyle.OK,
+                                    // From home the dialog is just OK; elsewhere it offers Yes/No.
+                                    Dialog.Open(isCurrentHome ? DialogStyle.OK : DialogStyle.YesNo,
                                         title,
                                     dialog =>
                                     {

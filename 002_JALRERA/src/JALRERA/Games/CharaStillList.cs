@@ -39,7 +39,8 @@ namespace JALRERA.Games
             _btnClose.GetComponentInChildren<TextMeshProUGUI>().text = TMP_Extentions.ReturnTextKey("BackKana");
 
             //フッター切り替えによる削除
-            UIManager.Footer.OnChangeFooterMenu.Subscribe(_ => { Destroy(EasyFlowObject.Value.gameObject); }).AddTo(this);
+            // A viewer not loaded yet, or already removed, has nothing to destroy.
+            UIManager.Footer.OnChangeFooterMenu.Where(_ => EasyFlowObject.Value != null).Subscribe(_ => { Destroy(EasyFlowObject.Value.gameObject); }).AddTo(this);
 
 
             //1冊目開始

@@ -76,13 +76,17 @@ namespace JALRERA.Games
 
             CloseButtonEnable.SetValueAndForceNotify(true);
 
+            // Holds the pending page request; a newer page drops it, so an older answer never
+            // lands on the newer page.
+            var request = new SerialDisposable().AddTo(this);
+
             _pagingIndex
                 .Subscribe(index => {
                     // Old rows are cleared before the request, so the list stays empty while it is
                     // pending or if it fails.
                     _rectContentsParent.RemoveChildrens();
 
-                    ApiManager
+                    request.Disposable = ApiManager
                         .AuthAsObservable
                         .SelectMany(api => api.Dia.GetDiaHistoryAsObservable(index))
                         .Subscribe(diaHistoryData => {

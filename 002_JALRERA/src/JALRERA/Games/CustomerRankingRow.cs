@@ -21,11 +21,12 @@ namespace JALRERA.Games
         {
             RankingUserDataProperty.Where(rankingUserData => rankingUserData != null).Subscribe(rankingUserData =>
             {
-                // A rank of -1 marks the player as outside the ranking: the saved player name and
-                // a zero amount are shown instead of the row data.
+                // A rank of -1 marks the player as outside the ranking: no medal, and the saved
+                // player name and a zero amount are shown instead of the row data.
                 if (rankingUserData.rank == -1)
                 {
                     //ランキング圏外
+                    _imgRank.enabled = false;
                     _txtRank.enabled = true;
                     _txtRank.text = "圏外";
                     _txtName.text = Database.Instance.SaveData.BaseData.Name;
