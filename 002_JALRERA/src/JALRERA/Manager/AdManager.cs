@@ -273,11 +273,11 @@ namespace JALRERA.Manager
                 }
 
                 // With no close subject nothing will ever signal a close, so onComplete runs now
-                // instead of waiting.
+                // instead of waiting; with both networks escaped, the call after the loop runs it.
                 if (_onCloseIntersAd == null)
                 {
                     Debug.Log("Not Lottery Ad Network");
-                    if (onComplete != null)
+                    if (onComplete != null && escapeAdNetworks.Count != 2)
                         onComplete();
                 }
                 break;

@@ -192,9 +192,11 @@ namespace JALRERA.Manager
 			}
 
 			var payload = receiptPayload["Payload"] as string;
+			// Google Play's payload is JSON holding the purchase and its signature; the App Store's
+			// is the receipt itself (base64), sent as it is with no signature.
 			var payloadPayload = UnityEngine.Purchasing.MiniJson.JsonDecode(payload) as Dictionary<string, object>;
-			var receiptData = payloadPayload["json"] as string;
-			var receiptDataSignature = payloadPayload["signature"] as string;
+			var receiptData = payloadPayload != null ? payloadPayload["json"] as string : payload;
+			var receiptDataSignature = payloadPayload != null ? payloadPayload["signature"] as string : string.Empty;
 
 			parameters.Add("receipt_data", receiptData);
 			parameters.Add("receipt_data_signature", receiptDataSignature);

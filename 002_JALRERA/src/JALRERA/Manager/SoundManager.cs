@@ -73,7 +73,7 @@ namespace JALRERA.Manager
 				return;
 
 			// Concat starts playback only after the fade completes; if the fade errors (BGM off or
-			// same track), the play step never runs and the error is only logged.
+			// the same track still playing), the play step never runs and the error is only logged.
 			Observable.Concat(
 				SingletonMonoBehaviour<SoundManager>.Instance.FadeOutBGMAsObservable(fadeSpeedRate, bgmName),
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayBGMAsObservable(bgmName)
@@ -91,7 +91,7 @@ namespace JALRERA.Manager
 					if(IsBGMOn == false) { 
 						observer.OnError(new System.Exception("IsBGMOn: FALSE"));
 					}
-					else if(_bgmSource.clip != null && _bgmSource.clip.name == nextBgm) {
+					else if(_bgmSource.isPlaying && _bgmSource.clip != null && _bgmSource.clip.name == nextBgm) {
 						observer.OnError(new System.Exception("Same BGM..."));
 					}
 					else {
@@ -216,6 +216,10 @@ namespace JALRERA.Manager
 							return AssetsManager.LoadingAsObservable<AudioClip>("sounds/se", seName)
 							.Subscribe(
 								audioClip => {
+									// A sound asked for in the same frame may have started on this
+									// source while the clip loaded; an idle one is taken instead.
+									if(seSource.isPlaying)
+										seSource = _seSourceList.Find(se=> !se.isPlaying) ?? seSource;
 									seSource.clip = audioClip;
 									// Delay is applied by the AudioSource itself, so the clip load
 									// happens immediately and only playback waits.

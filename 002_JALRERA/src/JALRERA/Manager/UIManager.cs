@@ -247,8 +247,11 @@ namespace JALRERA.Manager
                 // Without the overlay, other buttons have to be blocked by hand instead.
                 instance._pickupPanel.gameObject.SetActive(false);
                 //다른 버튼들 Enable 된놈 검색하여 임시 비활성화 후 Enabled 리스트에 추가
-                enabledButtons = FindObjectsOfType<Button>().ToList()
-                    .FindAll((Button button) => button.enabled == true);
+                // Those an earlier pickup stored and no reset restored yet are kept, less any
+                // destroyed since.
+                enabledButtons.RemoveAll((Button button) => button == null);
+                enabledButtons = enabledButtons.Union(FindObjectsOfType<Button>().ToList()
+                    .FindAll((Button button) => button.enabled == true)).ToList();
                 // Only buttons that were enabled are stored. ResetPickupUI then restores exactly
                 // those and leaves disabled buttons disabled.
                 enabledButtons.ForEach((Button button)=>
