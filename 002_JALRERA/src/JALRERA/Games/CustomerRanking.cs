@@ -51,6 +51,10 @@ namespace JALRERA.Games
 
             AnalyticsManager.ContentScreen("ランキング", nameof(CustomerRanking));
 
+            // Holds the pending page request; a newer page drops it, so an older answer never
+            // lands on the newer page.
+            var request = new SerialDisposable().AddTo(this);
+
             // Every notification of the type triggers a fresh fetch, so paging re-notifies the
             // same type instead of changing it.
             _rankingTypeProperty.Subscribe(type => {
@@ -59,7 +63,7 @@ namespace JALRERA.Games
 
                 _txtTitle.text = string.Format(CustomerRankingTitle, Characters.CurrentRow().Name);
 
-                ApiManager.AuthAsObservable
+                request.Disposable = ApiManager.AuthAsObservable
                     .SelectMany(api =>
                         api.Ranking.GetRankingDataAsObservable(
                             Characters.CurrentData().CharacterID, type, _pagingIndex
