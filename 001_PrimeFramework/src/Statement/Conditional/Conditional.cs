@@ -40,8 +40,7 @@ namespace PrimeFramework.Statement.Conditional
 			{
 				_disposable.Dispose();
 			}
-			var observable = list.CombineLatest().Select(func);
-			_disposable = observable.Subscribe(b =>
+			_disposable = list.CombineLatest().Select(func).Subscribe(b =>
 			{
 				_condition.Value = b;
 			});

@@ -10,8 +10,7 @@ namespace PrimeFramework.Utilities.Texture
     {
         public Sprite[] GetSprite(string resourceFileName)
         {
-            var sprite = Resources.LoadAll<Sprite>(resourceFileName);
-            return sprite;
+            return Resources.LoadAll<Sprite>(resourceFileName);
         }
 
         /// <summary>
