@@ -24,9 +24,9 @@ namespace PrimeFramework
         private void Start()
         {
             // Handler is set before the condition is wired, so no state change is missed.
-            _showWindowConditional.AsObservable.Subscribe(b =>
+            _showWindowConditional.AsObservable.Subscribe(show =>
                                                           {
-                                                              if (b)
+                                                              if (show)
                                                               {
                                                                   // Guards against creating a second page; _ui is only
                                                                   // set once the create callback runs.

@@ -19,10 +19,10 @@ namespace PrimeFramework.Event
             /// <summary>
             /// A null status gives an exception with no ErrorObject.
             /// </summary>
-            public ResultStatusFaildEException(IResultStatus data)
+            public ResultStatusFaildEException(IResultStatus status)
             {
-                if (data == null) return;
-                ErrorObject = data.Owner;
+                if (status == null) return;
+                ErrorObject = status.Owner;
             }
         }
 
@@ -31,32 +31,32 @@ namespace PrimeFramework.Event
                                                        float                  checkInterval)
         {
             // Works on a copy, so the caller's sequence is not changed and is read only once.
-            List<IResultStatus> tempstatuses = new List<IResultStatus>(resultStatuses);
+            List<IResultStatus> pendingStatuses = new List<IResultStatus>(resultStatuses);
 
             // An empty input completes straight away, without waiting.
-            while (tempstatuses.Count != 0)
+            while (pendingStatuses.Count != 0)
             {
                 // Waits before the first check, so even finished statuses are reported no sooner
                 // than one interval.
                 yield return new WaitForSeconds(checkInterval);
 
                 // Walks backwards so that removing an item does not skip the next one.
-                for (int i = tempstatuses.Count - 1; i >= 0; i--)
+                for (int i = pendingStatuses.Count - 1; i >= 0; i--)
                 {
-                    switch (tempstatuses[i].GetStatus())
+                    switch (pendingStatuses[i].GetStatus())
                     {
                         case ResultStatus.Status.Ok:
 
-                            observer.OnNext(tempstatuses[i]);
+                            observer.OnNext(pendingStatuses[i]);
                             // Remove takes the first equal item, which is the one at i only if the
                             // list holds no earlier duplicate.
-                            tempstatuses.Remove(tempstatuses[i]);
+                            pendingStatuses.Remove(pendingStatuses[i]);
 
                             break;
                         case ResultStatus.Status.Failed:
                             // The first failure ends the whole wait, and statuses not yet checked
                             // are never reported.
-                            observer.OnError(new ResultStatusFaildEException(tempstatuses[i]));
+                            observer.OnError(new ResultStatusFaildEException(pendingStatuses[i]));
                             yield break;
                         case ResultStatus.Status.None: break;
                         case ResultStatus.Status.Processing: break;

@@ -18,6 +18,6 @@ namespace PrimeFramework.Semantic
         /// <summary>
         ///     ロード処理。
         /// </summary>
-        void OnLoadSerialize(BinaryReader binaryReader, byte[] byteLength);
+        void OnLoadSerialize(BinaryReader binaryReader, byte[] buffer);
     }
 }

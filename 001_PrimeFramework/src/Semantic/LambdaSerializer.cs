@@ -12,7 +12,7 @@ namespace PrimeFramework.Semantic
 		/// Wraps one save and one read delegate under a single key.
 		/// </summary>
 		public delegate void Save(BinaryWriter binaryWriter);
-		public delegate void Read(BinaryReader binaryReader, byte[] length);
+		public delegate void Read(BinaryReader binaryReader, byte[] buffer);
 		
 		private readonly Save _save;
 		private readonly Read _read;
@@ -31,11 +31,11 @@ namespace PrimeFramework.Semantic
 			_save(binaryWriter);
 		}
 
-		public void OnLoadSerialize(BinaryReader binaryReader, byte[] byteLength)
+		public void OnLoadSerialize(BinaryReader binaryReader, byte[] buffer)
 		{
 			// The byte array passed in is the whole stored buffer for this key, not just its
 			// length.
-			_read(binaryReader, byteLength);
+			_read(binaryReader, buffer);
 		}
 	}
 }

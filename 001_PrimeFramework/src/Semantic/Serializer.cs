@@ -20,10 +20,10 @@ namespace PrimeFramework.Semantic
 			SerializeKey = key;
 		}
 
-		public Serializer(string key, BinaryReader reader, List<ISerializer> list)
+		public Serializer(string key, BinaryReader reader, List<ISerializer> serializers)
 		{
 			SerializeKey = key;
-			Serializers = list;
+			Serializers = serializers;
 			Import(reader);
 		}
 
@@ -66,10 +66,10 @@ namespace PrimeFramework.Semantic
 				Debug.LogError(string.Format("読み込みに失敗しました。[{0}]キーが存在しません。", io.SerializeKey));
 				return;
 			}
-			var length = Buffers[io.SerializeKey];
-			IoBinary.BinaryRead(length, dataReader =>
+			var buffer = Buffers[io.SerializeKey];
+			IoBinary.BinaryRead(buffer, dataReader =>
 			{
-				io.OnLoadSerialize(dataReader, length);
+				io.OnLoadSerialize(dataReader, buffer);
 			});
 		}
 
@@ -93,8 +93,8 @@ namespace PrimeFramework.Semantic
 		/// </summary>
 		public void Import(BinaryReader reader)
 		{
-			var length = reader.ReadInt32();
-			for (var i = 0; i < length; i++)
+			var count = reader.ReadInt32();
+			for (var i = 0; i < count; i++)
 			{
 				// A repeated key in the stream overwrites the earlier entry.
 				Buffers[reader.ReadString()] = reader.ReadBytes(reader.ReadInt32());
@@ -113,9 +113,9 @@ namespace PrimeFramework.Semantic
 			{
 				//キー
 				writer.Write(key);
-				var t = Buffers[key];
-				writer.Write(t.Length);
-				writer.Write(t);
+				var buffer = Buffers[key];
+				writer.Write(buffer.Length);
+				writer.Write(buffer);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace PrimeFramework.Semantic
 			Export(binaryWriter);
 		}
 
-		public void OnLoadSerialize(BinaryReader binaryReader, byte[] byteLength)
+		public void OnLoadSerialize(BinaryReader binaryReader, byte[] buffer)
 		{
 			Import(binaryReader);
 			Read();

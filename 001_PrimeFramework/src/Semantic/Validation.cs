@@ -12,22 +12,22 @@ namespace PrimeFramework.Semantic
 	/// </summary>
 	public sealed class Validation<T> : IValidation, IEnumerable<Validator<T>> where T : class
 	{
-		private readonly IList<Validator<T>> _validatelist;
+		private readonly IList<Validator<T>> _validators;
 
 		public Validation()
 		{
-			_validatelist = new List<Validator<T>>();
+			_validators = new List<Validator<T>>();
 		}
 
 		public void Add(Validator<T> validator)
 		{
-			_validatelist.Add(validator);
+			_validators.Add(validator);
 		}
 
 		public bool Valid(object data)
 		{
 			// An empty rule list counts as a failure, not as passing.
-			if (_validatelist.Count == 0)
+			if (_validators.Count == 0)
 			{
 				Debug.Log("not set validator.");
 				return false;
@@ -36,12 +36,12 @@ namespace PrimeFramework.Semantic
 			var parsed = data.ToCast<T>();
 			if (!parsed.IsSuccess)
 			{
-				Debug.LogError(string.Format("Casting failed:{0} key:{1}", typeof(T), _validatelist.First().Key));
+				Debug.LogError(string.Format("Casting failed:{0} key:{1}", typeof(T), _validators.First().Key));
 				return false;
 			}
 			
 			// All stops at the first failing rule, so later rules are neither run nor logged.
-			return _validatelist.All(validator =>
+			return _validators.All(validator =>
 			{
 				var result = validator.Validation(parsed.Result);
 				if (!result)
@@ -55,12 +55,12 @@ namespace PrimeFramework.Semantic
 
 		public IEnumerator<Validator<T>> GetEnumerator()
 		{
-			return _validatelist.GetEnumerator();
+			return _validators.GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return _validatelist.GetEnumerator();
+			return _validators.GetEnumerator();
 		}
 	}
 

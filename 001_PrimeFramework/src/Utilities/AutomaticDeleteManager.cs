@@ -17,11 +17,11 @@ namespace PrimeFramework.Utilities
 
         public void DoDeleteAutomaticObjects()
         {
-            foreach (Transform o in _automaticDelectionGameObject.transform)
+            foreach (Transform child in _automaticDelectionGameObject.transform)
             {
                 // Destruction is slightly delayed, so changing children while looping does not
                 // break the loop.
-                Destroy(o.gameObject, 0.01f);
+                Destroy(child.gameObject, 0.01f);
             }
         }
 

@@ -27,7 +27,7 @@ namespace PrimeFramework.Utilities
 
         public delegate void ObjectDelegate(GameObject value);
 
-        public delegate void ObjectGameObjectDelegate(GameObject gameObject, GameObject gameObject2);
+        public delegate void ObjectGameObjectDelegate(GameObject gameObject, GameObject value);
 
         public delegate void StringDelegate(string value);
 

@@ -44,11 +44,11 @@ namespace PrimeFramework.Utilities
             var max = 100 * pow;
             //取得したパーセントも小数点以下の桁の長さに合わせて変更して、
             //パーセントの概算に使う数を作る。
-            var denominator = (int) (pow * percent);
+            var numerator = (int) (pow * percent);
 
             // The int Random.Range excludes max, so 100 always returns true and 0 or less always
             // returns false.
-            return Random.Range(0, max) < denominator;
+            return Random.Range(0, max) < numerator;
         }
 
         /// <summary>

@@ -69,8 +69,8 @@ namespace PrimeFramework.Utilities
             var magnitude = offsetVector.magnitude;
             // Divides by the length. A zero-length move produces NaN components, which
             // Vector3Direction reads as Right.
-            var bangle = offsetVector / magnitude;
-            var vectorDirection = Vector3Direction(bangle);
+            var normalized = offsetVector / magnitude;
+            var vectorDirection = Vector3Direction(normalized);
 
             //チェック。ストロークの最短距離よりも移動していて、ストローク方向と違う場合かは、
             if (magnitude >= StrokeLength && _beginDirection != vectorDirection)

@@ -58,26 +58,26 @@ namespace PrimeFramework.Actor.Edit
                              module.ActorWake
                                    .OnEventAsObservable
                                    .Where(actor => actor == this)
-                                   .Subscribe(b =>
+                                   .Subscribe(actor =>
                                               {
                                                   // The flag is set before the awake event is raised,
                                                   // so listeners already see IsAWake as true.
                                                   IsAWake = true;
                                                   _awakeEventer.Observer()
-                                                               .OnNext(b);
+                                                               .OnNext(actor);
                                               })
                                    .AddTo(this);
 
                              module.ActorSleep
                                    .OnEventAsObservable
                                    .Where(actor => actor == this)
-                                   .Subscribe(b =>
+                                   .Subscribe(actor =>
                                               {
                                                   // Cleared before the sleep event, so listeners see
                                                   // the actor as asleep.
                                                   IsAWake = false;
                                                   _sleepEventer.Observer()
-                                                               .OnNext(b);
+                                                               .OnNext(actor);
                                               })
                                    .AddTo(this);
                          })

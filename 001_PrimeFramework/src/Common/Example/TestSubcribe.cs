@@ -17,9 +17,9 @@ namespace PrimeFramework.Common.Example
                                   {
                                       // This subscription is not tied to this object's lifetime,
                                       // so it outlives it while the module lives.
-                                      module.CallEvent.OnEventAsObservable.Subscribe(o =>
+                                      module.CallEvent.OnEventAsObservable.Subscribe(target =>
                                                                                      {
-                                                                                         Debug.Log(o.name + "が呼ばれました");
+                                                                                         Debug.Log(target.name + "が呼ばれました");
                                                                                      });
                                   })
                      .Subscribe();

@@ -10,7 +10,7 @@ namespace PrimeFramework.Statement.Command
 	{
 		private ICommand _cmd;
 
-		private readonly List<System.Action> _list = new List<System.Action>();
+		private readonly List<System.Action> _undoActions = new List<System.Action>();
 
 		public void SetCommand(ICommand cmd)
 		{
@@ -23,7 +23,7 @@ namespace PrimeFramework.Statement.Command
 		public void Do()
 		{
 			_cmd.Execute();
-			_list.Add(_cmd.Unexecute);
+			_undoActions.Add(_cmd.Unexecute);
 		}
 
 		/// <summary>
@@ -31,13 +31,13 @@ namespace PrimeFramework.Statement.Command
 		/// </summary>
 		public void Undo()
 		{
-			var action = _list.LastOrDefault();
+			var action = _undoActions.LastOrDefault();
 			if (action == null)
 			{
 				return;
 			}
 			action();
-			_list.RemoveAt(_list.Count - 1);
+			_undoActions.RemoveAt(_undoActions.Count - 1);
 		}
 	}
 }

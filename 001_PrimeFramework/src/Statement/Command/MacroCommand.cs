@@ -27,18 +27,18 @@ namespace PrimeFramework.Statement.Command
 
 		public void Execute()
 		{
-			_cmds.ForEach(action =>
+			_cmds.ForEach(command =>
 			{
-				action.Execute();
+				command.Execute();
 			});
 		}
 
 		public void Unexecute()
 		{
 			// A copy is reversed, so the stored order is left as it is.
-			_cmds.AsEnumerable().Reverse().ToList().ForEach(action =>
+			_cmds.AsEnumerable().Reverse().ToList().ForEach(command =>
 			{
-				action.Unexecute(); 
+				command.Unexecute(); 
 			});
 		}
 	}
