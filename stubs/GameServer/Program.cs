@@ -67,7 +67,7 @@ namespace GameServer
         const int GachaDiaCost = 3;          // UtageGachaTalk: UseDiaCheck(3)
         const int GachaTicketCost = 10;      // SaveData.UseGachaTicketCheck: 10 medals
         const int SummonMaxLevel = 10;       // UserSummonDataRow.IsLevelMax
-        const int PremiumCost = 10;          // CharaProfile.PremiumCost (dia)
+        const int PremiumCost = 10;          // CharaPremiumDetail.PremiumCost (dia)
         const int MaxAreaRelease = 4;        // UserAreaDataRow.MaxRelease
         // Values the client shows but does not pin: a day's beginner slot spins, the slot reward
         // ("100 spins"), the gacha reward ("medal x5"), the wait between reward movies.
