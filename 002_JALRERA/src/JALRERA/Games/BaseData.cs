@@ -46,19 +46,19 @@ namespace JALRERA.Games
 			{
 				try
 				{
-					var SD = PrimeFramework.Utilities.JsonNode.Parse(source)["SaveData"];
-					Name = SD["Name"].ToString();
-					CharacterId = SD["SelectCharaID"].ToInt();
-					DiaToll = SD["Dia"].ToInt();
-					DiaFree = SD["FreeDia"].ToInt();
+					var saveData = PrimeFramework.Utilities.JsonNode.Parse(source)["SaveData"];
+					Name = saveData["Name"].ToString();
+					CharacterId = saveData["SelectCharaID"].ToInt();
+					DiaToll = saveData["Dia"].ToInt();
+					DiaFree = saveData["FreeDia"].ToInt();
 					// Money is forced to 0 until the tutorial has moved past its Money step.
-					Money = (TutorialManager.CurrentIndex > TutorialManager.Index.Money) ? SD["Money"].ToLong() : 0;
-					MoneyLevel = SD["MoneyLevel"].ToInt();
+					Money = (TutorialManager.CurrentIndex > TutorialManager.Index.Money) ? saveData["Money"].ToLong() : 0;
+					MoneyLevel = saveData["MoneyLevel"].ToInt();
 					// The character ticket is likewise forced to 0 until the tutorial has passed
 					// CharaTicket.
-					CharacterTicket = (TutorialManager.CurrentIndex > TutorialManager.Index.CharaTicket) ? SD["CharaTicket"].ToInt() : 0;
-					GachaTicket = SD["GachaTicket"].ToInt();
-					FirstBuyFlg = SD["FirstBuyFlg"].NumToBool();
+					CharacterTicket = (TutorialManager.CurrentIndex > TutorialManager.Index.CharaTicket) ? saveData["CharaTicket"].ToInt() : 0;
+					GachaTicket = saveData["GachaTicket"].ToInt();
+					FirstBuyFlg = saveData["FirstBuyFlg"].NumToBool();
 
 					observer.OnNext(Unit.Default);
 					observer.OnCompleted();

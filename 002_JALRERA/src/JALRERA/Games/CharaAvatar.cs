@@ -56,9 +56,9 @@ namespace JALRERA.Games
 				// in enum order.
 				var avatarTypeList = new List<AvatarType>((AvatarType[])Enum.GetValues(typeof(AvatarType)));
 				avatarTypeList.ForEach(type => {
-					var toggle = _toggleGroups[(int)type -1] as ToggleGroup;
+					var toggleGroup = _toggleGroups[(int)type -1] as ToggleGroup;
 					// A group with no active toggle adds nothing for that slot.
-					var activeToggle = toggle.ActiveToggles().FirstOrDefault();
+					var activeToggle = toggleGroup.ActiveToggles().FirstOrDefault();
 					if (activeToggle != null)
 					{
 						var charaAvatarID = activeToggle.GetComponentInParent<CharaAvatarRow>().ID;
@@ -79,7 +79,7 @@ namespace JALRERA.Games
 
 			CharactersRow
 			.Where(a => a != null)
-			.Subscribe(_charactersRow => {
+			.Subscribe(charaRow => {
 				_rectJacketParent.RemoveChildrens();
 				_rectAccessoryParent.RemoveChildrens();
 				var avatarTypeList = new List<AvatarType>((AvatarType[])Enum.GetValues(typeof(AvatarType)));
@@ -89,10 +89,10 @@ namespace JALRERA.Games
 					var contentsParent = type == AvatarType.Jacket ? _rectJacketParent : _rectAccessoryParent;
 					CharaAvatars.Master((int)type).ForEach((avatar) => {
 						// Only default avatars and items the character has been given are listed.
-						if (avatar.IsDefault() || Avatars.CheckPresent(_charactersRow.ID, avatar.ID))
+						if (avatar.IsDefault() || Avatars.CheckPresent(charaRow.ID, avatar.ID))
 						{
 							CharaAvatarRow
-								.CreateAsObservable(_charactersRow, avatar)
+								.CreateAsObservable(charaRow, avatar)
 								.Subscribe(row => {
 									var index = (int)type - 1;
 									row.ToggleGroup = _toggleGroups[index];

@@ -16,7 +16,7 @@ namespace JALRERA.Games
 		[SerializeField] private Text          _txtSelected;
 		[SerializeField] private GameObject    _isWearingIcon;
 
-		private readonly ReactiveProperty<CharaAvatarData> CharaAvatar = new ReactiveProperty<CharaAvatarData>();
+		private readonly ReactiveProperty<CharaAvatarData> _charaAvatar = new ReactiveProperty<CharaAvatarData>();
 		private class CharaAvatarData
 		{
 			public CharactersRow CharactersRow;
@@ -24,7 +24,7 @@ namespace JALRERA.Games
 
 			public bool IsJacket()
 			{
-				return CharaAvatarsRow.TypeID == (int)global::JALRERA.Games.CharaAvatar.AvatarType.Jacket;
+				return CharaAvatarsRow.TypeID == (int)CharaAvatar.AvatarType.Jacket;
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace JALRERA.Games
 
 		public int ID
 		{
-			get { return CharaAvatar.Value.CharaAvatarsRow.ID; }
+			get { return _charaAvatar.Value.CharaAvatarsRow.ID; }
 		}
 
 		public static IObservable<CharaAvatarRow> CreateAsObservable(CharactersRow charactersRow, CharaAvatarsRow charaAvatarsRow)
@@ -43,7 +43,7 @@ namespace JALRERA.Games
 			return
 			ContentChildren<CharaAvatarRow>
 			.CreateAsObservable()
-			.Do(row => row.CharaAvatar.SetValueAndForceNotify(new CharaAvatarData{
+			.Do(row => row._charaAvatar.SetValueAndForceNotify(new CharaAvatarData{
 				CharactersRow = charactersRow,
 				CharaAvatarsRow = charaAvatarsRow
 			}));
@@ -56,15 +56,15 @@ namespace JALRERA.Games
 			// data subscription.
 			var isContentsReseted = true;
 			_toggleContents.OnValueChangedAsObservable()
-			.Skip(1).Where(_ => CharaAvatar.Value != null)
+			.Skip(1).Where(_ => _charaAvatar.Value != null)
 			.Subscribe(isOn => {
 				if (isOn)
 				{
-					ItemsRow presentRow = CharaAvatar.Value.CharaAvatarsRow.PresentsRow();
-					AnalyticsManager.SelectContent("ラジオボタン", presentRow != null ? presentRow.Name : CharaAvatar.Value.CharaAvatarsRow.ID.ToString());
+					ItemsRow presentRow = _charaAvatar.Value.CharaAvatarsRow.PresentsRow();
+					AnalyticsManager.SelectContent("ラジオボタン", presentRow != null ? presentRow.Name : _charaAvatar.Value.CharaAvatarsRow.ID.ToString());
 				}
 				_txtSelected.enabled = isOn;
-				if (CharaAvatar.Value.IsJacket())
+				if (_charaAvatar.Value.IsJacket())
 				{
 					// A selected jacket cannot be switched off directly, so one jacket stays
 					// chosen; accessories may be turned off.
@@ -89,7 +89,7 @@ namespace JALRERA.Games
 				if (_toggleContents.interactable) _toggleContents.isOn = !_toggleContents.isOn;
 			});
 
-			CharaAvatar
+			_charaAvatar
 			.Where(a => a != null)
 			.Subscribe(characterAvatarData => {
 				isContentsReseted = true;
@@ -101,7 +101,7 @@ namespace JALRERA.Games
 				_isWearingIcon.SetActive(isWearing);
 				_toggleContents.isOn = isWearing;
 				_txtSelected.enabled = isWearing;
-				if (CharaAvatar.Value.IsJacket()) _toggleContents.interactable = !isWearing;
+				if (_charaAvatar.Value.IsJacket()) _toggleContents.interactable = !isWearing;
 				// Cleared after the initial state is set, so later user changes play sounds.
 				isContentsReseted = false;
 			});

@@ -94,7 +94,7 @@ namespace JALRERA.Games
 			{
 				CharaGraphRankDataProperty.Subscribe(rankingData =>
 				{
-					string _itemTxt = string.Empty;
+					string itemText = string.Empty;
 					int count = 0;
 
 					rankingData.items.ForEach(rankingItemData=> 
@@ -102,24 +102,24 @@ namespace JALRERA.Games
 						// A newline is added before every entry after the first, once only, as an
 						// entry that adds no text leaves it open; the one left at the end is
 						// trimmed, so the text has no trailing break or blank line.
-						if(_itemTxt.Length != 0 && !_itemTxt.EndsWith("\n"))
-							_itemTxt += "\n";
+						if(itemText.Length != 0 && !itemText.EndsWith("\n"))
+							itemText += "\n";
 
 						// Categories 4, 5 and 6 add no text, but still count toward the icon
 						// limit.
 						switch((ItemCategory)Enum.ToObject(typeof(ItemCategory), rankingItemData.category_id))
 						{
 							case ItemCategory.Dia:
-								_itemTxt = _itemTxt + "ソウルストーン" + " ×" + rankingItemData.value.ToString();
+								itemText = itemText + "ソウルストーン" + " ×" + rankingItemData.value.ToString();
 								break;
 							case ItemCategory.Items:
-								_itemTxt = _itemTxt + rankingItemData.name + " ×" + rankingItemData.value.ToString();
+								itemText = itemText + rankingItemData.name + " ×" + rankingItemData.value.ToString();
 								break;
 							case ItemCategory.Presents:
-								_itemTxt += "アバターアイテム";
+								itemText += "アバターアイテム";
 								break;
 							case ItemCategory.Still:
-								_itemTxt += "特別なスチル";
+								itemText += "特別なスチル";
 								break;
 						}
 
@@ -136,7 +136,7 @@ namespace JALRERA.Games
 						}
 					});
 
-					_txtItem.text = _itemTxt.TrimEnd('\n');
+					_txtItem.text = itemText.TrimEnd('\n');
 					
 				});
 			}

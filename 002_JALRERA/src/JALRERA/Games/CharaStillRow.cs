@@ -21,11 +21,11 @@ namespace JALRERA.Games
         [SerializeField] Button _btnContents;
         public ReactiveProperty<CharaStillsRow> CharaStillsRow = new ReactiveProperty<CharaStillsRow>();
 
-        public static IObservable<CharaStillRow> CreateAsObservable(CharaStillsRow CharaStillsRow)
+        public static IObservable<CharaStillRow> CreateAsObservable(CharaStillsRow charaStillsRow)
         {
             return ContentChildren<CharaStillRow>.CreateAsObservable().Do(row =>
             {
-                row.CharaStillsRow.SetValueAndForceNotify(CharaStillsRow);
+                row.CharaStillsRow.SetValueAndForceNotify(charaStillsRow);
             });
         }
 

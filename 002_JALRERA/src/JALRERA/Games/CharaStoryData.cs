@@ -43,8 +43,8 @@ namespace JALRERA.Games
 		public bool IsPremium()
 		{
 			// Premium chapters are those with a special still for this character.
-			var charaRow = CharaStills.MasterRows(CharacterID).FindAll(row => row.IsSpecial).Select(row => row.Chapter);
-            return charaRow.Contains(Chapter);
+			var premiumChapters = CharaStills.MasterRows(CharacterID).FindAll(row => row.IsSpecial).Select(row => row.Chapter);
+            return premiumChapters.Contains(Chapter);
         }
 
 		public bool IsPremiumReleased()

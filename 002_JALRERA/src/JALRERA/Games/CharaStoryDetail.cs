@@ -63,9 +63,9 @@ namespace JALRERA.Games
 			// last state until real data arrives.
 			CharaStoryData
 				.Where(a => !a.IsEmpty())
-				.Subscribe(@_ => {
+				.Subscribe(storyData => {
 
-                    _txtTitle.SetTextKeyFormat("ChapterDetailTitle", @_.Chapter.ToString());
+                    _txtTitle.SetTextKeyFormat("ChapterDetailTitle", storyData.Chapter.ToString());
                     _txtDetail.SetTextKey("SelectPlay");
                     _txtAllPlay.SetTextKey("AllPlay");
                     _txtLastPlay.SetTextKey("LastPlay");
@@ -77,20 +77,20 @@ namespace JALRERA.Games
                     _btnSpecialPlay.gameObject.SetActive(false);
                     _btnPremiumPurchase.gameObject.SetActive(false);
 
-                    if (@_.CharacterData() != null)
+                    if (storyData.CharacterData() != null)
                     {
                         // プレミアムルート取得
-                        var charaStill = CharaStills.MasterRows(@_.CharacterID).Find(row => row.Chapter == @_.Chapter && row.IsSpecial);
+                        var charaStill = CharaStills.MasterRows(storyData.CharacterID).Find(row => row.Chapter == storyData.Chapter && row.IsSpecial);
                         if (charaStill != null)
                         {
                             if (charaStill.IsSpecial)
                             {
                                 // Premium unlocked: playable only once the character's scenario
                                 // level is past this chapter or at max level.
-                                if (@_.CharacterData().IsPremiumReleased(charaStill.ID))
+                                if (storyData.CharacterData().IsPremiumReleased(charaStill.ID))
                                 {
                                     // プレミアムストーリー解放済み
-                                    if (@_.Chapter < @_.CharacterData().ScenarioLevelsRow().Chapter || @_.CharacterData().IsLevelMax())
+                                    if (storyData.Chapter < storyData.CharacterData().ScenarioLevelsRow().Chapter || storyData.CharacterData().IsLevelMax())
                                     {
                                         // プレミアムストーリーボタン表示
                                         _btnSpecialPlay.gameObject.SetActive(true);
@@ -114,7 +114,7 @@ namespace JALRERA.Games
                                         JALRERA.Manager.AnalyticsManager.SelectContent("ボタン", "プレミアム購入");
                                         CharaPremiumDetail.ShowContentsAsObservable().Subscribe(detail =>
                                          {
-                                             detail.CharacterData.SetValueAndForceNotify(@_.CharacterData());
+                                             detail.CharacterData.SetValueAndForceNotify(storyData.CharacterData());
                                              detail.CharaStillData.SetValueAndForceNotify(charaStill);
                                              // Closing the purchase popup also hides this detail
                                              // view, so it is reopened with fresh unlock state.

@@ -32,7 +32,7 @@ namespace JALRERA.Games
 
                     // Stays true only when the entry has no item, area or character, in which case
                     // contents is shown as plain text.
-                    var replace = true;
+                    var isPlainText = true;
 
                     if (!diaHistoryData.IsItemEmpty())
                     {
@@ -62,7 +62,7 @@ namespace JALRERA.Games
                             }
                         }
 
-                        replace = false;
+                        isPlainText = false;
                     }
 
                     // An entry with more than one id set appends the formatted contents once per
@@ -73,19 +73,19 @@ namespace JALRERA.Games
 
                         _txtContents.text += string.Format(diaHistoryData.contents, areaRow.Name);
 
-                        replace = false;
+                        isPlainText = false;
                     }
 
                     if (!diaHistoryData.IsCharaEmpty())
                     {
-                        var charaData = Characters.FindMaster(diaHistoryData.character_id);
+                        var charaRow = Characters.FindMaster(diaHistoryData.character_id);
 
-                        _txtContents.text += string.Format(diaHistoryData.contents, charaData.Name);
+                        _txtContents.text += string.Format(diaHistoryData.contents, charaRow.Name);
 
-                        replace = false;
+                        isPlainText = false;
                     }
 
-                    if (replace)
+                    if (isPlainText)
                     {
                         _txtContents.text += diaHistoryData.contents;
                     }

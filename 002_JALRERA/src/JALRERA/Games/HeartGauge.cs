@@ -67,9 +67,9 @@ namespace JALRERA {
 							// In the first scenario chapter the gauges and lamp keep their current
 							// state; only the story text is updated.
 							if(!castData.IsScenarioFirstChapter()) {
-								var cv = castData.FavorabilityData();
-								SetGaugeValues(true, cv.Money.Percentage());
-								SetGaugeValues(false, cv.Love.Percentage());
+								var favorability = castData.FavorabilityData();
+								SetGaugeValues(true, favorability.Money.Percentage());
+								SetGaugeValues(false, favorability.Love.Percentage());
 								_imgHeartLampFull.enabled = castData.CanLevelUP();
 							}
 

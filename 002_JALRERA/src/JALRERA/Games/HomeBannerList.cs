@@ -37,27 +37,27 @@ namespace JALRERA {
 									// Only banners whose url is "premium" go through the still
 									// check; the rest always count as shown.
 									var premiumList = bannersData.banners.FindAll(data => data.url.Equals("premium"));
-									var cd = Characters.CurrentData();
+									var charaData = Characters.CurrentData();
 
 									// BannerMasterData上で未開示のスチルは除く
 									premiumList = premiumList.FindAll(data => {
-										var stillId = CharaStills.GetPremiumStillID(cd.CharacterID, data.chara_level);
+										var stillId = CharaStills.GetPremiumStillID(charaData.CharacterID, data.chara_level);
 
 										// BannerMasterDataにスチル登録されているかどうか
 										if(0 != stillId) {
 											// 開放済みのスチルか
-											if(cd.IsPremiumReleased(stillId)) {
+											if(charaData.IsPremiumReleased(stillId)) {
 												return true;
 											}
 
 											// 現在ストーリーの章、エピソードがスチル開放チャプター、第何話かを判別
-											if(cd.ScenarioLevelsRow().Chapter == data.chara_level) {
+											if(charaData.ScenarioLevelsRow().Chapter == data.chara_level) {
 												// In the still's own chapter the banner stays listed
 												// until episode 10 is reached.
-												if(cd.ScenarioLevelsRow().Ep != 10) {
+												if(charaData.ScenarioLevelsRow().Ep != 10) {
 													return true;
 												}
-											} else if(cd.ScenarioLevelsRow().Chapter < data.chara_level) {
+											} else if(charaData.ScenarioLevelsRow().Chapter < data.chara_level) {
 												return true;
 											}
 
@@ -96,25 +96,25 @@ namespace JALRERA {
 							return CreateAsObservable().Do(contents => {
 								if(0 < bannersData.banners.Count) {
 									var premiumList = bannersData.banners.FindAll(data => data.url.Equals("premium"));
-									var cd = Characters.CurrentData();
+									var charaData = Characters.CurrentData();
 
 									// BannerMasterData上で未開示のスチルは除く
 									premiumList = premiumList.FindAll(data => {
-										var stillId = CharaStills.GetPremiumStillID(cd.CharacterID, data.chara_level);
+										var stillId = CharaStills.GetPremiumStillID(charaData.CharacterID, data.chara_level);
 
 										// BannerMasterDataにスチル登録されているかどうか
 										if(0 != stillId) {
 											// 開放済みのスチルか
-											if(cd.IsPremiumReleased(stillId)) {
+											if(charaData.IsPremiumReleased(stillId)) {
 												return true;
 											}
 
 											// 現在ストーリーの章、エピソードがスチル開放チャプター、第何話かを判別
-											if(cd.ScenarioLevelsRow().Chapter == data.chara_level) {
-												if(cd.ScenarioLevelsRow().Ep != 10) {
+											if(charaData.ScenarioLevelsRow().Chapter == data.chara_level) {
+												if(charaData.ScenarioLevelsRow().Ep != 10) {
 													return true;
 												}
-											} else if(cd.ScenarioLevelsRow().Chapter < data.chara_level) {
+											} else if(charaData.ScenarioLevelsRow().Chapter < data.chara_level) {
 												return true;
 											}
 
