@@ -48,7 +48,7 @@ public class InfiniteScroll : UIBehaviour
 
     float _itemScale = -1;
 
-    protected ScrollRect ScrollRect { get { return _scrollRect ?? _scrollRect ?? GetComponentInParent<ScrollRect>(); } }
+    protected ScrollRect ScrollRect { get { return _scrollRect ?? GetComponentInParent<ScrollRect>(); } }
 
     protected RectTransform RectTransform { get { return _rectTransform ?? (_rectTransform = GetComponent<RectTransform>()); } }
 

@@ -56,7 +56,7 @@ namespace JALRERA.Games
 				// in enum order.
 				var avatarTypeList = new List<AvatarType>((AvatarType[])Enum.GetValues(typeof(AvatarType)));
 				avatarTypeList.ForEach(type => {
-					var toggleGroup = _toggleGroups[(int)type -1] as ToggleGroup;
+					var toggleGroup = _toggleGroups[(int)type -1];
 					// A group with no active toggle adds nothing for that slot.
 					var activeToggle = toggleGroup.ActiveToggles().FirstOrDefault();
 					if (activeToggle != null)

@@ -95,7 +95,7 @@ namespace JALRERA.Games
 				isContentsReseted = true;
 				// Default avatars load from a per-type folder; others load from the presents
 				// folder.
-				var assetPath = string.Format("{0}", characterAvatarData.CharaAvatarsRow.IsDefault() ? "characters/avatar/" + characterAvatarData.CharaAvatarsRow.TypeIdToLower() : "presents");
+				var assetPath = characterAvatarData.CharaAvatarsRow.IsDefault() ? "characters/avatar/" + characterAvatarData.CharaAvatarsRow.TypeIdToLower() : "presents";
 				_imgAvatar.LoadingSprite(assetPath, characterAvatarData.CharaAvatarsRow.ID);
 				var isWearing = characterAvatarData.CharaAvatarsRow.IsSelectedAvatar(characterAvatarData.CharactersRow.ID);
 				_isWearingIcon.SetActive(isWearing);

@@ -50,22 +50,19 @@ namespace JALRERA.Games
 			{
 				case 1:
 					// Sprite name is "ID_" plus the rank, for example "ID_2" for second place.
-					var rImage = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.lightYellow;
 
 					break;
 				case 2:
-					var rImage2 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage2);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.silver;
 					 
 					break;
 				case 3:
-					var rImage3 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage3);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.bronze;
 					
@@ -107,7 +104,7 @@ namespace JALRERA.Games
 
 						// Categories 4, 5 and 6 add no text, but still count toward the icon
 						// limit.
-						switch((ItemCategory)Enum.ToObject(typeof(ItemCategory), rankingItemData.category_id))
+						switch((ItemCategory)rankingItemData.category_id)
 						{
 							case ItemCategory.Dia:
 								itemText = itemText + "ソウルストーン" + " ×" + rankingItemData.value.ToString();

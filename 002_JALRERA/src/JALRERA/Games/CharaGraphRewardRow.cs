@@ -36,7 +36,7 @@ namespace JALRERA.Games
 		{
 			CharaGraphRankItemDataProperty.Subscribe(itemData =>
 			{
-				switch((ItemCategory)Enum.ToObject(typeof(ItemCategory), itemData.category_id))
+				switch((ItemCategory)itemData.category_id)
 				{
 					case ItemCategory.Dia:
 						// Category 1 always uses credits sprite 1; items use their own item_id.

@@ -80,8 +80,7 @@ namespace JALRERA.Games
 
                     AssetsManager.LoadingAsObservable<GameObject>("prefabs", NEW_FRAME).Subscribe(prefab =>
                     {
-                        var obj = Instantiate(prefab);
-                        var frameImage = obj.GetComponent<Image>();
+                        var frameImage = Instantiate(prefab).GetComponent<Image>();
                         frameImage.rectTransform.SetParent(cover.transform);
                         frameImage.rectTransform.localScale = Vector3.one;
                         frameImage.rectTransform.localPosition = Vector3.zero;
