@@ -50,22 +50,19 @@ namespace JALRERA.Games
 			{
 				case 1:
 					// Sprite name is "ID_" plus the rank, for example "ID_2" for second place.
-					var rImage = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.lightYellow;
 
 					break;
 				case 2:
-					var rImage2 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage2);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.silver;
 					 
 					break;
 				case 3:
-					var rImage3 = "ID_" + _ranking.Value;
-					_imgRank.LoadingSprite("rankings", rImage3);
+					_imgRank.LoadingSprite("rankings", "ID_" + _ranking.Value);
 					_txtRank.text = _ranking.Value + "位";
 					_txtRank.color = Colors.bronze;
 					
@@ -94,7 +91,7 @@ namespace JALRERA.Games
 			{
 				CharaGraphRankDataProperty.Subscribe(rankingData =>
 				{
-					string _itemTxt = string.Empty;
+					string itemText = string.Empty;
 					int count = 0;
 
 					rankingData.items.ForEach(rankingItemData=> 
@@ -102,24 +99,24 @@ namespace JALRERA.Games
 						// A newline is added before every entry after the first, once only, as an
 						// entry that adds no text leaves it open; the one left at the end is
 						// trimmed, so the text has no trailing break or blank line.
-						if(_itemTxt.Length != 0 && !_itemTxt.EndsWith("\n"))
-							_itemTxt += "\n";
+						if(itemText.Length != 0 && !itemText.EndsWith("\n"))
+							itemText += "\n";
 
 						// Categories 4, 5 and 6 add no text, but still count toward the icon
 						// limit.
-						switch((ItemCategory)Enum.ToObject(typeof(ItemCategory), rankingItemData.category_id))
+						switch((ItemCategory)rankingItemData.category_id)
 						{
 							case ItemCategory.Dia:
-								_itemTxt = _itemTxt + "ソウルストーン" + " ×" + rankingItemData.value.ToString();
+								itemText = itemText + "ソウルストーン" + " ×" + rankingItemData.value.ToString();
 								break;
 							case ItemCategory.Items:
-								_itemTxt = _itemTxt + rankingItemData.name + " ×" + rankingItemData.value.ToString();
+								itemText = itemText + rankingItemData.name + " ×" + rankingItemData.value.ToString();
 								break;
 							case ItemCategory.Presents:
-								_itemTxt += "アバターアイテム";
+								itemText += "アバターアイテム";
 								break;
 							case ItemCategory.Still:
-								_itemTxt += "特別なスチル";
+								itemText += "特別なスチル";
 								break;
 						}
 
@@ -136,7 +133,7 @@ namespace JALRERA.Games
 						}
 					});
 
-					_txtItem.text = _itemTxt.TrimEnd('\n');
+					_txtItem.text = itemText.TrimEnd('\n');
 					
 				});
 			}
