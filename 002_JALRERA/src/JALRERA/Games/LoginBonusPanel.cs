@@ -123,11 +123,11 @@ namespace JALRERA.Games
 		{
 			// The panel is shown only while the bonus flag is set; otherwise the stream completes
 			// at once without emitting.
-			return PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>.Instance.SaveData.UserLoginData.BonusFlg
+			return Database.Instance.SaveData.UserLoginData.BonusFlg
 				? ShowContentsAsObservable()
 					.SelectMany(panel =>
 					{
-						panel.LoginData.SetValueAndForceNotify(PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>.Instance.SaveData
+						panel.LoginData.SetValueAndForceNotify(Database.Instance.SaveData
 							.UserLoginData);
 
 						// The caller's stream lasts until the panel closes.

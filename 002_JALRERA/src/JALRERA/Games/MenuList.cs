@@ -192,19 +192,19 @@ namespace JALRERA.Games
 									{
 										dialog.TitleText = "Rename".ReturnTextKey();
 										dialog.DialogStyle = DialogStyle.InputField;
-										dialog.InputFieldText = PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>.Instance.SaveData.BaseData.Name;
+										dialog.InputFieldText = Database.Instance.SaveData.BaseData.Name;
 										dialog.OnComplete = text =>
 										{
 											AnalyticsManager.SelectContent("ボタン", "名前変更");
 											SoundManager.PlaySE("OK");
                                             //名前を変更する
-											if (PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>.Instance.SaveData.ChangeName(text as string))
+											if (Database.Instance.SaveData.ChangeName(text as string))
 											{
 												ApiManager.AuthAsObservable
 													.SelectMany(api => api.User.SaveUserDataAsObservable())
 													.DoOnCompleted(() =>
 													{
-														Dialog.Open(DialogStyle.OK, "ChangeNameMessage".ReturnTextKeyFormat(PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>.Instance.SaveData.BaseData.Name));
+														Dialog.Open(DialogStyle.OK, "ChangeNameMessage".ReturnTextKeyFormat(Database.Instance.SaveData.BaseData.Name));
 													})
 													.Subscribe();
 											}
