@@ -137,7 +137,7 @@ namespace JALRERA.Games
 						switch (bannerData.url)
 						{
 							// The tutorial case only plays a sound and logs analytics.
-							case "tutorial":
+							case UrlType.Tutorial:
 								SoundManager.PlaySE("OK");//決定音再生
 								AnalyticsManager.SelectContent("バナー", "１章チュートリアル");
 

@@ -67,7 +67,7 @@ namespace JALRERA.Games {
 						// 1234 shows as 1,234個.
 						_txtItemHoldValue.text = saveItemData.Count.ToString("#,0個");
 						// 小悪魔が出すアイテムの場合はスプライトを変更
-						if(saveItemData.ItemID == 10) {
+						if(saveItemData.ItemID == (int)ItemID.SmallDevilChance) {
 							_imgIcon.LoadingSprite("characters", Games.Characters.CurrentRow().SmallDevilName());
 						} else {
 							_imgIcon.LoadingSprite("items", saveItemData.ItemID);

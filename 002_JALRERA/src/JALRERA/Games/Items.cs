@@ -125,7 +125,7 @@ namespace JALRERA.Games
     public static List<UserItemDataRow> GetTalkItemLists()
     {
       // Everything outside category 1 with stock counts as a talk item.
-      return SaveDatas().FindAll(row => row.CategoryID != 1 && row.Count >= 1);
+      return SaveDatas().FindAll(row => row.CategoryID != (int)ItemCategoryType.Items && row.Count >= 1);
     }
 
     public static int GetItemCount(int itemID)
