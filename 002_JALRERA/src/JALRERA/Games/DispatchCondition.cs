@@ -41,7 +41,7 @@ namespace JALRERA.Games
             {
                 GetComponentsInChildren<Graphic>()
                     .ToObservable()
-                    .Subscribe(a => a.raycastTarget = false);
+                    .Subscribe(graphic => graphic.raycastTarget = false);
             }
 
             this

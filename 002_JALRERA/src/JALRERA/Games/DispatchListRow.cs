@@ -115,14 +115,14 @@ namespace JALRERA.Games
                         .Subscribe(img =>
                         {
                             var index = _areasFrame.IndexOf(img);
-                            var isTrue =  dispatch.AreaData().IsExtensions(index);
+                            var isExtension =  dispatch.AreaData().IsExtensions(index);
                             // An extension slot counts as matched when its index is less than the
                             // number of saved summons whose AreaID equals this area. Slots are
                             // filled in index order.
-                            var match = isTrue && index < SummonCharacters.SaveData().Count(row => row.AreaID == dispatch.AreaId);
+                            var match = isExtension && index < SummonCharacters.SaveData().Count(row => row.AreaID == dispatch.AreaId);
                             // Icon index 0 is an open slot, 1 is not an extension, and 2 is an
                             // open slot that is filled.
-                            img.sprite = _expantionIcons[isTrue ? ( match ? 2 : 0 ) : 1];
+                            img.sprite = _expantionIcons[isExtension ? ( match ? 2 : 0 ) : 1];
                         });
 
                     _txtTimeValue.text = dispatch.AreaRow().Minute.Times();

@@ -174,11 +174,11 @@ namespace JALRERA.Games
         /// Runs once sign-in succeeds: shows version and ID, then reveals the Start button after
         /// master data loads.
         /// </summary>
-        private void InitializeData(Api status)
+        private void InitializeData(Api api)
         {
             // ユーザーIDの取得
-            var uuid = status.Token.GetUid();
-            var isNewUser = status.Token.IsNewUser;
+            var uuid = api.Token.GetUid();
+            var isNewUser = api.Token.IsNewUser;
 
             _txtAppVersion.text = AppData.APP_BUNDLE_VERSION;
             _txtUserID.text = "ID: " + uuid;

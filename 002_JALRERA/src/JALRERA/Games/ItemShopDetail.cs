@@ -153,16 +153,16 @@ namespace JALRERA.Games
                                             .DoOnCompleted(() =>
                                             {
                                                 // 成功
-                                                var _rewardItem = Database.Instance.SaveData.UserRewardItemData;
+                                                var rewardItem = Database.Instance.SaveData.UserRewardItemData;
 
                                                 // The random item is read from save data only after
                                                 // the playback present call completes, so the value
                                                 // shown is the one that call left behind.
                                                 PresentBoxDetail.ShowContentsAsObservable()
                                                     .Do(detail => detail.UserPresent.SetValueAndForceNotify(new UserPresentBoxRow(
-                                                        _rewardItem.ID,
-                                                        _rewardItem.ItemCategory,
-                                                        _rewardItem.Value
+                                                        rewardItem.ID,
+                                                        rewardItem.ItemCategory,
+                                                        rewardItem.Value
                                                     )))
                                                     .AsUnitObservable().Subscribe();
                                             }).Subscribe();
@@ -199,10 +199,10 @@ namespace JALRERA.Games
                                     // force-notified after the whole chain completes, so its
                                     // counts redraw with the new totals. Nothing happens when no
                                     // such view exists.
-                                    var item = UnityEngine.Object.FindObjectOfType<ItemDetail>();
-                                    if (item != null)
+                                    var itemDetail = UnityEngine.Object.FindObjectOfType<ItemDetail>();
+                                    if (itemDetail != null)
                                     {
-                                        item.ItemsRow.CurrentForceNotify();
+                                        itemDetail.ItemsRow.CurrentForceNotify();
                                     }
                                 })
                                 .Subscribe();
