@@ -43,7 +43,7 @@ namespace JALRERA.Games
                 _txtValue.text = $"×{presentData.Value}";
                 switch (presentData.ItemCategory)
                 {
-                    case 1:
+                    case (int)ItemCategoryType.Items:
                         var itemRow = Items.FindMaster(presentData.ItemID);
                         switch (itemRow.Status.GetItemId)
                         {
@@ -58,12 +58,12 @@ namespace JALRERA.Games
                         }
                         _txtName.text = itemRow.Name;
                         break;
-                    case 2:
+                    case (int)ItemCategoryType.Presents:
                         var presentRow = Presents.FindMaster(presentData.ItemID);
                         _imgItem.LoadingSprite("items", presentRow.ID);
                         _txtName.text = presentRow.Name;
                         break;
-                    case 3:
+                    case (int)ItemCategoryType.Avatars:
                         var avatarRow = Avatars.FindMaster(presentData.ItemID);
                         _imgItem.LoadingSprite("items", avatarRow.ID);
                         _txtName.text = avatarRow.Name;

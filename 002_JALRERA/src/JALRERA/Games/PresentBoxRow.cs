@@ -62,14 +62,14 @@ namespace JALRERA.Games
                 // description stay empty.
                 switch (userPresentData.ItemCategory)
                 {
-                    case 1:
+                    case (int)ItemCategoryType.Items:
                         var itemRow = Items.FindMaster(userPresentData.ItemID);
                         name = itemRow.Name;
                         description = itemRow.Description;
                         switch (itemRow.ID)
                         {
                             // Item ID 10 shows the current character's sprite.
-                            case 10:
+                            case (int)ItemID.SmallDevilChance:
                                 _imgItem.LoadingSprite("characters",Characters.CurrentRow().SmallDevilName());
                                 break;
                             default:
@@ -77,13 +77,13 @@ namespace JALRERA.Games
                                 break;
                         }
                      break;
-                    case 2:
+                    case (int)ItemCategoryType.Presents:
                         var presentRow = Presents.FindMaster(userPresentData.ItemID);
                         name = presentRow.Name;
                         description = presentRow.Description;
                         _imgItem.LoadingSprite("items", presentRow.ID);
                         break;
-                    case 3:
+                    case (int)ItemCategoryType.Avatars:
                         var avatarRow = Avatars.FindMaster(userPresentData.ItemID);
                         name = avatarRow.Name;
                         description = avatarRow.Description;
