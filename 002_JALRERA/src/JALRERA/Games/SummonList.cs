@@ -99,11 +99,11 @@ namespace JALRERA.Games
 			// An ID of zero or less is ignored; a positive ID must belong to a row already
 			// created, or Find returns null and the refresh throws.
 			UpdateRow
-				.Where(SummonId => 0 < SummonId)
-				.Subscribe(SummonId => ContentsRows.Find(row => row.SummonRow.Value.ID == SummonId).SummonRow.CurrentForceNotify());
+				.Where(summonId => 0 < summonId)
+				.Subscribe(summonId => ContentsRows.Find(row => row.SummonRow.Value.ID == summonId).SummonRow.CurrentForceNotify());
 
 			SummonDispatched
-				.Where(a => a != null)
+				.Where(dispatch => dispatch != null)
 				.Subscribe(dispatch =>
 				{
 					ApiManager.AuthAsObservable
@@ -121,7 +121,7 @@ namespace JALRERA.Games
 
 			// A summon not owned (listed by "show all") has no job to start or collect.
 			SummonSelected
-				.Where(a => a != null && SummonCharacters.FindSaveData(a.ID) != null)
+				.Where(row => row != null && SummonCharacters.FindSaveData(row.ID) != null)
 				.Subscribe(row =>
 				{
 					AnalyticsManager.SelectContent("ボタン", row.Name);
