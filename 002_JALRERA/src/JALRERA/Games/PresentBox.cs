@@ -58,9 +58,7 @@ namespace JALRERA.Games
 				})
 				.DoOnError(exception =>
 				{
-					var text = "ErrorOccurred";
-
-					Dialog.Open(DialogStyle.OK, text.ReturnTextKey(), dialog =>
+					Dialog.Open(DialogStyle.OK, "ErrorOccurred".ReturnTextKey(), dialog =>
 					{
 						dialog.YesButtonOnClickAsObservable().Subscribe(__ =>
 						{

@@ -126,7 +126,7 @@ namespace JALRERA.Games
         {
             var scenario = ScenarioLevelsRow();
             var prev = scenario.PrevRow();
-            var rate = new FavorabilityRate()
+            return new FavorabilityRate()
             {
                 Money = new FavorabilityRate.Point()
                 {
@@ -139,7 +139,6 @@ namespace JALRERA.Games
                     Next    = scenario.Love  - (prev != null ? prev.Love : 0)
                 }
             };
-            return rate;
         }
 
         public struct FavorabilityRate
