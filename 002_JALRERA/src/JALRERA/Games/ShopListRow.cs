@@ -60,7 +60,7 @@ namespace JALRERA.Games {
         /// <summary>
         /// The row is filled as it is created, before it is placed in the scroll content.
         /// </summary>
-        new public static IObservable<ShopListRow> CreateAsObservable(PresentsRow presentsRow) {
+        public static IObservable<ShopListRow> CreateAsObservable(PresentsRow presentsRow) {
             return ContentChildren<ShopListRow>.CreateAsObservable()
                                                .Do(row => row.ContentsUpdate(presentsRow));
         }
