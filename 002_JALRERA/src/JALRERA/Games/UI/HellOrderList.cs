@@ -38,7 +38,7 @@ namespace JALRERA.Games.UI
             this.UpdateAsObservable()
                 .Select(_ => _toggleGroup.AnyTogglesOn())
                 .DistinctUntilChanged()
-                .Subscribe(a => _btnEnter.interactable = a);
+                .Subscribe(anyOn => _btnEnter.interactable = anyOn);
 
             CloseButtonEnable.SetValueAndForceNotify(true);
 

@@ -71,7 +71,7 @@ namespace JALRERA.Games.UI
 
             SelectedAvatarProperty
                 .Where(avatar => avatar != null)
-                .Subscribe(present =>
+                .Subscribe(avatar =>
                 {
                     Dismiss();
                 });

@@ -102,12 +102,12 @@ namespace JALRERA.Games.UI {
 			if(AvatarsRowProperty != null) {
 				// The icon still loads from the "presents" atlas by avatar ID, with a pink
 				// background to tell avatars apart.
-				AvatarsRowProperty.Subscribe(presentsRow => {
-					_imgIcon.LoadingSprite("presents", presentsRow.ID);
+				AvatarsRowProperty.Subscribe(avatarsRow => {
+					_imgIcon.LoadingSprite("presents", avatarsRow.ID);
 					_imgBackground.LoadingSprite("utilities", "BgPink");
-					_txtValue.text = Items.GetItemCount(presentsRow.ID).Numbers();
+					_txtValue.text = Items.GetItemCount(avatarsRow.ID).Numbers();
 					// An avatar the current character already holds is marked as given.
-					_frameAvatarPresented.SetActive(JALRERA.Games.Characters.CurrentData().AvatarData().ContainsValue(presentsRow.ID));
+					_frameAvatarPresented.SetActive(JALRERA.Games.Characters.CurrentData().AvatarData().ContainsValue(avatarsRow.ID));
 					// Disabling the button blocks taps on a given avatar, but selectedObserver
 					// still invokes onClick directly.
 					_btnConctents.enabled = !_frameAvatarPresented.activeSelf;

@@ -100,9 +100,9 @@ namespace JALRERA.Games.UI.Utages
                 JALRERA.Manager.UIManager.LoadSceneAnimateAsObservable( "Home", false ).Subscribe();
             } );
 
-            _debugToggle.OnValueChangedAsObservable().Subscribe( a =>
+            _debugToggle.OnValueChangedAsObservable().Subscribe( isOn =>
             {
-                _debugMenu.SetActive( a );
+                _debugMenu.SetActive( isOn );
             } );
 
             _togglesChara.ForEach( toggle =>
@@ -113,9 +113,9 @@ namespace JALRERA.Games.UI.Utages
                 {
                     // Changes are ignored while the engine is loading, so the lock state is not
                     // updated mid-load.
-                    toggle.OnValueChangedAsObservable().Where( _ => !Engine.IsLoading ).Subscribe( a =>
+                    toggle.OnValueChangedAsObservable().Where( _ => !Engine.IsLoading ).Subscribe( isOn =>
                     {
-                        toggle.interactable = !a;
+                        toggle.interactable = !isOn;
                     } );
                 }
                 else
@@ -128,7 +128,7 @@ namespace JALRERA.Games.UI.Utages
             {
                 // Only the toggle that becomes selected reacts, and the value passed on is its
                 // list index.
-                toggle.OnValueChangedAsObservable().Where( a => a ).Select( _ => _toggles.IndexOf( toggle ) ).Subscribe( a =>
+                toggle.OnValueChangedAsObservable().Where( isOn => isOn ).Select( _ => _toggles.IndexOf( toggle ) ).Subscribe( index =>
                 {
                     _txtParam1.gameObject.SetActive( true );
                     _txtParam2.gameObject.SetActive( true );
@@ -138,7 +138,7 @@ namespace JALRERA.Games.UI.Utages
                     _inputParam1.text = "1";
                     _inputParam2.text = "1";
 
-                    switch ( a )
+                    switch ( index )
                     {
                         // The indices must follow the order of _toggles: question, talk, order,
                         // present, then the EP-based kinds.
@@ -180,10 +180,10 @@ namespace JALRERA.Games.UI.Utages
                 // Starting needs a selected toggle and both inputs non-empty, even when a label is
                 // hidden.
                 return _toggleGroup.AnyTogglesOn() && !string.IsNullOrEmpty( _inputParam1.text ) && !string.IsNullOrEmpty( _inputParam2.text );
-            } ).DistinctUntilChanged().Subscribe( a =>
+            } ).DistinctUntilChanged().Subscribe( canStart =>
             {
-                _btnScenarioStart.interactable = a;
-                _btnScenarioStart.GetComponentInChildren<Text>().color = a ? Color.white : Color.gray;
+                _btnScenarioStart.interactable = canStart;
+                _btnScenarioStart.GetComponentInChildren<Text>().color = canStart ? Color.white : Color.gray;
             } );
         }
     }

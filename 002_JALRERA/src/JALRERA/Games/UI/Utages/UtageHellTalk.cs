@@ -633,7 +633,7 @@ namespace JALRERA.Games.UI.Utages
             Characters.CurrentData().AvatarData().ToObservable()
                 .Where(kvp => 0 < kvp.Value)
                 .Select(kvp => CharaAvatars.FindMaster(kvp.Value))
-                .Where(Avatar => Avatar != null)
+                .Where(avatar => avatar != null)
                 .Subscribe(avatar =>
                 {
                     Engine.Param.TrySetParameter(avatar.ParameterName(), (float) avatar.Parameter);
@@ -700,9 +700,9 @@ namespace JALRERA.Games.UI.Utages
                             .Select(_ => GameObject.FindObjectOfType<HellOrderList>())
                             .DistinctUntilChanged()
                             .Skip(1)
-                            .Subscribe(detail =>
+                            .Subscribe(orderList =>
                             {
-                                if (detail == null)
+                                if (orderList == null)
                                 {
                                     // サイトゥビ購入時
                                     if (Engine.Param.GetParameterInt("OrderID") > 0)

@@ -216,7 +216,7 @@ namespace JALRERA.Games.UI.Utages
                         button.enabled = true;
                     });
 
-                    TutorialDisposable.Add(UIManager.PickupButton("btnGacha", false, true, true).OnClickAsObservable().Subscribe(a =>
+                    TutorialDisposable.Add(UIManager.PickupButton("btnGacha", false, true, true).OnClickAsObservable().Subscribe(_ =>
                     {
                         UIManager.ResetPickupUI();
                         TutorialManager.CurrentIndex = TutorialManager.Index.Gacha;
@@ -258,10 +258,10 @@ namespace JALRERA.Games.UI.Utages
                             areaList.UpdateAsObservable()
                             .Select(_ => FindObjectOfType<AreaDetail>())
                             .DistinctUntilChanged()
-                            .Where(a => areaList.IsShown)
-                            .Subscribe(a =>
+                            .Where(_ => areaList.IsShown)
+                            .Subscribe(detail =>
                             {
-                                if(a != null)
+                                if(detail != null)
                                 {
                                     UIManager.ResetPickupUI();
                                     return;
@@ -302,7 +302,7 @@ namespace JALRERA.Games.UI.Utages
                     _buttonsFrame.SetActive(true);
                     _homeButtons.ForEach(button => button.enabled = true);
 
-                    TutorialDisposable.Add(UIManager.PickupButton("btnSammons", false, true, true).OnClickAsObservable().Subscribe(a =>
+                    TutorialDisposable.Add(UIManager.PickupButton("btnSammons", false, true, true).OnClickAsObservable().Subscribe(_ =>
                     {
                         UIManager.ResetPickupUI();
                         TutorialManager.CurrentIndex = TutorialManager.Index.Summons;
@@ -376,7 +376,7 @@ namespace JALRERA.Games.UI.Utages
                     // Polls every frame until the last summon's work is finished. The follow-up
                     // message is only shown if no item detail is open at that moment.
                     this.UpdateAsObservable()
-                        .Select(isFinished => summonChara.IsWorkFinished())
+                        .Select(_ => summonChara.IsWorkFinished())
                         .TakeWhile(isFinished => !isFinished)
                         .DoOnCompleted(() =>
                         {
@@ -413,7 +413,7 @@ namespace JALRERA.Games.UI.Utages
                     var summonList1 = FindObjectOfType<SummonList>();
                     summonList1.UpdateAsObservable()
                         .Select(_ => FindObjectOfType<SummonList>())
-                        .Where(a => a.IsContentsDisplayed)
+                        .Where(list => list.IsContentsDisplayed)
                         .TakeWhile(list => list == null || !list.IsShown)
                         .Select(_ =>
                         {
@@ -568,9 +568,9 @@ namespace JALRERA.Games.UI.Utages
                                 IsCommandWaiting = command.IsWait = false;
 
                                 TutorialDisposable.Add(Container.Bind<TapGameManager, SdSpawnerModule>(this)
-                            .Subscribe(_m =>
+                            .Subscribe(spawner =>
                             {
-                                _m.CanSpawn.SetValueAndForceNotify(false);
+                                spawner.CanSpawn.SetValueAndForceNotify(false);
                             }));
                             }).Subscribe();
                             }
@@ -674,7 +674,7 @@ namespace JALRERA.Games.UI.Utages
 
                     Observable.IntervalFrame(10)
                         .Delay(System.TimeSpan.FromSeconds(1f))
-                        .TakeWhile(a => controller.Settings.Rotate < 5 || controller.State != MachineState.AllStoped)
+                        .TakeWhile(_ => controller.Settings.Rotate < 5 || controller.State != MachineState.AllStoped)
                         .DoOnCompleted(() =>
                         {
                             GameObject.Find("SlotCanvas").GetComponent<GraphicRaycaster>().enabled = false;
