@@ -78,11 +78,11 @@ namespace JALRERA.Games.UI
 
             // 既存のコンテンツを削除
             _rectContentsParent.RemoveChildrens();
-            var lists = Items.GetTalkItemLists();
+            var talkItems = Items.GetTalkItemLists();
             // An empty frame is shown when the list is null or empty. A null list would still fail
             // at the ToObservable call that follows.
-            _emptyFrame.SetActive(lists == null || lists.Count <= 0);
-            lists
+            _emptyFrame.SetActive(talkItems == null || talkItems.Count <= 0);
+            talkItems
                 .ToObservable()
                 .SelectMany(row =>
                 {

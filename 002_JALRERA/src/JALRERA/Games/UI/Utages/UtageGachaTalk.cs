@@ -388,10 +388,10 @@ namespace JALRERA.Games.UI.Utages
                                         AppConfig.IsWatchedRewardMovie = true;
 
                                         // 向こうでメダルの増加はしてくれてるので増加演出を出す
-                                        UserRewardItemData _rewardItem = Database.Instance.SaveData.UserRewardItemData;
+                                        UserRewardItemData rewardItem = Database.Instance.SaveData.UserRewardItemData;
                                         PresentBoxDetail.ShowContentsAsObservable()
                                             .Do(detail => detail.UserPresent.SetValueAndForceNotify(
-                                                new UserPresentBoxRow(_rewardItem.ID, _rewardItem.ItemCategory, _rewardItem.Value)
+                                                new UserPresentBoxRow(rewardItem.ID, rewardItem.ItemCategory, rewardItem.Value)
                                             ))
                                             .SelectMany(detail => detail.OnCloseObservable
                                                 .DoOnCompleted(() =>
@@ -442,7 +442,7 @@ namespace JALRERA.Games.UI.Utages
                     _btnGachaMedal.enabled = true;
                     // PickupUI may hand back a different Button from the one passed in, so the
                     // click is observed on the returned one.
-                    UnityEngine.UI.Button gacha = UIManager.PickupUI(_btnGachaMedal, onBlack: true);
+                    UnityEngine.UI.Button gachaButton = UIManager.PickupUI(_btnGachaMedal, onBlack: true);
 
                     // The first click on the picked-up button restores normal UI and stores the
                     // command so the animation's close handler can release it. The draw itself
@@ -450,7 +450,7 @@ namespace JALRERA.Games.UI.Utages
                     // kept in TutorialDisposable so it is disposed with the tutorial.
                     TutorialDisposable.Add
                     (
-                        gacha.OnClickAsObservable().SelectMany(_ =>
+                        gachaButton.OnClickAsObservable().SelectMany(_ =>
                         {
                             //スクリプトを進行させるためにPickupButtonを元に戻す
                             UIManager.ResetPickupUI();
@@ -470,9 +470,9 @@ namespace JALRERA.Games.UI.Utages
 
                     // ボタン押したら進行直前でメニューレイキャストを切る
                     Button pickupButton = GameObject.Find("btnArea").GetComponent<Button>();
-                    UnityEngine.UI.Button area = UIManager.PickupUI(pickupButton, onBlack: true);
+                    UnityEngine.UI.Button areaButton = UIManager.PickupUI(pickupButton, onBlack: true);
 
-                    TutorialDisposable.Add(area.OnClickAsObservable().Subscribe(_ =>
+                    TutorialDisposable.Add(areaButton.OnClickAsObservable().Subscribe(_ =>
                     {
                         // The menu raycaster is switched off before the scenario moves on, so no
                         // other menu can be tapped during the transition.

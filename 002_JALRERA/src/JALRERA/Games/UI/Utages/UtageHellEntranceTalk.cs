@@ -162,8 +162,8 @@ namespace JALRERA.Games.UI.Utages {
 		private void PlayTutorial(AdvCommandSendMessageByName command) {
 			// Keeps the scenario paused until the tutorial click flow releases it.
 			IsCommandWaiting = (command.IsWait = true);
-			string text = command.ParseCellOptional<string>(AdvColumnName.Arg3, string.Empty);
-			if (text == "Push_Gate") {
+			string step = command.ParseCellOptional<string>(AdvColumnName.Arg3, string.Empty);
+			if (step == "Push_Gate") {
 				_btnEntry.gameObject.SetActive(true);
 				Button btnEntry = GameObject.Find("btnEntry").GetComponent<Button>();
 				TutorialDisposable.Add(global::UniRx.ObservableExtensions.Subscribe<Unit>(global::UniRx.UnityUIComponentExtensions.OnClickAsObservable(JALRERA.Manager.UIManager.PickupUI<Button>(btnEntry, false, true, true)), _ => {
@@ -190,7 +190,7 @@ namespace JALRERA.Games.UI.Utages {
 				}));
 				return;
 			}
-			if (text == "Present") {
+			if (step == "Present") {
 				string text2 = command.ParseCellOptional<string>(AdvColumnName.Arg4, string.Empty);
 				IsCommandWaiting = (command.IsWait = false);
 				// Sets the ticket count to exactly 3. It does not add to the current count.

@@ -410,8 +410,8 @@ namespace JALRERA.Games.UI.Utages
                         }));
                     break;
                 case "Reward_Summon":
-                    var summonList1 = FindObjectOfType<SummonList>();
-                    summonList1.UpdateAsObservable()
+                    var rewardSummonList = FindObjectOfType<SummonList>();
+                    rewardSummonList.UpdateAsObservable()
                         .Select(_ => FindObjectOfType<SummonList>())
                         .Where(list => list.IsContentsDisplayed)
                         .TakeWhile(list => list == null || !list.IsShown)
