@@ -5,7 +5,6 @@ namespace JALRERA.Games.UI.Utages {
 	using UiInputColliderBase = global::Utage.UiInputColliderBase;
 	using SoundManager = global::JALRERA.Manager.SoundManager;
 	using Database = global::JALRERA.Manager.Database;
-	using Database_1 = global::PrimeFramework.Semantic.Database<global::JALRERA.Manager.Database>;
 	using AdvCommandSendMessageByName = global::Utage.AdvCommandSendMessageByName;
 	using AdvScenarioPlayer = global::Utage.AdvScenarioPlayer;
 	using ItemDetail = global::JALRERA.Games.ItemDetail;
@@ -20,13 +19,12 @@ namespace JALRERA.Games.UI.Utages {
 	using Object = global::UnityEngine.Object;
 	using Component = global::UnityEngine.Component;
 	using TutorialManager = global::JALRERA.Manager.TutorialManager;
-	using GameObject_1 = global::UnityEngine.GameObject;
 	using UnityEvent = global::UnityEngine.Events.UnityEvent;
 	using SerializeField = global::UnityEngine.SerializeField;
 	using Button = global::UnityEngine.UI.Button;
 	using TextMeshProUGUI = global::TMPro.TextMeshProUGUI;
 	using Unit = global::UniRx.Unit;
-	using Subject_1 = global::UniRx.Subject<global::UniRx.Unit>;
+	using UnitSubject = global::UniRx.Subject<global::UniRx.Unit>;
 	using IDisposable = global::System.IDisposable;
 
 	public class UtageHellEntranceTalk : UtageSceneBase {
@@ -34,7 +32,7 @@ namespace JALRERA.Games.UI.Utages {
 		private Button _btnEntry;
 		[SerializeField]
 		private TextMeshProUGUI _txtEntry;
-		private Subject_1 _animationEntryButtonSubject;
+		private UnitSubject _animationEntryButtonSubject;
 		private AdvCommandSendMessageByName _command;
 		private readonly Vector3 AnimationHidePos = new Vector3(0f, (-1000f), 0f);
 		private readonly Vector3 AnimationShowPos = new Vector3(0f, (-300f), 0f);
@@ -127,7 +125,7 @@ namespace JALRERA.Games.UI.Utages {
 			// Any subject from an earlier call is disposed first, so observers of an animation
 			// that was cut short never get a completion. The OnNext here fires before anyone
 			// subscribes, so it is lost; subscribers only ever see OnCompleted.
-			_animationEntryButtonSubject = new Subject_1();
+			_animationEntryButtonSubject = new UnitSubject();
 			_animationEntryButtonSubject.OnNext(Unit.Default);
 			return global::UniRx.Observable.Create<Unit>(observer => {
 				// Jump to the start point first, so the tween always runs the full distance from
