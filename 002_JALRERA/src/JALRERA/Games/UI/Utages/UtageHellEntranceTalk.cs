@@ -189,7 +189,6 @@ namespace JALRERA.Games.UI.Utages {
 				return;
 			}
 			if (step == "Present") {
-				string text2 = command.ParseCellOptional<string>(AdvColumnName.Arg4, string.Empty);
 				IsCommandWaiting = (command.IsWait = false);
 				// Sets the ticket count to exactly 3. It does not add to the current count.
 				PrimeFramework.Semantic.Database<Database>.Instance.SaveData.BaseData.CharacterTicket = 3;

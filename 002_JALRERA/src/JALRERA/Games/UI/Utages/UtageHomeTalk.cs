@@ -195,9 +195,7 @@ namespace JALRERA.Games.UI.Utages
         /// </summary>
         private void SelectMessage()
         {
-            MessageCodes messageCode = MessageCodes.Default;
-            
-            OpenMessage(messageCode);
+            OpenMessage(MessageCodes.Default);
         }
 
         private void PlayTutorial(AdvCommandSendMessageByName command)
@@ -417,8 +415,7 @@ namespace JALRERA.Games.UI.Utages
                         .TakeWhile(list => list == null || !list.IsShown)
                         .Select(_ =>
                         {
-                            var summonListRow1 = FindObjectsOfType<SummonListRow>().ToList().FindLast(row => row.SummonRow.Value != null);
-                            return summonListRow1;
+                            return FindObjectsOfType<SummonListRow>().ToList().FindLast(row => row.SummonRow.Value != null);
                         })
                         .TakeWhile(row => row == null)
                         .DoOnCompleted(() =>
