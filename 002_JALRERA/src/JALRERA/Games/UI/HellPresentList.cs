@@ -95,17 +95,17 @@ namespace JALRERA.Games.UI
                             case ItemCategoryType.Presents:
                                 var presentRow = Presents.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(presentRow)
-                                    .Do(detail =>
+                                    .Do(listRow =>
                                     {
-                                        detail.SelectedPresentProperty = SelectedPresentProperty;
+                                        listRow.SelectedPresentProperty = SelectedPresentProperty;
                                     });
 
                             case ItemCategoryType.Avatars:
                                 var avatarRow = Avatars.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(avatarRow)
-                                    .Do(detail =>
+                                    .Do(listRow =>
                                     {
-                                        detail.SelectedAvatarProperty = SelectedAvatarProperty;
+                                        listRow.SelectedAvatarProperty = SelectedAvatarProperty;
                                     });
                         }
                     }

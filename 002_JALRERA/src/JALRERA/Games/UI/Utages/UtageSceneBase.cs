@@ -59,10 +59,10 @@ namespace JALRERA.Games.UI.Utages
             // Only one scene view stays open; every other UtageSceneBase is closed before this one
             // opens.
             UnityEngine.Object.FindObjectsOfType<UtageSceneBase>().ToObservable()
-                .Where(@base => @base != this)
-                .Subscribe(@base =>
+                .Where(scene => scene != this)
+                .Subscribe(scene =>
                 {
-                    @base.Close();
+                    scene.Close();
                 });
             // Clears IsInit so that Update does nothing until CoWaitOpen has started the new
             // label.
