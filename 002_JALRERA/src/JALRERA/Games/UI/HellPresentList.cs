@@ -71,18 +71,18 @@ namespace JALRERA.Games.UI
 
             SelectedAvatarProperty
                 .Where(avatar => avatar != null)
-                .Subscribe(present =>
+                .Subscribe(avatar =>
                 {
                     Dismiss();
                 });
 
             // 既存のコンテンツを削除
             _rectContentsParent.RemoveChildrens();
-            var lists = Items.GetTalkItemLists();
+            var talkItems = Items.GetTalkItemLists();
             // An empty frame is shown when the list is null or empty. A null list would still fail
             // at the ToObservable call that follows.
-            _emptyFrame.SetActive(lists == null || lists.Count <= 0);
-            lists
+            _emptyFrame.SetActive(talkItems == null || talkItems.Count <= 0);
+            talkItems
                 .ToObservable()
                 .SelectMany(row =>
                 {
@@ -95,17 +95,17 @@ namespace JALRERA.Games.UI
                             case ItemCategoryType.Presents:
                                 var presentRow = Presents.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(presentRow)
-                                    .Do(detail =>
+                                    .Do(listRow =>
                                     {
-                                        detail.SelectedPresentProperty = SelectedPresentProperty;
+                                        listRow.SelectedPresentProperty = SelectedPresentProperty;
                                     });
 
                             case ItemCategoryType.Avatars:
                                 var avatarRow = Avatars.FindMaster(row.ItemID);
                                 return HellPresentListRow.CreateAsObservable(avatarRow)
-                                    .Do(detail =>
+                                    .Do(listRow =>
                                     {
-                                        detail.SelectedAvatarProperty = SelectedAvatarProperty;
+                                        listRow.SelectedAvatarProperty = SelectedAvatarProperty;
                                     });
                         }
                     }
