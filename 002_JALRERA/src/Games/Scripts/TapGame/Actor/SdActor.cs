@@ -115,11 +115,11 @@ namespace Games.Scripts.TapGame.Actor
             // scale magnitude.
             _walkAction.StartEvent.OnEventAsObservable.Subscribe(tuple =>
             {
-                var value = tuple.Item1.x < tuple.Item2.x
+                var scaleX = tuple.Item1.x < tuple.Item2.x
                     ? Mathf.Abs(transform.localScale.x) * -1f
                     : Mathf.Abs(transform.localScale.x) * 1f;
                 transform.localScale =
-                    new Vector3(value, transform.localScale.y, transform.localScale.z);
+                    new Vector3(scaleX, transform.localScale.y, transform.localScale.z);
             });
             // After a scored actor finishes its exit walk it removes itself; otherwise it keeps
             // wandering to a new center point.
@@ -142,9 +142,9 @@ namespace Games.Scripts.TapGame.Actor
             // while a dialog is open.
             Container.Bind<TapGameManager, ActorFactoryModule>(this).Do(module =>
             {
-                module.CanMoving.AsObservable().Subscribe(b =>
+                module.CanMoving.AsObservable().Subscribe(canMove =>
                 {
-                    if (b)
+                    if (canMove)
                     {
                         iTween.Resume(gameObject);
                     }
@@ -170,14 +170,14 @@ namespace Games.Scripts.TapGame.Actor
         /// The fever speeds apply only to entering and leaving; normal wandering keeps the same
         /// speed during fever.
         /// </summary>
-        private void Walk(WalkStyleEnum @enum)
+        private void Walk(WalkStyleEnum walkStyle)
         {
             var positions =
-                RandomPosition(@enum);
-            var walkLerp = _sdSpawnerModule.IsFeverTime.Value && @enum == WalkStyleEnum.InSide ? FeverInWalkInverseLerp :
-                _sdSpawnerModule.IsFeverTime.Value && @enum == WalkStyleEnum.OutSide ? FeverOutWalkInverseLerp :
-                @enum == WalkStyleEnum.InSide ? InWalkInverseLerp :
-                @enum == WalkStyleEnum.OutSide ? OutWalkInverseLerp :
+                RandomPosition(walkStyle);
+            var walkLerp = _sdSpawnerModule.IsFeverTime.Value && walkStyle == WalkStyleEnum.InSide ? FeverInWalkInverseLerp :
+                _sdSpawnerModule.IsFeverTime.Value && walkStyle == WalkStyleEnum.OutSide ? FeverOutWalkInverseLerp :
+                walkStyle == WalkStyleEnum.InSide ? InWalkInverseLerp :
+                walkStyle == WalkStyleEnum.OutSide ? OutWalkInverseLerp :
                 NormalWalkInverseLerp;
             _walkAction.Walk(gameObject, positions.Item1, positions.Item2, walkLerp);
         }
@@ -195,12 +195,12 @@ namespace Games.Scripts.TapGame.Actor
         /// The result stays as two zero vectors if the MoveAreaModule binding does not run its
         /// callback synchronously.
         /// </summary>
-        private Tuple<Vector3, Vector3> RandomPosition(WalkStyleEnum @enum)
+        private Tuple<Vector3, Vector3> RandomPosition(WalkStyleEnum walkStyle)
         {
             var result = new Tuple<Vector3, Vector3>(new Vector3(), new Vector3());
             Container.Bind<TapGameManager, MoveAreaModule>(this).Do(module =>
             {
-                switch (@enum)
+                switch (walkStyle)
                 {
                     case WalkStyleEnum.Already:
                         _charaacterAnimator.SetTrigger("Walk");
@@ -235,7 +235,7 @@ namespace Games.Scripts.TapGame.Actor
                             : new Tuple<Vector3, Vector3>(nowPosition, rightPosition);
                         break;
                     default:
-                        throw new ArgumentOutOfRangeException(nameof(@enum), @enum, null);
+                        throw new ArgumentOutOfRangeException(nameof(walkStyle), walkStyle, null);
                 }
             }).Subscribe();
 

@@ -54,11 +54,11 @@ namespace Games.Scripts.TapGame.Event
                         .AddTo(this);
                     
                     module.IsFeverTime.AsObservable()
-                        .Subscribe(b =>
+                        .Subscribe(isFever =>
                         {
-                            _imgTimeMater.fillAmount = b ? 1:0;
-                            _button.interactable = !b;
-                            SoundManager.PlayBGM(b ? "LittleDevilChance" : "Field");
+                            _imgTimeMater.fillAmount = isFever ? 1:0;
+                            _button.interactable = !isFever;
+                            SoundManager.PlayBGM(isFever ? "LittleDevilChance" : "Field");
                         })
                         .AddTo(this);
                     

@@ -43,21 +43,21 @@ namespace Games.Scripts.TapGame.Module
         
         public BoolReactiveProperty CanMoving = new BoolReactiveProperty();
 
-        private IEnumerable<Transform> _sdActorTransforms => _sdActorParent.transform.Cast<Transform>();
+        private IEnumerable<Transform> SdActorTransforms => _sdActorParent.transform.Cast<Transform>();
         
-        private IEnumerable<Transform> _treasureTransforms => _treasureParent.transform.Cast<Transform>();
+        private IEnumerable<Transform> TreasureTransforms => _treasureParent.transform.Cast<Transform>();
 
         /// <summary>
         /// 現在の時間で生成された赤宝箱の数を取得する
         /// </summary>
-        public int CurrentTreasureRedCount => _treasureTransforms
+        public int CurrentTreasureRedCount => TreasureTransforms
             .Select(c => c.GetComponent<TreasureActor>())
             .Count(t => t.IsRed && t.IsOpen == false);
         
         /// <summary>
         /// 現在の時間で生成された青宝箱の数を取得する
         /// </summary>
-        public int CurrentTreasureBlueCount => _treasureTransforms
+        public int CurrentTreasureBlueCount => TreasureTransforms
             .Select(c => c.GetComponent<TreasureActor>())
             .Count(t => !t.IsRed && t.IsOpen == false);
 
@@ -93,7 +93,7 @@ namespace Games.Scripts.TapGame.Module
 
         public int SdActorCount => SdActors.Count;
 
-        private List<SdActor> SdActors => _sdActorTransforms
+        private List<SdActor> SdActors => SdActorTransforms
             .Select(child => child.GetComponent<SdActor>())
             .ToList()
             .FindAll(actor => actor != null && actor.IsDestroyed == false);

@@ -64,18 +64,18 @@ namespace Games.Scripts.TapGame.Module
 
         private void AddPoint(int point)
         {
-             SetChar(point);
+             AddSpirit(point);
             ActorFactoryModule.LocalSdActorCount = _actorFactoryModule.SdActorCount;
         }
 
         private void AddTreasurePoint(int point)
         {
-            SetChar(point);
+            AddSpirit(point);
             ActorFactoryModule.LocalTreasureRedCount = _actorFactoryModule.CurrentTreasureRedCount;
             ActorFactoryModule.LocalTreasureBlueCount = _actorFactoryModule.CurrentTreasureBlueCount;
         }
 
-        private void SetChar(int point)
+        private void AddSpirit(int point)
         {
             _spiritContainer += point;
             PlayerPrefs.SetInt("Spirit", _spiritContainer);

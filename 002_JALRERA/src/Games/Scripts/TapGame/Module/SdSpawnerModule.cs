@@ -97,12 +97,12 @@ namespace Games.Scripts.TapGame.Module
 
             IsFeverTime
                 .AsObservable()
-                .Subscribe(b =>
+                .Subscribe(isFever =>
                 {
                     // Disposes the running timer before starting the other one, so normal and
                     // fever spawning never run together.
                     _compositeDisposable.Clear();
-                    if (b)
+                    if (isFever)
                     {
                         // Starts the gauge at full before the first tick rewrites it from the
                         // elapsed time.
