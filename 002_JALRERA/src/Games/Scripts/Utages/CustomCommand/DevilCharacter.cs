@@ -76,8 +76,8 @@ namespace Games.Scripts.Utages.CustomCommand
                 {
                     engine.UiManager.IsInputTrigCustom = true;
                     // 衣装差分設定
-                    var check = _charaName + "_EP" + currentChapter + "_10";
-                    if (check == engine.Page.ScenarioLabel)
+                    var costumeLabel = _charaName + "_EP" + currentChapter + "_10";
+                    if (costumeLabel == engine.Page.ScenarioLabel)
                     {
                         var parameters = target.Parameters.ToList();
                         parameters.Find(param => param.Id == "ParamCloth").Value = currentChapter;

@@ -43,9 +43,9 @@ namespace Games.Scripts.Utages.CustomCommand
 
             // The resolved name is written into this row's Arg1 so that the text command below
             // shows it as the speaker.
-            var paramStrings2 = RowData.Strings.ToList();
-            paramStrings2[RowData.Grid.GetColumnIndex(AdvColumnName.Arg1.QuickToString())] = charaName;
-            RowData.InitFromStringList(paramStrings2);
+            var rowStrings = RowData.Strings.ToList();
+            rowStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg1.QuickToString())] = charaName;
+            RowData.InitFromStringList(rowStrings);
             _cmdCharacter = new DevilCharacter(cmdRow, _dataManager);
             _cmdCharacter.DoCommand(engine);
 

@@ -69,10 +69,10 @@ namespace Games.Scripts.Utages.CustomCommand
             paramCharacterStrings[RowData.Grid.GetColumnIndex(AdvColumnName.WindowType.QuickToString())] = isPrologue ? "MessageWindow" : "MW_Characters_Bottom";
             cmdRow.InitFromStringList(paramCharacterStrings);
 
-            var paramStrings2 = RowData.Strings.ToList();
+            var rowStrings = RowData.Strings.ToList();
             // Sets the speaker name shown by base.DoCommand; an unknown DevilName leaves it empty.
-            paramStrings2[RowData.Grid.GetColumnIndex(AdvColumnName.Arg1.QuickToString())] = charaName;
-            RowData.InitFromStringList(paramStrings2);
+            rowStrings[RowData.Grid.GetColumnIndex(AdvColumnName.Arg1.QuickToString())] = charaName;
+            RowData.InitFromStringList(rowStrings);
             var advCommandCharacter = new Utage.AdvCommandCharacter(cmdRow, _dataManager);
             advCommandCharacter.DoCommand(engine);
 

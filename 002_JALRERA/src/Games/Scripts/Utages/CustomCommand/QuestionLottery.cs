@@ -11,7 +11,7 @@ namespace Games.Scripts.Utages.CustomCommand
         /// Static, so the last pick is remembered across all instances and lets the same label not
         /// come up twice in a row.
         /// </summary>
-        private static int _rand = 0;
+        private static int _previousId = 0;
 
         public QuestionLottery(StringGridRow row) : base(row)
         {
@@ -43,10 +43,10 @@ namespace Games.Scripts.Utages.CustomCommand
             var id = UnityEngine.Random.Range(min, max + 1);
 
             // 前がidに該当していたら再計算
-            if (_rand == id && min < max) return Lottery(min, max);
+            if (_previousId == id && min < max) return Lottery(min, max);
 
             // 記録しとく
-            _rand = id;
+            _previousId = id;
 
             return id;
         }

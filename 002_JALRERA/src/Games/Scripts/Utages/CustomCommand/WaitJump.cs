@@ -26,12 +26,12 @@ namespace Games.Scripts.Utages.CustomCommand
         {
             // Arg1 is parsed as the scenario label to jump to.
             _jumpLabel = ParseScenarioLabel(AdvColumnName.Arg1);
-            var waitExpString = ParseCellOptional(AdvColumnName.Arg2, string.Empty);
-            var waitTypeString = ParseCellOptional(AdvColumnName.WaitType, string.Empty);
+            var jumpExpString = ParseCellOptional(AdvColumnName.Arg2, string.Empty);
+            var waitExpString = ParseCellOptional(AdvColumnName.WaitType, string.Empty);
             // The Arg2 cell becomes the jump condition and the WaitType cell becomes the wait
-            // condition, despite the local variable names.
-            CheckExp(waitExpString, ref _jumpExp, dataManager);
-            CheckExp(waitTypeString, ref _waitExp, dataManager);
+            // condition.
+            CheckExp(jumpExpString, ref _jumpExp, dataManager);
+            CheckExp(waitExpString, ref _waitExp, dataManager);
         }
 
         /// <summary>
