@@ -37,7 +37,7 @@ namespace Games.Scripts.Scene
 											 {
 												 Container
 														 .Bind<TapGameManager, MoveAreaModule>(this)
-														 .Subscribe(_m => ((_m)).transform.localPosition = (canSpawn ? Vector3.zero : Vector3.forward * 10000f));
+														 .Subscribe(_m => _m.transform.localPosition = (canSpawn ? Vector3.zero : Vector3.forward * 10000f));
 
 												 //ゲージの部分にまず触れさせてはいけない
 												 _mainCamera.depth = canSpawn ? 1 : -1;

@@ -23,7 +23,7 @@ namespace Games.Scripts.Utages.CustomCommand
         {
             string title        = ParseCellOptional<string>(AdvColumnName.Arg1, string.Empty);
             string question     = ParseCellOptional<string>(AdvColumnName.Arg2, string.Empty);
-            int    point        = ParseCellOptional<int>(AdvColumnName.Arg3, (0));
+            int    point        = ParseCellOptional<int>(AdvColumnName.Arg3, 0);
             string motion       = ParseCellOptional<string>(AdvColumnName.Arg4, "Pose_Sit1");
             string expression   = ParseCellOptional<string>(AdvColumnName.Arg5, "Idle1");
             string effect       = ParseCellOptional<string>(AdvColumnName.Arg6, "Default");
