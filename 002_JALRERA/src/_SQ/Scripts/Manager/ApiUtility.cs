@@ -50,8 +50,7 @@ namespace _SQ.Scripts.Manager
 			try
 			{
 				JsonNode result = JsonNode.Parse(json);
-				var status = result["Result"]["errorCode"].ToString();
-				return status;
+				return result["Result"]["errorCode"].ToString();
 			}
 			catch (System.NullReferenceException e)
 			{

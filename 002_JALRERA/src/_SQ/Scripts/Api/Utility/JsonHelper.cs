@@ -17,8 +17,7 @@ namespace _SQ.Scripts.Api.Utility
                 return wrapper.Items;
             }
 
-            T t = JsonUtility.FromJson<T>(json);
-            return t;
+            return JsonUtility.FromJson<T>(json);
         }
 
         public static string ToJson<T>(T obj)
@@ -31,8 +30,7 @@ namespace _SQ.Scripts.Api.Utility
                 return json;
             }
 
-            string jsonStr = JsonUtility.ToJson(obj);
-            return jsonStr;
+            return JsonUtility.ToJson(obj);
         }
 
         [Serializable]
