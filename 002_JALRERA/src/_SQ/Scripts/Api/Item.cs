@@ -35,7 +35,7 @@ namespace _SQ.Scripts.Api
 
             public static BuyItemData RewardSmallDevilChance()
             {
-                return new BuyItemData {ItemId = 10, BuyType = BuyType.Free, Value = 1};
+                return new BuyItemData {ItemId = (int) ItemID.SmallDevilChance, BuyType = BuyType.Free, Value = 1};
             }
         }
 
@@ -166,16 +166,16 @@ namespace _SQ.Scripts.Api
 
             switch (type)
             {
-                case 2:
+                case (int) MiniGameType.Slot:
                     var grade = PlayerPrefs.GetInt("Grade");
                     var gameCount = PlayerPrefs.GetInt("SlotCount");
                     if (PlayerPrefs.GetInt("Medal") >= 1)
-                        getItems.Add(new MiniGameItemData {ItemId = 5, GetCount = PlayerPrefs.GetInt("Medal")});
+                        getItems.Add(new MiniGameItemData {ItemId = (int) ItemID.GachaMedal, GetCount = PlayerPrefs.GetInt("Medal")});
                     return CollectiveReceiptItemDataAsObservable(MiniGameType.Slot, dia, money, getItems, grade, gameCount);
 
                 default:
                     if (PlayerPrefs.GetInt("Medal") >= 1)
-                        getItems.Add(new MiniGameItemData {ItemId = 5, GetCount = PlayerPrefs.GetInt("Medal")});
+                        getItems.Add(new MiniGameItemData {ItemId = (int) ItemID.GachaMedal, GetCount = PlayerPrefs.GetInt("Medal")});
                     return CollectiveReceiptItemDataAsObservable(MiniGameType.TapGame, dia, money, getItems);
             }
         }

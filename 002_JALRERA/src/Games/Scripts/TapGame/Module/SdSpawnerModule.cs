@@ -81,7 +81,7 @@ namespace Games.Scripts.TapGame.Module
                         // One character per ten seconds away, matching the normal rate; for
                         // example, 125 seconds away gives 12 spawns, still capped by
                         // IsGeneratingUpToMax.
-                        var spawnCount = (int) (diff.TotalSeconds / 10.0);
+                        var spawnCount = (int) (diff.TotalSeconds / SpawnNormalRatePerSecond);
 
                         for(var i = 0; i < spawnCount; i++)
                         {
