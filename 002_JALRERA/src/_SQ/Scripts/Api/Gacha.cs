@@ -67,7 +67,7 @@ namespace _SQ.Scripts.Api
                  if (userSummonDataRow != null)
                  {
                      // This repeats the lookup above and finds the same row.
-                     var data = Database.Instance.SaveData.UserSummonData.Find(data2 => data2.SummonID == userSummonData.ID);
+                     var data = Database.Instance.SaveData.UserSummonData.Find(row => row.SummonID == userSummonData.ID);
                      data.Level++;
                  }
                  else

@@ -91,7 +91,7 @@ namespace _SQ.Scripts.Api.Http
             return ObservableWWW.Get(apiUrl, BasicAuthorize.Headers)
                 .Do(Debug.Log)
                 .Retry(5)
-                .Timeout(TimeSpan.FromSeconds(PostTimeOut));
+                .Timeout(TimeSpan.FromSeconds(GetTimeOut));
         }
 
         public static IObservable<string> GetMethodConnectionNonHudAsObservable(string apiUrl)
