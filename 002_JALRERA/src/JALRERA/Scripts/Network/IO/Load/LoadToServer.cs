@@ -35,7 +35,7 @@ namespace JALRERA.Scripts.Network.IO.Load
                                 return api.MasterData.GetMasterDataObservable();
                             }
                         )
-                        .Select((json) => (T)(object)json)
+                        .Select((masterData) => (T)(object)masterData)
                         .Subscribe(observer);
                 }
             );
