@@ -81,7 +81,7 @@ namespace Games.Scripts.TapGame.Module
                         // One character per ten seconds away, matching the normal rate; for
                         // example, 125 seconds away gives 12 spawns, still capped by
                         // IsGeneratingUpToMax.
-                        var spawnCount = (int) (diff.TotalSeconds / 10.0);
+                        var spawnCount = (int) (diff.TotalSeconds / SpawnNormalRatePerSecond);
 
                         for(var i = 0; i < spawnCount; i++)
                         {
@@ -97,12 +97,12 @@ namespace Games.Scripts.TapGame.Module
 
             IsFeverTime
                 .AsObservable()
-                .Subscribe(b =>
+                .Subscribe(isFever =>
                 {
                     // Disposes the running timer before starting the other one, so normal and
                     // fever spawning never run together.
                     _compositeDisposable.Clear();
-                    if (b)
+                    if (isFever)
                     {
                         // Starts the gauge at full before the first tick rewrites it from the
                         // elapsed time.
