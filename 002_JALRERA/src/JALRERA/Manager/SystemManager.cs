@@ -278,16 +278,16 @@ namespace JALRERA.Manager
         {
 			if (SystemManager.CanProvideAppReviewReward(Characters.CurrentData().ScenarioLevel, 100))
 			{
-                var e = Enquetes.FindMaster(enqueteId);
+                var enquete = Enquetes.FindMaster(enqueteId);
 				var userEnquete = Enquetes.FindSaveData(enqueteId);
 
-				if (e != null) 
+				if (enquete != null) 
                 {
                     // With no saved record the prompt is always shown; otherwise the record must
                     // allow display and stay under MaxCount.
                     if (userEnquete == null || userEnquete.DispFlg)
 				    {
-						if (userEnquete == null || (e.MaxCount > userEnquete.Count)) {
+						if (userEnquete == null || (enquete.MaxCount > userEnquete.Count)) {
 							return Observable.Create<Unit>(observer => {
 								return Dialog.OpenAsObservable(Dialog.Style.AppReview)
 							    .Subscribe(dialog =>

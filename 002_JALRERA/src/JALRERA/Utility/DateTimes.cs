@@ -26,8 +26,8 @@ namespace JALRERA.Utility
 			{
 				// The nine hours are added to both sides and cancel out, so this is whole seconds
 				// since the Unix epoch in UTC.
-				TimeSpan t2 = (DateTime.UtcNow.AddHours(9) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddHours(9));
-				return (long)Math.Truncate(t2.TotalSeconds);
+				TimeSpan sinceEpoch = (DateTime.UtcNow.AddHours(9) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddHours(9));
+				return (long)Math.Truncate(sinceEpoch.TotalSeconds);
 			}
 		}
     }

@@ -100,7 +100,7 @@ namespace JALRERA.Utility
 		public static T RandomGet<T>(this List<T> list)
 		{
 			// Sorts by fresh random Guids and takes the last element. An empty list throws.
-			return list.OrderBy((T index) => Guid.NewGuid()).ToList().Last();
+			return list.OrderBy((T item) => Guid.NewGuid()).ToList().Last();
 		}
 
 		/// <summary>

@@ -126,9 +126,9 @@ namespace JALRERA.Utility
         {
             // Destroy is deferred to the end of the frame, so destroying while enumerating works,
             // and the children stay until then.
-            foreach (Transform n in t)
+            foreach (Transform child in t)
             {
-                UnityEngine.Object.DestroyObject(n.gameObject);
+                UnityEngine.Object.DestroyObject(child.gameObject);
             }
         }
     }
