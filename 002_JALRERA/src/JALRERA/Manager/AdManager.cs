@@ -73,7 +73,7 @@ namespace JALRERA.Manager
         /// </summary>
         static AdNetwork LotteryAdNetwork(AdStyle adStyle, List<AdNetwork> escapeAdNetworks = null)
         {            
-            var adNetworks = ((AdNetwork[])Enum.GetValues(typeof(AdNetwork))).Cast<AdNetwork>().ToList();
+            var adNetworks = Enum.GetValues(typeof(AdNetwork)).Cast<AdNetwork>().ToList();
             if (escapeAdNetworks != null)
             {
                 escapeAdNetworks.ForEach(adnetwork => adNetworks.Remove(adnetwork));

@@ -100,8 +100,7 @@ namespace JALRERA.Manager
 							.Select(_ => {
 								// Volume falls by deltaTime * rate * 2 per frame; at rate 0.9 and
 								// volume 0.5, reaching 0.1 takes about 0.22 seconds.
-								var vol = _bgmSource.volume -= Time.deltaTime * fadeOutSpeed * 2f;
-								return vol;
+								return _bgmSource.volume -= Time.deltaTime * fadeOutSpeed * 2f;
 							})
 							.TakeWhile(vol => 0.1f <= vol)
 							.DoOnCompleted(() => {
@@ -208,8 +207,8 @@ namespace JALRERA.Manager
 					else {
 						// Only idle sources are picked; with all 10 busy the sound is dropped
 						// rather than cutting one off.
-						var source = seSource = _seSourceList.Find(se=> !se.isPlaying);
-						if(source == null) {
+						seSource = _seSourceList.Find(se=> !se.isPlaying);
+						if(seSource == null) {
 							observer.OnError(new System.Exception("SESourceBusy"));
 						}
 						else {

@@ -114,7 +114,7 @@ namespace JALRERA.Utility
             // obj must be a Texture2D; anything else leaves texture null and reading its width
             // throws. The sprite covers the whole texture with a centred pivot.
             Texture2D texture = obj as Texture2D;
-            image.sprite = Sprite.Create(obj as Texture2D, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
 
         public static void RemoveChildrens(this RectTransform rt)
