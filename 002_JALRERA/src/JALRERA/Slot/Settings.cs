@@ -122,7 +122,7 @@ namespace JALRERA.Slot
                     default:
                         // Looks up the pattern's table row by its enum name; payout = table
                         // multiplier × bet, e.g. 5 × 1000 = 5000.
-                        var patternRow = SlotPatterns.Rows().Find(a => a.Type == LotterySystem.Pattern.ToString("G"));
+                        var patternRow = SlotPatterns.Rows().Find(row => row.Type == LotterySystem.Pattern.ToString("G"));
                         int payout = patternRow.Payout * RateSpirit;
                         // Outside Beginner, Summons pays ten times, e.g. 5000 becomes 50000.
                         if (IsBegginer == false && LotterySystem.Pattern == Pattern.Summons)
@@ -300,7 +300,7 @@ namespace JALRERA.Slot
                 // make patternRow fail here.
                 default :
                     // 払い出しされるレートは10倍
-                    var patternRow = SlotPatterns.Rows().Find(a => a.Type == type.ToString("G"));
+                    var patternRow = SlotPatterns.Rows().Find(row => row.Type == type.ToString("G"));
                     int payout = patternRow.Payout * RateSpirit;
                     if (IsBegginer == false && type == Pattern.Summons)
                     {

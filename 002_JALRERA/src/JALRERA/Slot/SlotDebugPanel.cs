@@ -31,8 +31,8 @@ namespace JALRERA.Slot {
         void Start() {
             _btnClose.OnClickAsObservable().Subscribe(_ => {this.gameObject.SetActive(false);});
             _toggleAutoPlay.OnValueChangedAsObservable()
-                .Subscribe(a => {
-                               if (a) {
+                .Subscribe(isOn => {
+                               if (isOn) {
                                    Controller.Settings.StartAutoPlay();
                                }
                                else {

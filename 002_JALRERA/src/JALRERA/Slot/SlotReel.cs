@@ -144,8 +144,8 @@ namespace JALRERA.Slot
                             
                         case State.Sliding:
                             // The index the snap below lands on (1 to the strip's length, which is index 0).
-                            var number = _patterns.Count - (int) System.Math.Floor((RollPosition.y / -ItemHeight) % _patterns.Count);
-                            if (_stopIndex == number || (_stopIndex == 0 && number == _patterns.Count)) // 細かい指定を行った最後のめくれの場合
+                            var landingIndex = _patterns.Count - (int) System.Math.Floor((RollPosition.y / -ItemHeight) % _patterns.Count);
+                            if (_stopIndex == landingIndex || (_stopIndex == 0 && landingIndex == _patterns.Count)) // 細かい指定を行った最後のめくれの場合
                             {
                                 // Snaps the position to a whole item boundary so the symbol lines
                                 // up before stopping.
@@ -308,11 +308,11 @@ namespace JALRERA.Slot
 
         private void SubscribeLastTakeStop()
         {
-            var onstate = StateProperty.Where(s => s == State.TakeStop);
-            var onns = Controller.MachineStateProperty.Where(ms => ms == MachineState.SeccondStoped);
+            var onTakeStop = StateProperty.Where(s => s == State.TakeStop);
+            var onSecondStoped = Controller.MachineStateProperty.Where(ms => ms == MachineState.SeccondStoped);
             // Pairs the second-stop machine state with this reel's TakeStop, used when the last
             // reel is stopped on a losing spin.
-            onns.Zip(onstate, (ms, s) => new int[] {(int)ms, (int)s})
+            onSecondStoped.Zip(onTakeStop, (ms, s) => new int[] {(int)ms, (int)s})
                 .Where(_ => _stopOrder == 2 && StopPattern == Pattern.Empty)
                 .Subscribe((_) =>
                 {
