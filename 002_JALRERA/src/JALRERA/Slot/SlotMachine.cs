@@ -56,15 +56,7 @@ namespace JALRERA.Slot
 
 		private SlotMachineController Controller
 		{
-			get
-			{
-				var controller = _controller;
-				if ((object)controller == null)
-				{
-					controller = (_controller = UnityEngine.Object.FindObjectOfType<SlotMachineController>());
-				}
-				return controller;
-			}
+			get { return _controller ?? (_controller = FindObjectOfType<SlotMachineController>()); }
 		}
 
 		public void Finish()

@@ -263,7 +263,7 @@ namespace JALRERA.Slot
             Controller.MachineStateProperty.Subscribe
             (state =>
                 {
-                    switch ((MachineState)state)
+                    switch (state)
                     {
                         case MachineState.Initialize:
                             // Outside Beginner, medal symbols are swapped for the larger gacha
