@@ -325,7 +325,7 @@ namespace JALRERA.Slot
             UnityEngine.Debug.Log($"ダイア:{SoulStone}");
             UnityEngine.Debug.Log($"スピリット:{Spirit}");
             // Medals are reported as item id 5 with the medal count.
-            var getItemData = new System.Collections.Generic.List<MiniGameItemData> { new MiniGameItemData() { ItemId = 5, GetCount = Medal } };
+            var getItemData = new System.Collections.Generic.List<MiniGameItemData> { new MiniGameItemData() { ItemId = (int)ItemID.GachaMedal, GetCount = Medal } };
 
             UnityEngine.Debug.Log($"ガチャコイン:{Medal}");
             // Server slot type: 1 for Beginner, 2 for every other grade.
