@@ -158,7 +158,7 @@ namespace JALRERA.UI
 						AppSettings.RestorationSetting(false);
 						Dialog.Open(DialogStyle.OK,TMP_Extentions.ReturnTextKey("InheritSuccess"), (dialog) => {					
 								//ダイアログOKがされら
-								dialog.YesButtonOnClickAsObservable().Subscribe((complog) => {
+								dialog.YesButtonOnClickAsObservable().Subscribe((__) => {
 								Dismiss();								
 							});
 						});

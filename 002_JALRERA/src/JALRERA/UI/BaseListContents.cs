@@ -34,17 +34,17 @@ namespace JALRERA.UI
 			{
 				_scrollState = ScrollState.Wait;
 
-				_scrollRect.OnBeginDragAsObservable().Subscribe(a => 
+				_scrollRect.OnBeginDragAsObservable().Subscribe(eventData => 
 				{
 					_scrollState = ScrollState.BeginDrag;
-					_raycastTarget = a.pointerCurrentRaycast.gameObject;
+					_raycastTarget = eventData.pointerCurrentRaycast.gameObject;
 				})
 				.AddTo(this);
 
-				_scrollRect.OnEndDragAsObservable().Subscribe(a =>
+				_scrollRect.OnEndDragAsObservable().Subscribe(eventData =>
 				{
 					_scrollState = ScrollState.EndDrag;
-					GameObject target = a.pointerCurrentRaycast.gameObject;
+					GameObject target = eventData.pointerCurrentRaycast.gameObject;
 					if (target != null && _raycastTarget.Equals(target))
 					{
 						_onScrollClick.Invoke(_raycastTarget);
@@ -66,9 +66,9 @@ namespace JALRERA.UI
 				_scrollRect.gameObject.UpdateAsObservable()
 				.Select(_ => _scrollState)
 				.DistinctUntilChanged()
-				.Subscribe(a =>
+				.Subscribe(state =>
 				{
-					switch (a)
+					switch (state)
 					{
 					case ScrollState.Wait:
 						// 静止

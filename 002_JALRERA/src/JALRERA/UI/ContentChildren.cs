@@ -44,10 +44,10 @@ namespace JALRERA.UI
 		/// <summary>
 		/// 親オブジェクトの設定
 		/// </summary>
-		/// <param name="t"></param>
-		public void SetParent(Transform t)
+		/// <param name="parent"></param>
+		public void SetParent(Transform parent)
 		{
-			rectTransform.SetParent(t);
+			rectTransform.SetParent(parent);
 			rectTransform.localScale = Vector3.one;
 			rectTransform.localPosition = Vector3.zero;
 			rectTransform.sizeDelta = Vector2.zero;
@@ -60,7 +60,7 @@ namespace JALRERA.UI
 		/// <param name="isEnable">有効にするか</param>
 		protected void EnableSetChildrens<T>(bool isEnable) where T : MonoBehaviour
 		{
-			GetComponentsInChildren<T>().ToList().ForEach(button => button.enabled = isEnable);
+			GetComponentsInChildren<T>().ToList().ForEach(component => component.enabled = isEnable);
 		}
 
 		/// <summary>
@@ -70,7 +70,7 @@ namespace JALRERA.UI
 		/// <param name="interactable">操作可能にするか</param>
 		protected void InteractableSetChilderens<T>(bool interactable) where T : Selectable
 		{
-			GetComponentsInChildren<T>().ToList().ForEach(button => button.interactable = interactable);
+			GetComponentsInChildren<T>().ToList().ForEach(selectable => selectable.interactable = interactable);
 		}
 
 		/// <summary>

@@ -50,54 +50,54 @@ namespace JALRERA.UI
 				});
 
 			_inputCredit.OnValueChangedAsObservable()
-				.Subscribe(a =>
+				.Subscribe(text =>
 				{
-					int i;
-					if (int.TryParse(a, out i))
+					int value;
+					if (int.TryParse(text, out value))
 					{
-						if (i < 0) i = 0;
-						else if (999 <= i) i = 999;
+						if (value < 0) value = 0;
+						else if (999 <= value) value = 999;
 
-						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.DiaToll = i;
+						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.DiaToll = value;
 					}
 				});
 
 			_inputMoney.OnValueChangedAsObservable()
-				.Subscribe(a =>
+				.Subscribe(text =>
 				{
-					long i;
-					if (long.TryParse(a, out i))
+					long value;
+					if (long.TryParse(text, out value))
 					{
-						if (i < 0) i = 0L;
-						else if (999999999999L <= i) i = 999999999999L;
+						if (value < 0) value = 0L;
+						else if (999999999999L <= value) value = 999999999999L;
 
-						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.Money = i;
+						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.Money = value;
 					}
 				});
 
 			_inputGacha.OnValueChangedAsObservable()
-				.Subscribe(a =>
+				.Subscribe(text =>
 				{
-					int i;
-					if (int.TryParse(a, out i))
+					int value;
+					if (int.TryParse(text, out value))
 					{
-						if (i < 0) i = 0;
-						else if (999 <= i) i = 999;
+						if (value < 0) value = 0;
+						else if (999 <= value) value = 999;
 
-						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.GachaTicket = i;
+						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.GachaTicket = value;
 					}
 				});
 
 			_inputTicket.OnValueChangedAsObservable()
-				.Subscribe(a =>
+				.Subscribe(text =>
 				{
-					int i;
-					if (int.TryParse(a, out i))
+					int value;
+					if (int.TryParse(text, out value))
 					{
-						if (i < 0) i = 0;
-						else if (3 <= i) i = 3;
+						if (value < 0) value = 0;
+						else if (3 <= value) value = 3;
 
-						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.CharacterTicket = i;
+						Database<JALRERA.Manager.Database>.Instance.SaveData.BaseData.CharacterTicket = value;
 					}
 				});
 			_btnFullRecoverTicket.OnClickAsObservable()

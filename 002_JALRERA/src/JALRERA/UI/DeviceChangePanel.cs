@@ -113,9 +113,9 @@ namespace JALRERA.UI
 										})
 										.DoOnError(error =>
 										{
-											Dialog.OpenAsObservable(Dialog.Style.Confirm).Subscribe(log =>
+											Dialog.OpenAsObservable(Dialog.Style.Confirm).Subscribe(errorDialog =>
 											{
-												log.TitleText = TMP_Extentions.ReturnTextKey("InheritSettingLineError");
+												errorDialog.TitleText = TMP_Extentions.ReturnTextKey("InheritSettingLineError");
 											});
 										})
 										.Subscribe();
@@ -138,7 +138,7 @@ namespace JALRERA.UI
 
 											Dialog.Open(DialogStyle.OK,
 												TMP_Extentions.ReturnTextKey("InheritSuccess"),
-												log => log.YesButtonOnClickAsObservable(string.Empty).Subscribe(panel => { Dismiss(); dialog.Dismiss(); }),
+												successDialog => successDialog.YesButtonOnClickAsObservable(string.Empty).Subscribe(__ => { Dismiss(); dialog.Dismiss(); }),
 												null);
 										});
 									break;

@@ -379,11 +379,11 @@ namespace JALRERA.UI
         /// </summary>
         public static void Open(DialogStyle style = DialogStyle.YesNo, string title = "", System.Action<Dialog> dialog = null, System.Action<object> onComplete = null)
         {
-            OpenAsObservable(style, title).Subscribe(_dialog =>
+            OpenAsObservable(style, title).Subscribe(openedDialog =>
             {
-                _dialog.OnComplete = onComplete;
+                openedDialog.OnComplete = onComplete;
 
-                dialog?.Invoke(_dialog);
+                dialog?.Invoke(openedDialog);
             });
         }
 
@@ -409,7 +409,7 @@ namespace JALRERA.UI
         /// </summary>
         public static IObservable<Dialog> OpenAsObservable(Style style = Style.None)
         {
-            IObservable<Dialog> _observable = CreateAsObservable(style)
+            IObservable<Dialog> observable = CreateAsObservable(style)
                 .Select(dialog =>
                 {
                     dialog.StyleProperty.SetValueAndForceNotify(style);
@@ -438,15 +438,15 @@ namespace JALRERA.UI
                 case Style.ItemEmpty:
                 case Style.MoneyEmpty:
                 case Style.CreditEmpty:
-                    _observable =  _observable.SelectMany(dialog => dialog.OnClickYesSubject);
+                    observable =  observable.SelectMany(dialog => dialog.OnClickYesSubject);
                     break;
                 // All remaining styles emit once on Dismiss, whichever button closed the dialog.
                 default:
-                    _observable = _observable.SelectMany(dialog => dialog.OnCloseSubject);
+                    observable = observable.SelectMany(dialog => dialog.OnCloseSubject);
                     break;
             }
 
-            return _observable;
+            return observable;
         }
 
         /// <summary>
@@ -622,9 +622,9 @@ namespace JALRERA.UI
                         gameObject.UpdateAsObservable()
                             .Select(_ => !string.IsNullOrEmpty(_inputField.text))
                             .DistinctUntilChanged()
-                            .Subscribe(a =>
+                            .Subscribe(hasText =>
                             {
-                                _btnYes.interactable = a;
+                                _btnYes.interactable = hasText;
                             })
                             .AddTo(gameObject);
                         break;

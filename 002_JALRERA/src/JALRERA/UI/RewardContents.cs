@@ -107,9 +107,9 @@ namespace JALRERA.UI
                 if(RemainingTimeHander != null)
                 {
                     // 受け取れないときだけ時間表示
-                    var t = RemainingTimeHander();
+                    var remaining = RemainingTimeHander();
                     // Days are dropped. A span of 1 day 2 h 3 m 4 s shows as "02:03:04".
-                    _txtTimer.text = canReward ? string.Empty : string.Format("{0:00}:{1:00}:{2:00}", t.Hours, t.Minutes, t.Seconds);
+                    _txtTimer.text = canReward ? string.Empty : string.Format("{0:00}:{1:00}:{2:00}", remaining.Hours, remaining.Minutes, remaining.Seconds);
                 }
                 else
                 {
