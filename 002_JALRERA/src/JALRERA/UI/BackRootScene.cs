@@ -36,7 +36,7 @@ namespace JALRERA.UI
                             .Concat(UIManager.UnloadSceneAnimateAsObservable(sceneName))
                             .DoOnCompleted(() => UIManager.CurrentSceneName = "Home")
                             .DoOnCompleted(() => UIManager.Footer.gameObject.SetActive(true))
-                            .Subscribe(i =>
+                            .Subscribe(unitRx =>
                             {
 
                             });
