@@ -1,82 +1,66 @@
-namespace JALRERA.Games.UI.Utages {
-	using iTween = global::iTween;
-	using GameObject = global::UnityEngine.GameObject;
-	using Vector3 = global::UnityEngine.Vector3;
-	using UiInputColliderBase = global::Utage.UiInputColliderBase;
-	using SoundManager = global::JALRERA.Manager.SoundManager;
-	using Database = global::JALRERA.Manager.Database;
-	using AdvCommandSendMessageByName = global::Utage.AdvCommandSendMessageByName;
-	using AdvScenarioPlayer = global::Utage.AdvScenarioPlayer;
-	using ItemDetail = global::JALRERA.Games.ItemDetail;
-	using ItemID = global::JALRERA.Games.ItemID;
-	using Items = global::JALRERA.Games.Items;
-	using Characters = global::JALRERA.Games.Characters;
-	using AdvColumnName = global::Utage.AdvColumnName;
-	using UIManager = global::JALRERA.Manager.UIManager;
-	using Menu = global::JALRERA.Manager.UIManager.Menu;
-	using DialogStyle = global::JALRERA.UI.DialogStyle;
-	using ReactiveProperty = global::UniRx.ReactiveProperty<object>;
-	using Object = global::UnityEngine.Object;
-	using Component = global::UnityEngine.Component;
-	using TutorialManager = global::JALRERA.Manager.TutorialManager;
-	using UnityEvent = global::UnityEngine.Events.UnityEvent;
-	using SerializeField = global::UnityEngine.SerializeField;
-	using Button = global::UnityEngine.UI.Button;
-	using TextMeshProUGUI = global::TMPro.TextMeshProUGUI;
-	using Unit = global::UniRx.Unit;
-	using UnitSubject = global::UniRx.Subject<global::UniRx.Unit>;
-	using IDisposable = global::System.IDisposable;
+using System;
+using JALRERA.Manager;
+using JALRERA.UI;
+using JALRERA.Utility;
+using TMPro;
+using UniRx;
+using UniRx.Triggers;
+using UnityEngine;
+using UnityEngine.UI;
+using Utage;
+using Object = UnityEngine.Object;
 
+namespace JALRERA.Games.UI.Utages {
 	public class UtageHellEntranceTalk : UtageSceneBase {
 		[SerializeField]
 		private Button _btnEntry;
 		[SerializeField]
 		private TextMeshProUGUI _txtEntry;
-		private UnitSubject _animationEntryButtonSubject;
+		private Subject<Unit> _animationEntryButtonSubject;
 		private AdvCommandSendMessageByName _command;
-		private readonly Vector3 AnimationHidePos = new Vector3(0f, (-1000f), 0f);
-		private readonly Vector3 AnimationShowPos = new Vector3(0f, (-300f), 0f);
-		private readonly Vector3 AnimationTutorialPos = new Vector3(0f, (-100f), 0f);
+		private readonly Vector3 AnimationHidePos = new Vector3(0f, -1000f, 0f);
+		private readonly Vector3 AnimationShowPos = new Vector3(0f, -300f, 0f);
+		private readonly Vector3 AnimationTutorialPos = new Vector3(0f, -100f, 0f);
 		private void Start() {
-			global::JALRERA.Utility.TMP_Extentions.SetTextKey(_txtEntry, "Entry");
+			_txtEntry.SetTextKey("Entry");
 			_btnEntry.gameObject.SetActive(false);
 			// Clicks are ignored while the button is inactive. This matters because the button is
 			// also clicked from code.
-			global::UniRx.ObservableExtensions.Subscribe<Unit>(global::UniRx.Observable.SelectMany<Unit, Unit>(global::UniRx.Observable.Where<Unit>(global::UniRx.UnityUIComponentExtensions.OnClickAsObservable(_btnEntry), _ => _btnEntry.gameObject.activeSelf), _ => {
+			_btnEntry.OnClickAsObservable().Where(_ => _btnEntry.gameObject.activeSelf).SelectMany(_ => {
 				SoundManager.PlaySE("OK", 0f);
 				// With no tickets left, a confirm dialog offers recovery instead of the ticket
 				// item detail.
-				return (PrimeFramework.Semantic.Database<Database>.Instance.SaveData.BaseData.CharacterTicket > 0) ? global::UniRx.Observable.SelectMany<ItemDetail, Unit>(global::JALRERA.UI.TweenBaseObject<ItemDetail>.ShowContentsAsObservable(null), itemDetail => {
+				return (Database.Instance.SaveData.BaseData.CharacterTicket > 0) ? TweenBaseObject<ItemDetail>.ShowContentsAsObservable(null).SelectMany(itemDetail => {
 					itemDetail.ItemsRow.SetValueAndForceNotify(Items.FindMaster(ItemID.CabaretClubTicket));
-					return global::UniRx.Observable.DoOnCompleted<Unit>(itemDetail.OnUseItemObservable, () => {
-						global::JALRERA.Manager.UIManager.Footer.gameObject.SetActive(false);
+					return itemDetail.OnUseItemObservable.DoOnCompleted(() => {
+						UIManager.Footer.gameObject.SetActive(false);
 						_btnEntry.interactable = false;
 						// The button is made non-interactable before it slides out, so a second
 						// tap can't spend another ticket.
-						global::UniRx.ObservableExtensions.Subscribe<Unit>(global::UniRx.Observable.DoOnCompleted<Unit>(this.AnimationEntryButtonAsObservable(false), () => {
+						AnimationEntryButtonAsObservable(false).DoOnCompleted(() => {
 							OpenMessage(MessageCodes.Entry);
 							// Input is handed to the scenario only after the hide animation has
 							// finished.
 							Engine.UiManager.IsInputTrigCustom = true;
-						}));
+						}).Subscribe();
 					});
-				}) : global::UniRx.Observable.SelectMany<global::JALRERA.UI.Dialog, Unit>(global::JALRERA.UI.Dialog.OpenAsObservable(global::JALRERA.UI.Dialog.Style.Confirm), dialog => {
-					dialog.TitleText = global::JALRERA.Utility.TMP_Extentions.ReturnTextKey("MissingTicket");
-					return global::UniRx.Observable.SelectMany<Unit, Unit>(dialog.YesButtonOnClickAsObservable(string.Empty), __ => global::UniRx.Observable.SelectMany<ItemDetail, Unit>(global::JALRERA.UI.TweenBaseObject<ItemDetail>.ShowContentsAsObservable(null), itemDetail => {
+				}) : Dialog.OpenAsObservable(Dialog.Style.Confirm).SelectMany(dialog => {
+					dialog.TitleText = "MissingTicket".ReturnTextKey();
+					return dialog.YesButtonOnClickAsObservable(string.Empty).SelectMany(__ => TweenBaseObject<ItemDetail>.ShowContentsAsObservable(null).SelectMany(itemDetail => {
 						itemDetail.ItemsRow.SetValueAndForceNotify(Items.FindMaster(ItemID.TicketRecovery));
-						return global::UniRx.Observable.DoOnCompleted<Unit>(itemDetail.OnUseItemObservable, () => {
-							global::UniRx.ObservableExtensions.Subscribe<global::JALRERA.UI.Dialog>(global::JALRERA.UI.Dialog.OpenAsObservable(DialogStyle.OK, global::JALRERA.Utility.TMP_Extentions.ReturnTextKey("HellTicketRecovery")));
+						return itemDetail.OnUseItemObservable.DoOnCompleted(() => {
+							Dialog.OpenAsObservable(DialogStyle.OK, "HellTicketRecovery".ReturnTextKey()).Subscribe();
 							// The click is re-run so the flow checks the ticket count again. It
 							// only goes through while the button is still active.
 							_btnEntry.onClick.Invoke();
 						});
 					}));
 				});
-			}));
+			}).Subscribe();
 		}
 		public void OpenScene() {
 			OpenSceneName("HellEntrance");
-			Engine.Param.SetParameter<string>("PlayerName", PrimeFramework.Semantic.Database<Database>.Instance.SaveData.BaseData.Name);
+			Engine.Param.SetParameter<string>("PlayerName", Database.Instance.SaveData.BaseData.Name);
 			Engine.Param.TrySetParameter("DevilName", Characters.CurrentRow().Spell);
 		}
 		private void OpenMessage(MessageCodes messageCode) {
@@ -92,7 +76,7 @@ namespace JALRERA.Games.UI.Utages {
 				_btnEntry.interactable = true;
 			}else {
 				OpenMessage(MessageCodes.Tutorial);
-				JALRERA.Manager.UIManager.Footer.SetEnable(false);
+				UIManager.Footer.SetEnable(false);
 				_btnEntry.transform.localPosition = AnimationTutorialPos;
 			}
 		}
@@ -105,7 +89,7 @@ namespace JALRERA.Games.UI.Utages {
 			base.OnEndScenario(player);
 			// When the scenario ends, the menu goes back to HellTalk. Force-notify makes this fire
 			// even if HellTalk is already the current value.
-			UIManager.MenuIndexProperty.SetValueAndForceNotify(Menu.HellTalk);
+			UIManager.MenuIndexProperty.SetValueAndForceNotify(UIManager.Menu.HellTalk);
 		}
 		protected override void WaitMessageCode(AdvCommandSendMessageByName command) {
 			// No code is pending yet, so the default message is opened. Its own message step then
@@ -114,10 +98,10 @@ namespace JALRERA.Games.UI.Utages {
 				OpenMessage(MessageCodes.Default);
 			}else if (MessageCode == MessageCodes.Default.ToString("G")) {
 				_btnEntry.gameObject.SetActive(true);
-				global::UniRx.ObservableExtensions.Subscribe<Unit>(AnimationEntryButtonAsObservable(true));
+				AnimationEntryButtonAsObservable(true).Subscribe();
 			}
 		}
-		private global::System.IObservable<Unit> AnimationEntryButtonAsObservable(bool isShown) {
+		private IObservable<Unit> AnimationEntryButtonAsObservable(bool isShown) {
 			if(_animationEntryButtonSubject != null) {
 				_animationEntryButtonSubject.Dispose();
 				_animationEntryButtonSubject = null;
@@ -125,9 +109,9 @@ namespace JALRERA.Games.UI.Utages {
 			// Any subject from an earlier call is disposed first, so observers of an animation
 			// that was cut short never get a completion. The OnNext here fires before anyone
 			// subscribes, so it is lost; subscribers only ever see OnCompleted.
-			_animationEntryButtonSubject = new UnitSubject();
+			_animationEntryButtonSubject = new Subject<Unit>();
 			_animationEntryButtonSubject.OnNext(Unit.Default);
-			return global::UniRx.Observable.Create<Unit>(observer => {
+			return Observable.Create<Unit>(observer => {
 				// Jump to the start point first, so the tween always runs the full distance from
 				// the hidden or shown spot, wherever the button was left.
 				_btnEntry.transform.localPosition = (isShown ? AnimationHidePos : AnimationShowPos);
@@ -159,22 +143,21 @@ namespace JALRERA.Games.UI.Utages {
 		}
 		private void PlayTutorial(AdvCommandSendMessageByName command) {
 			// Keeps the scenario paused until the tutorial click flow releases it.
-			IsCommandWaiting = (command.IsWait = true);
+			IsCommandWaiting = command.IsWait = true;
 			string step = command.ParseCellOptional<string>(AdvColumnName.Arg3, string.Empty);
 			if (step == "Push_Gate") {
 				_btnEntry.gameObject.SetActive(true);
 				Button btnEntry = GameObject.Find("btnEntry").GetComponent<Button>();
-				TutorialDisposable.Add(global::UniRx.ObservableExtensions.Subscribe<Unit>(global::UniRx.UnityUIComponentExtensions.OnClickAsObservable(JALRERA.Manager.UIManager.PickupUI<Button>(btnEntry, false, true, true)), _ => {
-					JALRERA.Manager.UIManager.ResetPickupUI();
+				TutorialDisposable.Add(UIManager.PickupUI(btnEntry, false, true, true).OnClickAsObservable().Subscribe(_ => {
+					UIManager.ResetPickupUI();
 					// Polls every frame for an ItemDetail and only reacts when it appears or
 					// disappears. Skip(1) drops the first value so the starting state does not
 					// count as a change.
-					TutorialDisposable.Add(global::UniRx.ObservableExtensions.Subscribe<ItemDetail>(global::UniRx.Observable.Skip<ItemDetail>(global::UniRx.Observable.DistinctUntilChanged<ItemDetail>(global::UniRx.Observable.Select<Unit, ItemDetail>(global::UniRx.Triggers.ObservableTriggerExtensions.UpdateAsObservable(this), (Unit __) => 
-					Object.FindObjectOfType<ItemDetail>())), 1), delegate(ItemDetail detail) {
+					TutorialDisposable.Add(this.UpdateAsObservable().Select(__ => Object.FindObjectOfType<ItemDetail>()).DistinctUntilChanged().Skip(1).Subscribe(detail => {
 						if (null != detail) {
-							JALRERA.Manager.UIManager.ResetPickupUI();
+							UIManager.ResetPickupUI();
 						} else if (!_btnEntry.interactable) {
-							IsCommandWaiting = (command.IsWait = false);
+							IsCommandWaiting = command.IsWait = false;
 							if (TutorialManager.CurrentIndex == TutorialManager.Index.HellGate) {
 								TutorialManager.CurrentIndex = TutorialManager.Index.Hell;
 							}
@@ -189,9 +172,9 @@ namespace JALRERA.Games.UI.Utages {
 				return;
 			}
 			if (step == "Present") {
-				IsCommandWaiting = (command.IsWait = false);
+				IsCommandWaiting = command.IsWait = false;
 				// Sets the ticket count to exactly 3. It does not add to the current count.
-				PrimeFramework.Semantic.Database<Database>.Instance.SaveData.BaseData.CharacterTicket = 3;
+				Database.Instance.SaveData.BaseData.CharacterTicket = 3;
 			}
 		}
 		private enum MessageCodes {
