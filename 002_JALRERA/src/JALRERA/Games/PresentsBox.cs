@@ -8,7 +8,7 @@ namespace JALRERA.Games
         public static List<UserPresentBoxRow> SaveDatas()
         {
             // Returns the live list in the save database, not a copy.
-            return Database<global::JALRERA.Manager.Database>.Instance.SaveData.UserPresentBoxData;
+            return Database<Manager.Database>.Instance.SaveData.UserPresentBoxData;
         }
     }
 }

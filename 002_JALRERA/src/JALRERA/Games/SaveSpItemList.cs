@@ -9,7 +9,7 @@ namespace JALRERA.Games
         public static List<UserSpiritItemDataRow> SaveData()
         {
             // Returns the live list held by the save database.
-            return Database<global::JALRERA.Manager.Database>.Instance.SaveData.UserSpiritItemData;
+            return Database<Manager.Database>.Instance.SaveData.UserSpiritItemData;
         }
 
         public static UserSpiritItemDataRow FindSaveData(int diaID)

@@ -31,7 +31,7 @@ namespace JALRERA.Games
         {
             // Reads the shared save database, so changes to the returned list are seen by every
             // caller.
-            return Database<global::JALRERA.Manager.Database>.Instance.SaveData.UserCharaProfData;
+            return Database.Instance.SaveData.UserCharaProfData;
         }
         
         public static SaveProfileData GetRow(int charaProfileID)

@@ -75,8 +75,8 @@ namespace JALRERA.Manager
 			// Concat starts playback only after the fade completes; if the fade errors (BGM off or
 			// the same track still playing), the play step never runs and the error is only logged.
 			Observable.Concat(
-				SingletonMonoBehaviour<SoundManager>.Instance.FadeOutBGMAsObservable(fadeSpeedRate, bgmName),
-				SingletonMonoBehaviour<SoundManager>.Instance.PlayBGMAsObservable(bgmName)
+				Instance.FadeOutBGMAsObservable(fadeSpeedRate, bgmName),
+				Instance.PlayBGMAsObservable(bgmName)
 			).Subscribe(
 				_ => {},
 				error=> error.DebugLog()
@@ -146,7 +146,7 @@ namespace JALRERA.Manager
 
 		public static void StopBGM()
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance._bgmSource.Stop();
+			Instance._bgmSource.Stop();
 		}
 
 		public static bool ReStartBGM()
@@ -156,10 +156,10 @@ namespace JALRERA.Manager
 
 			// Without a loaded clip there is nothing to resume, so the "Home" track is started
 			// instead.
-			if (SingletonMonoBehaviour<SoundManager>.Instance._bgmSource.clip == null)
+			if (Instance._bgmSource.clip == null)
 				PlayBGM("Home", BGM_FADE_SPEED_RATE_HIGH);
 			else
-				SingletonMonoBehaviour<SoundManager>.Instance._bgmSource.Play();
+				Instance._bgmSource.Play();
 
 			return true;
 		}
@@ -167,7 +167,7 @@ namespace JALRERA.Manager
 
 		public static void FadeOutBGM(float fadeSpeedRate = BGM_FADE_SPEED_RATE_HIGH)
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance.FadeOutBGMAsObservable(fadeSpeedRate)
+			Instance.FadeOutBGMAsObservable(fadeSpeedRate)
 			.Subscribe(
 				_ => {},
 				error=> error.DebugLog()
@@ -184,7 +184,7 @@ namespace JALRERA.Manager
 			if (string.IsNullOrEmpty (seName))
 				return;
 
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySEAsObservable(seName, delay)
+			Instance.PlaySEAsObservable(seName, delay)
 			.Subscribe(
 				_ => {},
 				error=> error.DebugLog()
@@ -235,7 +235,7 @@ namespace JALRERA.Manager
 
 		public static void AllStopSE()
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance._seSourceList.ForEach(
+			Instance._seSourceList.ForEach(
 				se=>{
 					if(se.isPlaying) {
 						se.Stop();
@@ -256,7 +256,7 @@ namespace JALRERA.Manager
 			if (string.IsNullOrEmpty (loopSEName))
 				return;
 
-			SingletonMonoBehaviour<SoundManager>.Instance.PlayLoopSEAsObservable(loopSEName)
+			Instance.PlayLoopSEAsObservable(loopSEName)
 			.Subscribe(
 				_ => {},
 				error=> error.DebugLog()
@@ -291,8 +291,8 @@ namespace JALRERA.Manager
 
 		public static void StopLoopSE()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance._loopSeSource != null) {
-				SingletonMonoBehaviour<SoundManager>.Instance._loopSeSource.Stop ();
+			if (Instance._loopSeSource != null) {
+				Instance._loopSeSource.Stop ();
 			}
 		}
 		#endregion LoopSE
@@ -338,7 +338,7 @@ namespace JALRERA.Manager
 			// goes back to PlayerPrefs.
 			set
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance._bgmSource.volume = value;
+				Instance._bgmSource.volume = value;
 				PlayerPrefs.SetFloat(KeyBGM, value);
 			}
 		}
@@ -353,11 +353,11 @@ namespace JALRERA.Manager
 			set
 			{
 				// SEはここで設定
-				SingletonMonoBehaviour<SoundManager>.Instance._seSourceList.ForEach(se => {
+				Instance._seSourceList.ForEach(se => {
 					se.volume = value;
 				});
 				// ループSEもまとめて
-				SingletonMonoBehaviour<SoundManager>.Instance._loopSeSource.volume = value;
+				Instance._loopSeSource.volume = value;
 				PlayerPrefs.SetFloat(KeySE, value);
 			}
 		}
