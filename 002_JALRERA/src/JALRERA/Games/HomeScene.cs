@@ -72,11 +72,11 @@ namespace JALRERA.Games
             _txtBattle.SetTextKey("BattleGame");
             
             // This key marks internal data still waiting; the data is deleted whether or not
-            // saving worked, and uploading is tried only when saving succeeds (deleted once the
+            // it is valid, and uploading is tried only when it is (deleted once the
             // upload, which reads it, has ended).
             if (PlayerPrefs.HasKey("DataType"))
             {
-                if (InternalGameData.SaveInternalData())
+                if (InternalGameData.IsInternalDataValid())
                 {
                     ApiManager.AuthAsObservable
                         .SelectMany(api => api.Item.InternalGameDataCollectiveReceiptAsObservable())

@@ -20,13 +20,13 @@ namespace JALRERA.Games
 
 		private SummonType _type;
 
-		public bool IsBalanceType() { return this.GetType().IsBalance(); }
+		public bool IsBalanceType() { return this.GetSummonType().IsBalance(); }
 
 		/// <summary>
-		/// This hides object.GetType. The type is looked up once and cached, but a null result is
-		/// looked up again on each call.
+		/// The type is looked up once and cached, but a null result is looked up again on each
+		/// call.
 		/// </summary>
-		public SummonType GetType()
+		public SummonType GetSummonType()
 		{
 			return this._type ?? (this._type = SummonTypes.Find(this.TypeID));
 		}

@@ -29,7 +29,7 @@ namespace JALRERA.Games
         public void ContentsUpdate(SummonCharactersRow row, bool fromGacha = false)
         {
             var data = SummonCharacters.FindSaveData(row.ID);
-            var type = row.GetType();
+            var type = row.GetSummonType();
 
             _imgIcon.LoadingSprite("summons", row.ID);
             _imgTypeBG.LoadingSprite("utilities",

@@ -73,7 +73,7 @@ namespace JALRERA.Games
             var summonRow = SummonRow();
             var areaRow = AreaRow();
             if (summonRow == null || areaRow == null) return false;
-            var type = summonRow.GetType();
+            var type = summonRow.GetSummonType();
             return type != null && type.Name == areaRow.Type;
         }
 

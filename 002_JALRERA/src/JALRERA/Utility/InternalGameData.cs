@@ -14,7 +14,7 @@ namespace JALRERA.Utility
 		/// Nothing is written here. It returns false if DataType or Grade is stored at zero or
 		/// below, or if SlotCount, Medal or SoulStone is negative. Absent keys pass.
 		/// </summary>
-		public static bool SaveInternalData()
+		public static bool IsInternalDataValid()
 		{
 			if (PlayerPrefs.HasKey("DataType") && PlayerPrefs.GetInt("DataType") <= 0)
 				return false;
