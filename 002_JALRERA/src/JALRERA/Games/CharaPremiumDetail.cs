@@ -1,22 +1,11 @@
-using JALRERA;
 using JALRERA.UI;
 using JALRERA.Utility;
-using System;
-using System.Linq;
 using UniRx;
-using UniRx.Triggers;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
-using PrimeFramework;
 using JALRERA.Games.UI.Utages;
-using System.Runtime.InteropServices;
 using TMPro;
 using JALRERA.Manager;
-using Utage;
-using NAsoft_EasyFlow;
-
-
 
 namespace JALRERA.Games
 {
